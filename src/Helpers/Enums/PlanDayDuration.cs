@@ -1,0 +1,10 @@
+namespace ZalteDor.Helpers.Enums;
+
+/// <summary>
+/// A day request covers either one day or a range of several days.
+/// </summary>
+public enum PlanDayDuration
+{
+    OneDay,
+    MoreDay
+}

@@ -1,0 +1,52 @@
+using System;
+using System.Linq;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Graphics;
+
+namespace ZalteDor.Pages.ContentViews.Expanders;
+
+public partial class WorkerExpander : ContentView
+{
+    private sealed partial class so
+    {
+        internal object LoadDataTemplate()
+        {
+            var parentView = new HorizontalStackLayout();
+            parentView.Spacing = 15D;
+
+            var label = new Label();
+            label.Text = "⚠";
+            label.SetValue(VisualElement.StyleProperty, FindResource("Label_Icon", label, parentView));
+            label.TextColor = Colors.Red;
+            label.FontSize = 14D;
+            parentView.Children.Add(label);
+
+            var label1 = new Label();
+            label1.VerticalOptions = LayoutOptions.Center;
+            label1.SetValue(VisualElement.StyleProperty, FindResource("Label_VerySmall", label1, parentView));
+            // Path "." binds the whole binding context, so each list entry is shown as its own
+            // text.
+            label1.SetBinding(Label.TextProperty, new Binding("."));
+            parentView.Children.Add(label1);
+
+            return parentView;
+        }
+
+        private object FindResource(string key, params object[] elements)
+        {
+            // Searches the given elements in order, then parentValues, then application resources;
+            // the first match wins, so a key on the label shadows one on the stack layout.
+            foreach (var element in elements.Concat(parentValues ?? Array.Empty<object>()))
+            {
+                if (element is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out var value))
+                    return value;
+            }
+
+            if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out var appValue))
+                return appValue;
+
+            // An unmatched key leaves the style null.
+            return null;
+        }
+    }
+}
