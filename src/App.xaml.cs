@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Core.Handlers;
-using ZalteDor.Models.Validations;
 using ZalteDor.Pages.Views.WorkerPages;
 using ZalteDor.Services.Statics;
 using ZalteDor.Helpers.Resolvers;
@@ -8,16 +7,12 @@ using PdfSharpCore.Fonts;
 using Microsoft.Maui.Storage;
 using Microsoft.Extensions.DependencyInjection;
 using ZalteDor.Models.Http.Request;
-using ZalteDor.Models.Http.ResponseGroup;
-using ZalteDor.Models.Http.ResponseItem;
 using ZalteDor.Models.Http.Response;
 using ZalteDor.Helpers.Enums;
 using ZalteDor.Services;
 using ZalteDor.Helpers;
 using ZalteDor.Services.Interfaces;
-using ZalteDor.Pages.Views.AdministratorPages;
 using ZalteDor.Pages.ViewModels.Workers;
-using ZalteDor.Pages.Views.Administrator;
 
 namespace ZalteDor
 {
@@ -134,7 +129,7 @@ namespace ZalteDor
             Task.Run(async () =>
             {
                 var calendarService = ServicesHelpers.Current.GetService<ICalendarService>();
-                Settings.CurrentDaysWeek = await calendarService.GetWeek(DateTime.Now);
+                Settings.CurrentDaysWeek = await calendarService.GetWeek(DateTime.Now, true);
                 // The week and month are loaded in order within one task, so the month is set only
                 // after the week call returns.
                 Settings.CurrentMonthCalendar = await calendarService.GetMonth(DateTime.Now.Year, DateTime.Now.Month);

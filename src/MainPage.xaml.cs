@@ -1,4 +1,3 @@
-using ZalteDor.Helpers.Common;
 using ZalteDor.Helpers.Extensions;
 using ZalteDor.Pages.ViewControls;
 using ZalteDor.Pages.Views;

@@ -17,8 +17,6 @@ using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
 using ZalteDor.Helpers.Dependencies;
 using ZalteDor.Helpers.Extensions;
-using ZalteDor.Helpers.MessagingHelpers;
-using ZalteDor.ViewModels.WorkerViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.Locations;
 using AndroidX.Core.Content;
-using ZalteDor.Interfaces.Dependencies;
 
 #pragma warning disable CA1416
 

@@ -6,7 +6,6 @@ using ZalteDor.Models.UIModels;
 using ZalteDor.Pages.ViewModels.Base;
 using ZalteDor.Pages.Views;
 using ZalteDor.Pages.Views.Base;
-using ZalteDor.Pages.Views.Workers.ClocksPage;
 using ZalteDor.Services.Interfaces;
 using ZalteDor.Services.Statics;
 using System;

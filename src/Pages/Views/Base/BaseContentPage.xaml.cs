@@ -13,6 +13,7 @@ using System.Globalization;
 
 namespace ZalteDor.Pages.Views.Base;
 
+[ContentProperty(nameof(ContentGrid))]
 public partial class BaseContentPage : ContentPage, IBasePage
 {
     private LoadingMicView LoadingMicView;

@@ -1,14 +1,11 @@
 using CommunityToolkit.Mvvm.Messaging;
 using ZalteDor.Helpers;
 using ZalteDor.Helpers.Enums;
-using ZalteDor.Messages;
 using ZalteDor.Models.UIModels;
 using ZalteDor.Pages.ViewModels;
 using ZalteDor.Pages.ViewModels.Base;
 using ZalteDor.Pages.Views;
-using ZalteDor.Pages.Views.Workers;
 using ZalteDor.Pages.Views.WorkerPages;
-using ZalteDor.Pages.Views.Workers.ClocksPage;
 using ZalteDor.Pages.Views.RequestsPages;
 
 namespace ZalteDor.Pages.Views.Base;
@@ -42,7 +39,7 @@ public class BasePage<TViewModel> : BaseContentPage where TViewModel : BaseViewM
     {
         if (DeviceInfo.Platform == DevicePlatform.iOS) return;
 
-        if (await DisplayAlert("Close", Resources.Texts.Pages.LoginText.Exit, "Ok", "Cancel"))
+        if (await DisplayAlert("Close", ZalteDor.Resources.Texts.Pages.LoginText.Exit, "Ok", "Cancel"))
         {
             Application.Current?.Quit();
         }

@@ -1,10 +1,6 @@
 using SimpleToolkit.SimpleShell.Native;
-using ZalteDor.Pages.Views.Login;
-using ZalteDor.Pages.Views.Workers.ClocksPage;
 using ZalteDor.Helpers;
-using ZalteDor.Pages.Views.Workers.Week;
 using ZalteDor.Pages.Views.WorkerPages;
-using ZalteDor.Pages.Views.ShellFlyout;
 using ZalteDor.Pages.Views.MyTeam;
 using ZalteDor.Models.UIModels;
 using ZalteDor.Pages.Views.RequestsPages;
