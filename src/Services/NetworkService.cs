@@ -18,7 +18,7 @@ namespace ZalteDor.Services
     /// <inheritdoc cref="HttpClient" />
     public class NetworkService : HttpClient, INetworkService
     {
-        private const string BASE_ENDPOINT = "https://gateway.example:8092";
+        private static readonly string BASE_ENDPOINT = Environment.GetEnvironmentVariable("ZALTEDOR_ENDPOINT") ?? "https://gateway.example:8092";
         public static bool LoginOffline;
 
         /// <inheritdoc />
