@@ -1,0 +1,92 @@
+// Test harness: each test boots the app as the phone does (stubs/Android's start, so the app's own MauiProgram) on a fresh
+// phone data folder, with the server replacement in-process on a free 127.0.0.1 port, and drives it through the phone's screen.
+using System.Reflection;
+using AndroidHost;
+using Microsoft.AspNetCore.Builder;
+using Xunit;
+using TextPhone;
+using ZalteDor.Server;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ZalteDor.Tests.Harness;
+
+public sealed class AppSession : IAsyncDisposable
+{
+    static bool booted;
+
+    public WebApplication Server { get; private set; }
+    public Screen Screen { get; } = new();
+    public string DataFolder { get; } = Directory.CreateTempSubdirectory("zaltedor-phone-").FullName;
+
+    /// <summary>A new server (seed state) and a phone with no data, the app opened on it.</summary>
+    public static async Task<AppSession> StartAsync()
+    {
+        var session = new AppSession { Server = await ServerHost.StartAsync() };
+        Environment.SetEnvironmentVariable("ZALTEDOR_ENDPOINT", session.Server.Url());
+        await session.BootAsync();
+        return session;
+    }
+
+    /// <summary>Opens the app (closing it first if open), as a new process would: the app's static state starts over, the phone's data stays.</summary>
+    public async Task BootAsync()
+    {
+        await Phone.Quit();
+        if (booted) StartOver(typeof(MainApplication).Assembly);
+        booted = true;
+        Phone.DataFolder = DataFolder;
+        Phone.Online = Phone.Gps = Phone.PermissionsGranted = true;
+        await Phone.Start<MainApplication, MainActivity>();
+        Screen.Settle();
+    }
+
+    public string Text => Screen.Render();
+
+    /// <summary>Runs phone commands (see the README) and returns the screen after them.</summary>
+    public async Task<string> Do(params string[] commands)
+    {
+        foreach (var command in commands) await Screen.Do(command);
+        return Screen.Render();
+    }
+
+    public Task<string> Tap(string text) => Do($"tap {Number(text)}");
+    public Task<string> Type(string field, string text) => Do($"type {Number(field)} {text}");
+    public Task<string> Pick(string field, string value) => Do($"pick {Number(field)} {value}");
+
+    /// <summary>The number of the first interactive element whose line contains text; fails the test when there is none.</summary>
+    public int Number(string text)
+    {
+        int n = Screen.Find(text);
+        Assert.True(n > 0, $"No \"{text}\" to touch on the screen:\n{Screen.Render()}");
+        return n;
+    }
+
+    /// <summary>Logs in from the login page as a seed user of company DEMO (password user + "1234"); Done on the password logs in.</summary>
+    public async Task<string> LogIn(string user = "ana", bool remember = false, bool manager = false, string password = null)
+    {
+        await Type("Host", "DEMO");
+        await Type("User", user);
+        if (remember) await Pick("Remember me", "on");
+        if (manager) await Tap("zalteDor");
+        return await Type("Password", password ?? user + "1234");
+    }
+
+    public async ValueTask DisposeAsync()
+    {
+        await Phone.Quit();
+        Screen.Dispose();
+        await Server.DisposeAsync();
+        try { Directory.Delete(DataFolder, true); } catch (IOException) { }
+    }
+
+    /// <summary>Static fields back to their defaults and type initializers run again, as in a newly started process.</summary>
+    static void StartOver(Assembly app)
+    {
+        foreach (var type in app.GetTypes().Where(t => !t.ContainsGenericParameters))
+        {
+            foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
+                f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            type.TypeInitializer?.Invoke(null, null);
+        }
+    }
+}
