@@ -56,14 +56,16 @@ public sealed class Screen : IDisposable
     void OnToast(string text) { lock (news) news.Add("Toast: " + text); }
     void OnRating() { lock (news) news.Add("Rating: the store's rating sheet"); }
 
-    /// <summary>Waits until the UI thread is idle and no HTTP request of the app is in flight.</summary>
-    public static void Settle(int timeoutMs = 60000)
+    /// <summary>Waits until no HTTP request of the app is in flight and the UI thread is idle, or has been busy for
+    /// busyMs on end (a page that keeps working, such as a countdown).</summary>
+    public static void Settle(int busyMs = 10000)
     {
-        var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+        var end = DateTime.UtcNow.AddMinutes(1);
         while (Phone.Running && DateTime.UtcNow < end)
         {
             bool quiet = Volatile.Read(ref requests) == 0;
-            if (Phone.WaitIdle() && quiet && Volatile.Read(ref requests) == 0) return;
+            Phone.WaitIdle(busyMs);
+            if (quiet && Volatile.Read(ref requests) == 0) return;
             Thread.Sleep(10);
         }
     }
@@ -105,7 +107,8 @@ public sealed class Screen : IDisposable
             "net" => () => Phone.Online = OnOff(rest),
             "gps" => rest is "on" or "off" ? () => Phone.Gps = OnOff(rest) : Position(rest),
             "file" => () => Phone.NextFilePick = Path.GetFullPath(rest),
-            "back" or "wait" or "say" or "quit" => null,
+            "wait" => double.TryParse(rest, CultureInfo.InvariantCulture, out _) ? null : throw new ArgumentException("wait SECONDS"),
+            "back" or "say" or "quit" => null,
             _ => throw new ArgumentException($"Unknown command \"{words[0]}\"."),
         };
         try
