@@ -335,7 +335,7 @@ public static class PdfService
             // - DAY
             var cellDay = row.Cells[1];
             cellDay.Format.Alignment = ParagraphAlignment.Center;
-            cellDay.AddParagraph(day.Shift.texto);
+            cellDay.AddParagraph(day.Shift?.texto ?? string.Empty);
 
             // - CLOCKINGS
             var sb = new StringBuilder();
@@ -344,11 +344,11 @@ public static class PdfService
             {
                 // Looks up the clocking's incidence by id. An id of "0" is shown as a plain entry
                 // or exit based on the direction "e"; any other id shows the incidence text.
-                var input = Settings.InputsList.Find(x => x.id == clock.inputs.incidencia);
+                var input = Settings.InputsList.Find(x => x.id == clock.inputs?.incidencia);
                 var time = clock.hora.ToDateTime();
                 var clockHour = time.ToString("HH:mm");
 
-                if (input.id == "0")
+                if (input is null || input.id == "0")
                 {
                     var typeEE = clock.sentido.Equals("e") ? PdfText.Entry : PdfText.Exit;
                     sb.AppendLine($"  {clockHour}\t{typeEE}");
@@ -431,15 +431,15 @@ public static class PdfService
                 {
                     case "S.Min.Productivas":
                         day.WorkedHours = value.Value;
-                        totWorkedMin += value.Value.ToMinutes();
+                        totWorkedMin += Minutes(value.Value);
                         break;
                     case "S.Min.Jornada_teorica":
                         day.TheoreticalHours = value.Value;
-                        totTheoricalMin += value.Value.ToMinutes();
+                        totTheoricalMin += Minutes(value.Value);
                         break;
                     case "A.Available.Saldo_Diario":
                         day.DayBalance = value.Value;
-                        totDayBalanceMin += value.Value.ToMinutes();
+                        totDayBalanceMin += Minutes(value.Value);
                         break;
                 }
             }
@@ -454,21 +454,15 @@ public static class PdfService
                 day.DayBalance = "00:00";
         }
 
-        totTheorical = totTheoricalMin.ToMinutesToHHMM();
-        totWorked = totWorkedMin.ToMinutesToHHMM();
-        dayBalance = totDayBalanceMin.ToMinutesToHHMM();
-
-        // ToMinutesToHHMM can return "0" for zero minutes; it is shown as "00:00" so it matches
-        // the other cells.
-        if (totTheorical == "0")
-            totTheorical = "00:00";
-
-        if (totWorked == "0")
-            totWorked = "00:00";
-
-        if (dayBalance == "0")
-            dayBalance = "00:00";
+        totTheorical = HHMM(totTheoricalMin);
+        totWorked = HHMM(totWorkedMin);
+        dayBalance = HHMM(totDayBalanceMin);
     }
+
+    // Balances may be negative ("-00:30"); the sign applies to the hours and the minutes alike.
+    static int Minutes(string hhmm) => hhmm?.StartsWith('-') == true ? -hhmm[1..].ToMinutes() : hhmm?.ToMinutes() ?? 0;
+
+    static string HHMM(int minutes) => (minutes < 0 ? "-" : "") + Math.Abs(minutes).ToMinutesToHHMM();
 
     static void AddHeader_Year(int year, ref Document document)
     {
@@ -550,7 +544,7 @@ public static class PdfService
                         cell.AddParagraph(day.DateTime.Day.ToString());
                         // Prefixing "0x50" gives the shift colour a partial alpha, so the day
                         // number stays readable over the shading.
-                        var colorHex = day.Shift.color.ToIntColor().ToHex().Replace("#", "");
+                        var colorHex = (day.Shift?.color ?? 0xFFFFFF).ToIntColor().ToHex().Replace("#", "");
                         Color customColor = Color.Parse("0x50" + colorHex);
                         cell.Shading.Color = customColor;
                         cell.Format.Alignment = ParagraphAlignment.Center;

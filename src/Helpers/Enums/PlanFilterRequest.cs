@@ -10,5 +10,7 @@ public enum PlanFilterRequest
     Accepted = 1,
     Rejected = 2,
     Requested = 4,
-    All = 8
+    All = 8,
+    Pending = Requested,
+    Managed = Accepted | Rejected | Requested
 }

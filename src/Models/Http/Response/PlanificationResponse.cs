@@ -1,5 +1,5 @@
 using Microsoft.Maui.Graphics;
-using ZalteDor.Helpers;
+using Enums = ZalteDor.Helpers.Enums;
 using System.Collections.Generic;
 
 namespace ZalteDor.Models.Http.Response
@@ -73,5 +73,23 @@ namespace ZalteDor.Models.Http.Response
         {
         }
 
+    }
+
+    /// <summary>
+    /// The request list comes back in the request property.
+    /// </summary>
+    public class PlanificationResponse
+    {
+        public string sesion { get; set; }
+
+        public int op { get; set; }
+
+        public List<Planification> request { get; set; }
+
+        public int origen { get; set; }
+
+        public PlanificationResponse()
+        {
+        }
     }
 }

@@ -64,7 +64,7 @@ public partial class CalendarViewModel : BaseViewModel
         {
             // Days outside the shown month or filtered out cannot be selected; the previous
             // selection stays.
-            if (value.IsDayOfThisMonth is false || value.IsEnabled is false) return;
+            if (value is null || value.IsDayOfThisMonth is false || value.IsEnabled is false) return;
             selectedDay = value;
             OnPropertyChanged(nameof(SelectedDay));          
         }
@@ -217,9 +217,11 @@ public partial class CalendarViewModel : BaseViewModel
     /// </summary>
     private void ApplyFiltersToDays()
     {
+        // The filter view sets its values before any month is loaded.
+        if (CurrentMonth is null) return;
+
         try
         {
-            // Throws if CurrentMonth is still null; the message is shown by the catch block.
             foreach (var day in CurrentMonth.Days)
             {
                 // Resets each day before filtering so days dropped by an earlier filter come back.
@@ -229,7 +231,7 @@ public partial class CalendarViewModel : BaseViewModel
                 {
                     if (Shift != null)
                     {
-                        day.IsEnabled = day.Shift.id == Shift.id;
+                        day.IsEnabled = day.Shift?.id == Shift.id;
                     }
 
                     if (Input != null)
@@ -238,7 +240,7 @@ public partial class CalendarViewModel : BaseViewModel
 
                         foreach (var clock in day.Clockings)
                         {
-                            if (clock.inputs.incidencia == Input.id)
+                            if (clock.inputs?.incidencia == Input.id)
                             {
                                 thereIsClocking = true;
                             }
@@ -252,10 +254,6 @@ public partial class CalendarViewModel : BaseViewModel
         catch (Exception ex)
         {
             BaseContentPage.ShowMessage(ex.Message);
-        }
-        finally
-        {
-            Page.StopLoading();
         }
     }
 
@@ -279,7 +277,9 @@ public partial class CalendarViewModel : BaseViewModel
 
     public override async void OnNavigatedTo(object parameters)
     {
-        // An int is the id of the worker to show; a DateTime opens that month.
+        // An int is the id of the worker to show; a DateTime opens that month. The view model is
+        // shared, so a page opened without an id shows the user's own calendar.
+        userId = 0;
         if (parameters != null)
         {
             if(parameters is int)

@@ -8,11 +8,6 @@ namespace ZalteDor.Pages.Views.RequestsPages;
 
 public partial class AddRequestPage : BasePage<AddRequestViewModel>
 {
-	public AddRequestPage()
-	{
-		InitializeComponent();
-    }
-
 	/// <summary>
 	/// Builds each document cell as a 58x58 icon whose image comes from the document's Name.
 	/// Tapping the icon sends that document to the page view model's DocumentTappedCommand.

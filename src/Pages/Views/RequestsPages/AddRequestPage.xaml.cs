@@ -9,7 +9,6 @@ namespace ZalteDor.Pages.Views.RequestsPages;
 /// <summary>
 /// This is the page where a Employeed is able to add a new request.
 /// </summary>
-[XamlFilePath("Pages\\Views\\RequestsPages\\AddRequestPage.xaml")]
 public partial class AddRequestPage : BasePage<AddRequestViewModel>{
     private bool loaded;
 
@@ -19,6 +18,8 @@ public partial class AddRequestPage : BasePage<AddRequestViewModel>{
     public AddRequestPage(){
         InitializeComponent();
         ((ITabBarView)Shell.Current).SetTabBarVisibility(false);
+        BindableLayout.SetItemTemplate(HoursList, new DataTemplate(() => new HourElementTemplate().LoadDataTemplate()));
+        DocumentsView.ItemTemplate = CreateDocumentTemplate();
     }
 
     /// <summary>

@@ -53,11 +53,9 @@ public partial class CalendarPage : BasePage<CalendarViewModel>
                 TranslationY = 1200,
                 IsVisible = false
             };
+            MainView.Children.Add(MapExpander);
+            Grid.SetRowSpan(MapExpander, 3);
         }
- 
-        // Adds the expander on every call, including when it already exists from an earlier call.
-        MainView.Children.Add(MapExpander);
-        Grid.SetRowSpan(MapExpander, 3);
 
         MapExpander.Clock = clock;
     }
