@@ -125,7 +125,7 @@ public partial class ActionsExpander : ContentView
     {
         IsVisible = true;
         // Slides the panel back from its hidden offset before the background dims.
-        await TranslateTo(0, 0, 250);
+        await this.TranslateTo(0, 0, 250);
 
         await Task.Delay(5);
         await this.BackgroundColorTo(Color.FromArgb("#70000000"), length: 125);
@@ -141,7 +141,7 @@ public partial class ActionsExpander : ContentView
         // The dimming fades out before the slide, so the panel never moves over a dark background.
         await this.BackgroundColorTo(Colors.Transparent, length: 100);
         await Task.Delay(25);
-        await TranslateTo(0, 1200, 200, Easing.SinInOut);
+        await this.TranslateTo(0, 1200, 200, Easing.SinInOut);
         // Hidden only after the slide finishes, so the animation stays visible.
         IsVisible = false;
     }

@@ -8,7 +8,6 @@ using CommunityToolkit.Mvvm.Input;
 using ZalteDor.Helpers;
 using ZalteDor.Helpers.Enums;
 using ZalteDor.Helpers.Extensions;
-using ZalteDor.Models.DB;
 using ZalteDor.Models.Http.Response;
 using ZalteDor.Models.UIModels;
 using ZalteDor.Resources.Texts.Pages;
@@ -216,6 +215,11 @@ public partial class DocumentsViewModel : BaseViewModel
 
     async Task Navigate(View view)
     {
+        // A second tap while a file is downloading or opening is dropped.
+        if (IsBusy)
+            return;
+
+        IsBusy = true;
         await view.TapEffect("#F0F0F0", false);
         
         try
@@ -263,6 +267,10 @@ public partial class DocumentsViewModel : BaseViewModel
         {
             BaseContentPage.ShowMessage(ex.Message);
         }
+        finally
+        {
+            IsBusy = false;
+        }
     }
 
     public async Task NavigateBack()
@@ -274,22 +282,17 @@ public partial class DocumentsViewModel : BaseViewModel
         
         isNavigatedBack = true;
         
-        // NavigationPath equals "Documents" only while parentsName holds just the root entry. That
-        // means back from the root leaves the page instead of popping the stack.
-        if (NavigationPath == "Documents")
+        // Only the root entry left on the stack means back from the root leaves the page instead of
+        // popping the stack.
+        if (parentsId.Count == 1)
         {
             await Shell.Current.GoToAsync("//HomePage", false);
             isNavigatedBack = false;
         }
         else
         {
-            var lastParent = parentsId.LastOrDefault();
-            if (!string.IsNullOrEmpty(lastParent))
-                parentsId.Remove(lastParent);
-
-            var lastName = parentsName.LastOrDefault();
-            if (!string.IsNullOrEmpty(lastName))
-                parentsName.Remove(lastName);
+            parentsId.RemoveAt(parentsId.Count - 1);
+            parentsName.RemoveAt(parentsName.Count - 1);
             
             RefreshView();
 
@@ -312,6 +315,9 @@ public partial class DocumentsViewModel : BaseViewModel
         base.OnAppearing();
         if (Settings.DocumentsNeedRefresh)
         {
+            // Another user may have logged in: start again from the root folder.
+            parentsId.RemoveRange(1, parentsId.Count - 1);
+            parentsName.RemoveRange(1, parentsName.Count - 1);
             await Refresh();
             // The flag is cleared even when Refresh catches an error, so a failed load is not
             // retried on the next appearance.
