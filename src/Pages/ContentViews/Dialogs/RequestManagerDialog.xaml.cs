@@ -55,11 +55,7 @@ public partial class RequestManagerDialog : ContentView
         }
     }
 
-    /// <summary>
-    /// The registered name differs from the CLR property name, so a binding or style setter that
-    /// targets "Planification" by name may not find this property.
-    /// </summary>
-    public static readonly BindableProperty PlanificationProperty = BindableProperty.Create("PlanificationRequest", typeof(Planification), typeof(RequestManagerDialog), null, propertyChanged: OnPlanificationChanged);
+    public static readonly BindableProperty PlanificationProperty = BindableProperty.Create(nameof(Planification), typeof(Planification), typeof(RequestManagerDialog), null, propertyChanged: OnPlanificationChanged);
     public Planification Planification
     {
         get => (Planification)GetValue(PlanificationProperty);

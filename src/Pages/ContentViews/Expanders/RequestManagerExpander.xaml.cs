@@ -162,9 +162,9 @@ public partial class RequestManagerExpander : ContentView
 	{
 		IsVisible = true;
 
-		await TranslateTo(0, 0, 400);
+		await this.TranslateTo(0, 0, 400);
 		await Task.Delay(25);
-		await BackgroundColorTo(Color.FromArgb("#70000000"), 16, 200);
+		await this.BackgroundColorTo(Color.FromArgb("#70000000"), 16, 200);
 	}
 
 	public async Task Close()
@@ -174,14 +174,15 @@ public partial class RequestManagerExpander : ContentView
 		if(TranslationY == 1200)
 			return;
 
-		await BackgroundColorTo(Colors.Transparent, 16, 100);
+		await this.BackgroundColorTo(Colors.Transparent, 16, 100);
 		await Task.Delay(25);
-		await TranslateTo(0, 1200, 200, Easing.SinInOut);
+		await this.TranslateTo(0, 1200, 200, Easing.SinInOut);
 		IsVisible = false;
 
 		// Hour rows are added, not replaced, in SetHoursIncidence, so they must be cleared here or
 		// they pile up across requests.
 		HourStackLayout.Children.Clear();
+		DocumentsTitle.IsVisible = false;
 		DocumentsCollection.IsVisible = false;
 	}
 

@@ -146,11 +146,6 @@ public partial class WorkerExpander : ContentView
         set => SetValue(WorkerIdProperty, value);
     }
 
-    public WorkerExpander()
-    {
-        InitializeComponent();
-    }
-
     /// <summary>
     /// Builds the layout in code and assigns every control field. It must run before any bindable
     /// property changes, because the change callbacks use these fields.
@@ -423,6 +418,10 @@ public partial class WorkerExpander : ContentView
         return Application.Current!.Resources[key];
     }
 
+    static object LoadClockingTemplate() => CreateClockTemplate().CreateContent();
+    static object LoadAnomalyTemplate() => new so().LoadDataTemplate();
+    static object LoadValueTemplate() => CreateKeyValueTemplate().CreateContent();
+
     static void OnCalendarDaysListChanged(BindableObject bindable, object oldValue, object newValue)
     {
         var expander = (WorkerExpander)bindable;
@@ -475,14 +474,14 @@ public partial class WorkerExpander : ContentView
         if (expander.CurrentState.FirstOrDefault(state => state.AnomaliesFound?.Count > 0) is not null)
         {
             expander.AnomaliesStack.IsVisible = true;
-            expander.AnomaliesList.ItemsSource = expander.CurrentState.SelectMany(day => day.AnomaliesFound ?? []).ToList();
+            BindableLayout.SetItemsSource(expander.AnomaliesList, expander.CurrentState.SelectMany(day => day.AnomaliesFound ?? []).ToList());
         }
         else
         {
             expander.AnomaliesStack.IsVisible = false;
         }
 
-        expander.CLockingsList.ItemsSource = expander.CurrentState;
+        BindableLayout.SetItemsSource(expander.CLockingsList, expander.CurrentState);
     }
 
     /// <summary>
@@ -551,7 +550,7 @@ public partial class WorkerExpander : ContentView
                 if (expander.SelectedDay.IsTodayOrFuture() is false)
                 {
                     expander.AnomaliesStack.IsVisible = false;
-                    expander.CLockingsList.ItemsSource = expander.CurrentState;
+                    BindableLayout.SetItemsSource(expander.CLockingsList, expander.CurrentState);
                 }
             }
             else
@@ -559,7 +558,7 @@ public partial class WorkerExpander : ContentView
                 if (0 < workerStates?.AnomaliesFound?.Count)
                 {
                     expander.AnomaliesStack.IsVisible = true;
-                    expander.AnomaliesList.ItemsSource = workerStates?.AnomaliesFound;
+                    BindableLayout.SetItemsSource(expander.AnomaliesList, workerStates?.AnomaliesFound);
                 }
                 else
                 {
@@ -612,7 +611,7 @@ public partial class WorkerExpander : ContentView
                                     : lunch).GetTime();
                             }
 
-                            expander.CLockingsList.ItemsSource = new List<RaTimeAnomaliesByDayWorker>() { workerStates };
+                            BindableLayout.SetItemsSource(expander.CLockingsList, new List<RaTimeAnomaliesByDayWorker>() { workerStates });
                             expander.ValuesStack.IsVisible = false;
                             break;
 
@@ -622,13 +621,13 @@ public partial class WorkerExpander : ContentView
                         case nameof(ScheduleAnomalies.LaunchNotFinished) when allowClockOutBetweenLunch is false:
                             workerStates.CanBreakClock = false;
                             expander.CalendarBody.GestureRecognizers.Clear();
-                            expander.CLockingsList.ItemsSource = new List<RaTimeAnomaliesByDayWorker>() { workerStates };
+                            BindableLayout.SetItemsSource(expander.CLockingsList, new List<RaTimeAnomaliesByDayWorker>() { workerStates });
                             expander.ValuesStack.IsVisible = false;
                             break;
 
                         default:
                             expander.ValuesList.ItemsSource = day.WorkerScheduleDayLocation?.WorkerScheduleDay?.Job?.JobPositions;
-                            expander.CLockingsList.ItemsSource = expander.CurrentState;
+                            BindableLayout.SetItemsSource(expander.CLockingsList, expander.CurrentState);
                             break;
                     }
                 }
@@ -638,56 +637,9 @@ public partial class WorkerExpander : ContentView
 
                     // On past days, only entries that have clockings that day are listed. A null
                     // CurrentState gives an empty list rather than null.
-                    expander.CLockingsList.ItemsSource = expander.CurrentState is null ? [] : expander.CurrentState.Where(day => day.ClockingsToday?.Count > 0).ToList();
+                    BindableLayout.SetItemsSource(expander.CLockingsList, expander.CurrentState is null ? [] : expander.CurrentState.Where(day => day.ClockingsToday?.Count > 0).ToList());
                 }
             }
         }
-    }
-
-    private void CloseButton_Tapped(object sender, TappedEventArgs e)
-    {
-        // Puts the border back at its resting vertical offset before the view closes.
-        BorderMain.TranslationY = 0;
-
-        this.Behaviors.Clear();
-
-        // If page still exists in the Navigation stack and is opened.
-        if (ShellExtension.IsOpened is true)
-        {
-            // Assumes the grandparent is a ContentPage; the cast throws otherwise.
-            this.CloseOnBackButton((ContentPage)Parent.Parent);
-        }
-    }
-
-    private void CalendarButtonTapped(object sender, TappedEventArgs e)
-    {
-        // Returns when the list is null or its first element is null.
-        if (CalendarDaysList is null ||
-            CalendarDaysList?.FirstOrDefault() is null)
-        {
-            return;
-        }
-
-        // Higher user types pass the list directly. Other users get it wrapped in an RaUserMobile.
-        if (ApplicationExpander.UserType >= Constants.TeamsAndEmployeesUserType)
-        {
-            ApplicationExpander.CalendarsPage.ShowBottomSheet(CalendarDaysList);
-        }
-        else
-        {
-            var worker = new RaUserMobile(CalendarDaysList, default);
-
-            ApplicationExpander.CalendarsPage.ShowBottomSheet(worker);
-        }
-
-        // The view closes after the calendar sheet is requested.
-        this.CloseOnBackButton((ContentPage)Parent.Parent);
-    }
-
-    private void ListClockButtonTapped(object sender, TappedEventArgs e)
-    {
-        RaUserMobile raUserMobile = (RaUserMobile)BindingContext;
-
-        this.CloseOnBackButton((ContentPage)Parent.Parent);
     }
 }

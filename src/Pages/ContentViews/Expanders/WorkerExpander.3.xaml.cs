@@ -1,6 +1,4 @@
 using Microsoft.Maui.Controls;
-using ZalteDor.ContentViews.Expanders;
-using ZalteDor.Enum;
 using ZalteDor.Models.Http.Response;
 using ZalteDor.Pages.Descriptors;
 
@@ -20,9 +18,5 @@ public partial class WorkerExpander
             descriptor.HorizontalOptions = LayoutOptions.Start;
             return descriptor;
         });
-    }
-
-    public WorkerExpander() {
-        InitializeComponent();
     }
 }

@@ -9,6 +9,8 @@ public partial class WorkerExpander : ContentView
 {
     private sealed partial class so
     {
+        readonly object[] parentValues = [];
+
         internal object LoadDataTemplate()
         {
             var parentView = new HorizontalStackLayout();
@@ -38,7 +40,7 @@ public partial class WorkerExpander : ContentView
             // the first match wins, so a key on the label shadows one on the stack layout.
             foreach (var element in elements.Concat(parentValues ?? Array.Empty<object>()))
             {
-                if (element is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out var value))
+                if (element is VisualElement provider && provider.Resources.TryGetValue(key, out var value))
                     return value;
             }
 

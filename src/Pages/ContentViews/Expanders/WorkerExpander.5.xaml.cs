@@ -5,10 +5,8 @@ namespace ZalteDor.Pages.ContentViews.Expanders;
 
 public partial class WorkerExpander : ContentView
 {
-	public WorkerExpander()
-	{
-		InitializeComponent();
-	}
+    object DataLoader => BindingContext;
+
     private void TapGestureRecognizer_Tapped(object sender, TappedEventArgs e)
     {
         Debug.WriteLine($"WorkerExpander: {DataLoader != null}");

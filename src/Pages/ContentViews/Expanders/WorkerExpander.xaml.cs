@@ -3,7 +3,6 @@ using CommunityToolkit.Maui.Extensions;
 using Microsoft.Extensions.DependencyInjection;
 using ZalteDor.Helpers;
 using ZalteDor.Helpers.Extensions;
-using ZalteDor.Models.Http.Base;
 using ZalteDor.Models.Http.Response;
 using ZalteDor.Models.TimeModels;
 using ZalteDor.Pages.Views.Base;
@@ -118,7 +117,7 @@ public partial class WorkerExpander : ContentView
 			await SyncService.SyncWorkerInputsAndShifts(worker.Id.ToString());
 			WorkerNameLabel.Text = worker.Name;
 
-			DayModel workerDay = await calendarService.GetDayModel(DateTime.Now.ToString("yyyyMMdd"), true, workerId: worker.Id);
+			DayModel workerDay = await calendarService.GetDayModel(DateTime.Now.ToString("yyyyMMdd"), true, id_user: worker.Id);
 
 			// With no day model, the name is already shown but the shift, clock, anomaly and value
 			// sections keep what the previous worker showed.
@@ -184,6 +183,7 @@ public partial class WorkerExpander : ContentView
 		Settings.CountersList = SettingsManager.ManagerCounters.ToList();
 		Settings.ShiftsList = SettingsManager.ManagerShifts.ToList();
 		Settings.InputsList = SettingsManager.ManagerInputs.ToList();
+		pageInstance?.ResetWorker();
 	}
 
 	public void SetMargin() 

@@ -1,10 +1,13 @@
 using System.Windows.Input;
 using ZalteDor.Helpers;
+using ZalteDor.Helpers.Enums;
 using ZalteDor.Helpers.Extensions;
 using ZalteDor.Interfaces;
+using ZalteDor.Models.Http.Request;
 using ZalteDor.Models.Http.Response;
 using ZalteDor.Pages.ContentViews.Expanders;
 using ZalteDor.Resources.Texts.Pages;
+using ZalteDor.Services.Interfaces;
 using ZalteDor.Services.Speech;
 
 namespace ZalteDor.Pages.Views.MyTeam;
@@ -17,6 +20,7 @@ public partial class MyTeamHomePage
     public ICommand GoToWorkersCommand { get; set; }
     public ICommand GoToRequestsCommand { get; set; }
     public ICommand GoToAllWorkersCommand { get; set; }
+    public DashboardResult Dashboard { get; private set; } = new();
     
     private WorkerExpander workerExpander;
     
@@ -78,14 +82,29 @@ public partial class MyTeamHomePage
     
     #region Methods
     
+    /// <summary>
+    /// Loads the team's counts from the dashboard and the number of requests waiting for an answer.
+    /// </summary>
     private async Task GetWhoIsIn()
     {
+        if (isLoading)
+            return;
+
+        isLoading = true;
         try
         {
-            if (isLoading)
-                return;
-            
-            isLoading = true;
+            StartLoading(MyTeamTexts.Loading_WhoIsIn);
+            var response = await ServicesHelpers.GetService<INetworkService>().Get<DashboardResponse, IdUserRequest>(
+                new IdUserRequest(Settings.User.Id_User, true), Endpoints.dashboard);
+
+            if (response?.resultado != null)
+            {
+                Dashboard = response.resultado;
+                OnPropertyChanged(nameof(Dashboard));
+                RefreshText.Text = $"{MyTeamTexts.Home_RefreshLabel} {DateTime.Now:HH:mm}";
+            }
+
+            await LoadPendingPlanifications();
         }
         catch (Exception ex)
         {
@@ -98,6 +117,22 @@ public partial class MyTeamHomePage
         }
     }
     
+    private async Task LoadPendingPlanifications()
+    {
+        try
+        {
+            var pending = await ServicesHelpers.GetService<IPlanificationService>().GetPlanifications(DateTime.Now.AddYears(-1),
+                PlanFilterRequest.Pending, PlanType.All, PlanUserType.Manager, 2);
+            SettingsManager.PendingPlanifications = pending?.Count ?? 0;
+        }
+        catch (Exception ex)
+        {
+            ShowMessage(ex.Message);
+        }
+        PendingPlanificationLabel.Text = $"{MyTeamTexts.Home_PendingNotifications}: {SettingsManager.PendingPlanifications}";
+        PendingPlanificationBorder.IsVisible = SettingsManager.PendingPlanifications > 0;
+    }
+
     public async void CloseApp()
     {
         if (DeviceInfo.Platform == DevicePlatform.iOS)
@@ -166,12 +201,17 @@ public partial class MyTeamHomePage
         SpeechService.Set(this);
         
         HasBackButton = SettingsManager.IsManagerSimpleAccess;
-        
-        if (SettingsManager.NeedRefreshPendingPlanification || SettingsManager.UserHasDoLogoutManager)
-        {
-            SettingsManager.NeedRefreshPendingPlanification = false;
-            SettingsManager.UserHasDoLogoutManager = false;
-        }
+        PageTitle = Settings.User.Name;
+
+        // After another manager session everything is reloaded; after an answered request only the
+        // pending count.
+        if (SettingsManager.UserHasDoLogoutManager)
+            hasRefresh = false;
+        else if (SettingsManager.NeedRefreshPendingPlanification && hasRefresh)
+            await LoadPendingPlanifications();
+
+        SettingsManager.NeedRefreshPendingPlanification = false;
+        SettingsManager.UserHasDoLogoutManager = false;
         
         await MainGrid.ShowMainView();
         
@@ -195,7 +235,11 @@ public partial class MyTeamHomePage
 
     protected override bool OnBackButtonPressed()
     {
-        CloseApp();
+        // In simple access back returns to the worker's home, as the title's back button does.
+        if (SettingsManager.IsManagerSimpleAccess)
+            Shell.Current.GoToAsync("//HomePage", false);
+        else
+            CloseApp();
         return true;
     }
     

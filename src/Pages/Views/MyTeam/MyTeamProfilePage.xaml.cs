@@ -21,8 +21,7 @@ public partial class MyTeamProfilePage
 
         this.Name.Text = user.Name;
         this.HostLabel.Text = user.Host;
-        // An empty name throws here.
-        this.NameInitial.Text = user.Name[0].ToString();
+        this.NameInitial.Text = string.IsNullOrEmpty(user.Name) ? string.Empty : user.Name[..1];
     }
     protected override async void OnAppearing()
     {

@@ -3,7 +3,6 @@ using ZalteDor.Helpers.Extensions;
 using ZalteDor.Interfaces;
 using ZalteDor.Pages.ContentViews.Dialogs;
 using ZalteDor.Pages.Views.Base;
-using ZalteDor.Pages.Views.Login;
 using ZalteDor.Resources.Texts.Errors;
 using ZalteDor.Resources.Texts.Pages;
 using ZalteDor.Services;
@@ -25,13 +24,13 @@ public partial class MyTeamSettingsPage : BasePageNoVm
 
     async void GoToProfile(object sender, TappedEventArgs e)
     {
-        await sender.TapEffect();
+        await sender.TapEffect("#ECECEC");
         ((ITabBarView)Shell.Current).NavigateToProfilePage();
     }
 
     async void ChangePassword(object sender, TappedEventArgs e)
     {
-        await sender.TapEffect();
+        await sender.TapEffect("#ECECEC");
 
         if (!Settings.User.CanChangePassword)
         {
@@ -48,7 +47,7 @@ public partial class MyTeamSettingsPage : BasePageNoVm
     /// </summary>
     async void Logout(object sender, TappedEventArgs e)
     {
-        await sender.TapEffect();
+        await sender.TapEffect("#ECECEC");
 
 
         ((ITabBarView)Shell.Current).NavigateToHomePage();
@@ -60,6 +59,7 @@ public partial class MyTeamSettingsPage : BasePageNoVm
         // The cleared collections and refresh flags must be set before the jump to login, so the
         // next session starts from empty data.
         SettingsManager.UserHasDoLogoutManager = true;
+        Preferences.Set("HasManagerDoLogin", false);
         SettingsManager.ManagerInputs.Clear();
         SettingsManager.ManagerCounters.Clear();
         SettingsManager.ManagerShifts.Clear();
@@ -74,7 +74,7 @@ public partial class MyTeamSettingsPage : BasePageNoVm
 
     async void SetBiometrics(object sender, TappedEventArgs e)
     {
-        await sender.TapEffect();
+        await sender.TapEffect("#ECECEC");
 
         try
         {
@@ -95,7 +95,7 @@ public partial class MyTeamSettingsPage : BasePageNoVm
 
     async void Help(object sender, TappedEventArgs e)
     {
-        await sender.TapEffect();
+        await sender.TapEffect("#ECECEC");
 
         try
         {
@@ -114,7 +114,7 @@ public partial class MyTeamSettingsPage : BasePageNoVm
 
     async void About(object sender, TappedEventArgs e)
     {
-        await sender.TapEffect();
+        await sender.TapEffect("#ECECEC");
 
         try
         {
@@ -135,7 +135,7 @@ public partial class MyTeamSettingsPage : BasePageNoVm
     {
         try
         { 
-            await sender.TapEffect();
+            await sender.TapEffect("#ECECEC");
             var rateService = ServicesHelpers.GetService<IAppRating>();
             await rateService.PerformInAppRateAsync(false);
         }
@@ -147,7 +147,7 @@ public partial class MyTeamSettingsPage : BasePageNoVm
 
     async void ShowNews(object sender, TappedEventArgs e)
     {
-        await sender.TapEffect();
+        await sender.TapEffect("#ECECEC");
 
         // Scrolls to the top first so the dialog added to the grid is seen from its start.
         await Main.ScrollToAsync(0, 0, true);

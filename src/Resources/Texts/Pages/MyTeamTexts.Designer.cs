@@ -363,6 +363,18 @@ namespace ZalteDor.Resources.Texts.Pages {
             }
         }
         
+        internal static string Views_WorkerNoScheduleTime {
+            get {
+                return ResourceManager.GetString("Views_WorkerNoScheduleTime", resourceCulture);
+            }
+        }
+        
+        internal static string Views_WorkerStartToEndTime {
+            get {
+                return ResourceManager.GetString("Views_WorkerStartToEndTime", resourceCulture);
+            }
+        }
+        
         internal static string Workers_CalendarLabel {
             get {
                 return ResourceManager.GetString("Workers_CalendarLabel", resourceCulture);
