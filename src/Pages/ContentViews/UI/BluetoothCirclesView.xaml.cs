@@ -14,6 +14,7 @@ public partial class BluetoothCirclesView
     private readonly Stopwatch stopWatch;
     private float timeSpan;
     private readonly SKPaint paint;
+    private bool animating;
 
     public bool IsActive
     {
@@ -33,7 +34,10 @@ public partial class BluetoothCirclesView
     {
         if (bindable is BluetoothCirclesView ctrl)
             if ((bool)newValue)
+            {
                 ctrl.CanvasView.FadeTo(1,300);
+                ctrl.StartHalos();
+            }
             else
                 ctrl.CanvasView.FadeTo(0,300);
 
@@ -61,6 +65,13 @@ public partial class BluetoothCirclesView
         CanvasView.PaintSurface += OnCanvasViewPaintSurface;
 
         stopWatch.Start();
+    }
+
+    // The halos are redrawn at 30 fps while the view is active; the timer ends when it goes inactive.
+    private void StartHalos()
+    {
+        if (animating) return;
+        animating = true;
         Dispatcher.StartTimer(TimeSpan.FromMilliseconds(1000 / 30), () =>
         {
             // Once the phase reaches 0.99, that tick skips the redraw and resets it to 0.5; the
@@ -76,7 +87,7 @@ public partial class BluetoothCirclesView
                 timeSpan = 0.5f;
             }
 
-            return true;
+            return animating = IsActive;
         });
     }
  

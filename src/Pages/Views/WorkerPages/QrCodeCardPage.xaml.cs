@@ -125,6 +125,7 @@ public partial class QrCodeCardPage : BasePageNoVm
             // Refresh QR Code
             BarcodeGenerator.Value = QrCodeService.GenerateQrCode();
         }
+        loaded = false;
     }
 
     /// <summary>
@@ -162,6 +163,7 @@ public partial class QrCodeCardPage : BasePageNoVm
     protected override void OnDisappearing()
     {
         base.OnDisappearing();
+        isPageFocused = false;
 
         GridMain.IsVisible = false;
         GridMain.Opacity = 0;

@@ -8,12 +8,8 @@ using ZalteDor.Helpers;
 using ZalteDor.Helpers.Extensions;
 using ZalteDor.Interfaces;
 using ZalteDor.Models;
-using ZalteDor.Models.App;
-using ZalteDor.Models.Enums;
 using ZalteDor.Pages.Views.Base;
-using ZalteDor.Pages.Views.Visitors;
 using ZalteDor.Services.Interfaces;
-using ZalteDor.Web.Http.Interfaces;
 
 namespace ZalteDor.Pages.Views.WorkerPages;
 public partial class VirtualCardPage : BasePageNoVm
@@ -228,6 +224,7 @@ public partial class VirtualCardPage : BasePageNoVm
     {
         base.OnDisappearing();
         PickerSelection.IsEnabled = false;
+        BluetoothCircle.IsActive = false;
         Main.IsVisible = false;
         Main.Opacity = 0;
 
