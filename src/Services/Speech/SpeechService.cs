@@ -92,6 +92,7 @@ namespace ZalteDor.Services.Speech
             try
             {
                 await LoadingAsyncMic(ServicesText.Listening);
+                resultText = string.Empty;
 
                 resultText = await listener.Listen(CultureInfo.CurrentUICulture, new Progress<string>(partialText =>
                 {
@@ -598,7 +599,7 @@ namespace ZalteDor.Services.Speech
                                 date = new DateTime(DateTime.Now.Year, DateTime.Now.Month, last);
                             }
                             else
-                                date = sentence.SubSentence.GetDate();
+                                date = sentence.SubSentence.IsValid ? sentence.SubSentence.GetDate() : DateTime.Today;
 
                             // The day is passed to the calendar service as a yyyyMMdd string. For
                             // 5 March 2024 that is "20240305".

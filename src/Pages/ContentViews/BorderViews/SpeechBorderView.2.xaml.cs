@@ -6,12 +6,6 @@ namespace ZalteDor.Pages.ContentViews.BorderViews;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class SpeechBorderView : ContentView
 {
-	public SpeechBorderView()
-    {
-		InitializeComponent();
-        BindingContext = new ViewModels.ContentViews.BorderViews.SpeechBorderViewModel();
-    }
-
 	private static DataTemplate CreateActionTemplate()
 	{
 		return new DataTemplate(() =>

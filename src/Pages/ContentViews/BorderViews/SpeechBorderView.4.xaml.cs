@@ -2,7 +2,6 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;
-using ZalteDor.Controllers;
 using ZalteDor.Models.Http.Response;
 using ZalteDor.Pages.Descriptors;
 

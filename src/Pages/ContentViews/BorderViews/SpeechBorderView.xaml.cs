@@ -15,6 +15,7 @@ using System.Linq;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using Microsoft.Maui.Graphics;
+using ZalteDor.Helpers;
 using ZalteDor.Models;
 using ZalteDor.Models.Http.Response;
 using ZalteDor.Models.UIModels;
@@ -25,12 +26,13 @@ using ZalteDor.Services.Download;
 using ZalteDor.Services.Speech;
 using ZalteDor.Services.Speech.Extensions;
 using ZalteDor.Services.Speech.Models;
+using ZalteDor.Services.Statics;
 
 namespace ZalteDor.Pages.ContentViews.BorderViews;
 
 public partial class SpeechBorderView : ContentView
 {
-    private double _originalY;
+    private double _originalY = 1200;
 
     private TaskCompletionSource<bool> _taskCompletionSource;
 
@@ -90,6 +92,7 @@ public partial class SpeechBorderView : ContentView
     public SpeechBorderView()
     {
         InitializeComponent();
+        BindingContext = new ViewModels.ContentViews.BorderViews.SpeechBorderViewModel();
         // SetAvailableSpeechActions contains no await, so it runs to completion inside the
         // constructor and the action list is filled before the view is first shown. Any exception
         // it throws goes into the discarded task rather than out of the constructor.
@@ -978,13 +981,36 @@ public partial class SpeechBorderView : ContentView
     #region Adjust clock
 
     // Record the choosed clock
-    private void ClockSpecific_ClockButton_Clicked(object sender, EventArgs e)
+    private async void ClockSpecific_ClockButton_Clicked(object sender, EventArgs e)
     {
+        var page = Settings.BasePage;
+        try
+        {
+            page.StartLoading(HomeText.Loading_SendingClockIn);
+
+            if (!await FastClockInService.FastClockIn(incidence.id)) return;
+
+            Settings.UserHasDoLogoutClocks = true;
+            Settings.UserHasDoLogoutCalendar = true;
+            await CloseSpeechView();
+
+            if (page is Views.HomePage home && home.BindingContext is ViewModels.Home.HomeViewModel viewModel)
+                await viewModel.Refresh();
+        }
+        catch (Exception ex)
+        {
+            Views.Base.BaseContentPage.ShowMessage(ex.Message);
+        }
+        finally
+        {
+            page.StopLoading();
+        }
     }
 
     // Edit the marking
     private void ClockSpecific_EditButton_Clicked(object sender, EventArgs e)
     {
+        IncidencesPicker.IsVisible = !IncidencesPicker.IsVisible;
     }
 
     #endregion

@@ -41,5 +41,10 @@ public enum SentenceType
     Active_ClockIn,
     Deactive_Biometric,
     Deactive_ClockIn,
-    Disconect_Session
+    Disconect_Session,
+    Active_QuickClockIn = Active_ClockIn,
+    Deactive_QuickClockIn = Deactive_ClockIn,
+    Create_NormalClockIn = Create_ClockIn,
+    Show_Specific_Workers = Show_Specific_Worker,
+    Show_List_Workers = Show_List_Specifics_Workers
 }
