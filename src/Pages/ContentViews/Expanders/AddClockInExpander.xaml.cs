@@ -153,7 +153,7 @@ public partial class AddClockInExpander : ContentView
 
     private void TimePicker_TimeChanged(object sender, PropertyChangedEventArgs e)
     {
-        request.HourSelected = (sender as TimePicker)!.Time;
+        request.HourSelected = (sender as TimePicker)!.Time ?? TimeSpan.Zero;
     }
 
     private void IncidencesPicker_SelectionChanged(object sender, EventArgs e)
@@ -189,7 +189,7 @@ public partial class AddClockInExpander : ContentView
         await this.BackgroundColorTo(Colors.Transparent, length: 100);
         await Task.Delay(25);
         await this.TranslateTo(0, 1200, 200);
-        IsVisible = true;
+        IsVisible = false;
     }
 
     private async Task SetClocks(DayModel day)

@@ -11,7 +11,6 @@ using ZalteDor.Pages.ViewModels.Base;
 using ZalteDor.Pages.Views;
 using ZalteDor.Pages.Views.Base;
 using ZalteDor.Pages.Views.HomePages;
-using ZalteDor.Pages.Views.PlanViews;
 using ZalteDor.Resources.Texts.Pages;
 using ZalteDor.Services;
 using ZalteDor.Services.Interfaces;
@@ -27,15 +26,10 @@ using ZalteDor.Helpers.Extensions;
 using LiveChartsCore.SkiaSharpView.Drawing.Geometries;
 using ZalteDor.Helpers;
 using ZalteDor.Services.Statics;
-using ZalteDor.Pages.Views.CalendarViews;
-using ZalteDor.Services.TimeClockManagement;
-using ZalteDor.Models.Http.Response.Manager;
-using Microsoft.Maui.Controls.Compatibility.Internals;
 using ZalteDor.Helpers.Converters;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.Devices;
 using ZalteDor.Services.Speech;
-using ZalteDor.Helpers.HelperMethods;
 namespace ZalteDor.Pages.ViewModels.Home
 {
     public partial class HomeViewModel : BaseViewModel
@@ -138,7 +132,8 @@ namespace ZalteDor.Pages.ViewModels.Home
                     await Task.Delay(100);
                 }
                 // Schedule and day view load in parallel. The week chart follows because it makes
-                // seven sequential requests.
+                // seven sequential requests. A start-up preload arriving late would be stale here.
+                Settings.Init_FirstDayValue = null;
                 await Task.WhenAll(
                       SetCurrentPlanification(),
                       LoadDayView()
@@ -207,11 +202,10 @@ namespace ZalteDor.Pages.ViewModels.Home
             var clocks = response?.movimientos;
 
 
-            // These run fire-and-forget, so LoadDayView and its callers finish before the graph,
-            // last clock and counters are set.
-            _ = Task.Run(() => SetGraph(values));
-            _ = Task.Run(() => SetLastClock(clocks));
-            _ = Task.Run(() => SetDayValues(values));
+            // Bound state is set here, on the caller's (UI) thread.
+            SetGraph(values);
+            SetLastClock(clocks);
+            SetDayValues(values);
             Settings.Init_FirstDayValue = null;
         }
 
@@ -369,15 +363,16 @@ namespace ZalteDor.Pages.ViewModels.Home
                 var justified = new List<int>();
                 var noJustified = new List<int>();
 
-                foreach (var response in responses)
+                // A day that did not answer counts as a day without values.
+                foreach (var valores in responses.Select(x => x?.valores ?? new List<Value>()))
                 {
-                    productivesIn.Add(response.valores.Find(x => x.id == "S.Min.Productivas_en_el_centro")?.valor.ToMinutes() ?? 0);
-                    productivesOut.Add(response.valores.Find(x => x.id == "S.Min.Productivas_fuera_del_centro")?.valor.ToMinutes() ?? 0);
-                    noProductives.Add(response.valores.Find(x => x.id == "S.Min.No_productivas")?.valor.ToMinutes() ?? 0);
-                    justified.Add(response.valores.Find(x => x.id == "S.Min.Ausencias_justificadas")?.valor.ToMinutes() ?? 0);
-                    noJustified.Add(response.valores.Find(x => x.id == "S.Min.Ausencias_no_justificadas")?.valor.ToMinutes() ?? 0);
+                    productivesIn.Add(valores.Find(x => x.id == "S.Min.Productivas_en_el_centro")?.valor.ToMinutes() ?? 0);
+                    productivesOut.Add(valores.Find(x => x.id == "S.Min.Productivas_fuera_del_centro")?.valor.ToMinutes() ?? 0);
+                    noProductives.Add(valores.Find(x => x.id == "S.Min.No_productivas")?.valor.ToMinutes() ?? 0);
+                    justified.Add(valores.Find(x => x.id == "S.Min.Ausencias_justificadas")?.valor.ToMinutes() ?? 0);
+                    noJustified.Add(valores.Find(x => x.id == "S.Min.Ausencias_no_justificadas")?.valor.ToMinutes() ?? 0);
 
-                    var h = response.valores.Find(x => x.id == "S.Min.Jornada_teorica")?.valor.ToMinutes() ?? 0;
+                    var h = valores.Find(x => x.id == "S.Min.Jornada_teorica")?.valor.ToMinutes() ?? 0;
                     if (h > maxValue) maxValue = h;
                 }
 
@@ -430,21 +425,16 @@ namespace ZalteDor.Pages.ViewModels.Home
             return response;
         }
 
-        public List<string> YesterdayAnomalies = new();
+        [ObservableProperty]
+        private List<string> yesterdayAnomalies = new();
 
         private void CheckYesterdayAnomalies(List<ValueResponse> valueResponses)
         {
             // Matching on day of month alone is enough here: the seven requested dates are
-            // consecutive, so no two share a day number.
-            var yesterday = valueResponses.Find(x => x.fecha.ToDate().Day == DateTime.Today.AddDays(-1).Day);
-            if (yesterday is not null && yesterday.anomalias is not null && yesterday.anomalias.Count > 0)
-            {
-                foreach (var anomaly in yesterday.anomalias)
-                {
-                    YesterdayAnomalies.Add(anomaly);
-                }
-                HasAnomalies = true;
-            }
+            // consecutive, so no two share a day number. Each check replaces the previous list.
+            var yesterday = valueResponses.Find(x => x?.fecha?.ToDate().Day == DateTime.Today.AddDays(-1).Day);
+            YesterdayAnomalies = yesterday?.anomalias?.ToList() ?? new();
+            HasAnomalies = YesterdayAnomalies.Count > 0;
         }
 
         #endregion

@@ -1,6 +1,5 @@
 namespace ZalteDor.Pages.Views.RequestsPages;
 using Base;
-using ZalteDor.Exceptions;
 using ZalteDor.Helpers;
 using ZalteDor.Helpers.Extensions;
 using ZalteDor.Helpers.Extensions.ClassExtensions;
@@ -8,11 +7,10 @@ using ZalteDor.Interfaces;
 using ZalteDor.Models.Http.Request;
 using ZalteDor.Models.Http.Response;
 using ZalteDor.Models.TimeModels;
-using ZalteDor.Resources.Texts.MessageBox;
+using Texts = ZalteDor.Resources.Texts;
 using ZalteDor.Services.Interfaces;
 using Pages.ContentElements;
 using Pages.ContentViews.Dialogs;
-using Pages.Views.Base;
 
 public partial class AddClockInPage : BasePageNoVm
 {
@@ -99,7 +97,10 @@ public partial class AddClockInPage : BasePageNoVm
         if (selected == null || !selected.IsDayOfThisMonth)
             return;
 
+        // Cleared so that the same day, picked again after closing the expander, opens it again.
+        Expander.Day = null;
         Expander.Day = selected;
+        CalendarDays.SelectedItem = null;
     }
 
     #endregion

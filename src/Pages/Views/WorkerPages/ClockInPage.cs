@@ -70,7 +70,7 @@ public partial class ClockInPage : BasePageNoVm
 
             if (input == null)
             {
-                ShowMessage("Need select an Input for ClockIn");
+                ShowMessage(AddClockIn.Error_NoSelectedIncidence);
                 return;
             }
 
@@ -109,12 +109,12 @@ public partial class ClockInPage : BasePageNoVm
     }
 
     /// <summary>
-    /// Runs on a System.Timers thread pool thread, not the UI thread, so Refresh and everything it
-    /// touches can run off the main thread every 30 seconds.
+    /// Runs on a System.Timers thread pool thread, so Refresh, which touches the page, is sent to
+    /// the main thread every 30 seconds.
     /// </summary>
     private void TimerElapsed(object? sender, ElapsedEventArgs e)
     {
-        Refresh();
+        MainThread.BeginInvokeOnMainThread(Refresh);
     }
 
     private void InputSelected(object? sender, EventArgs e)
@@ -223,9 +223,14 @@ public partial class ClockInPage : BasePageNoVm
             .Get<string, ClockRequest>(mark, Endpoints.mark, true);
 
         // An empty response shows no dialog and leaves UserHasDoClock unset, but the flags after
-        // the send call are still raised.
+        // the send call are still raised. A send that timed out turned emergency mode on: the mark
+        // is kept on the phone.
         if (string.IsNullOrEmpty(response))
+        {
+            if (LocalService.IsEmergencyMode)
+                await SendEmergencyMode(mark);
             return;
+        }
 
         ShowDialogUser(true, response);
         Settings.UserHasDoClock = true;

@@ -188,6 +188,9 @@ public partial class ClocksPage : BasePageNoVm
         base.OnAppearing();
 
         (Shell.Current as ITabBarView).SetTabBarVisibility(false);
+        // A manager's view of a worker: the day details read the worker's values.
+        if (userId != 0)
+            Settings.CurrentUserId = userId;
 
         if (!isLoaded)
         {
