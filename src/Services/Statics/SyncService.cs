@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using ZalteDor.Helpers;
+using ZalteDor.Helpers.Extensions;
 using ZalteDor.Helpers.Enums;
 using ZalteDor.Models.Http.Request;
 using ZalteDor.Models.Http.Response;
