@@ -24,7 +24,7 @@ namespace AndroidHost
             Patch(permission, "CheckStatusAsync", nameof(Status));
             Patch(permission, "RequestAsync", nameof(Request));
             Patch(permission, "ShouldShowRationale", nameof(Rationale));
-            var alerts = AccessTools.TypeByName("Microsoft.Maui.Controls.Platform.AlertManager");
+            var alerts = typeof(Microsoft.Maui.Controls.Page).Assembly.GetType("Microsoft.Maui.Controls.Platform.AlertManager");
             Patch(alerts, "RequestAlert", nameof(Alert));
             Patch(alerts, "RequestActionSheet", nameof(ActionSheet));
             Patch(alerts, "RequestPrompt", nameof(Prompt));
