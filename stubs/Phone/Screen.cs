@@ -217,7 +217,7 @@ public sealed class Screen : IDisposable
         switch (e)
         {
             case Label label:
-                if (!named.Contains(label) && Text(label) is { Length: > 0 } t) lines.Add($"Label: {t}");
+                if (!named.Contains(label) && Text(label) is { Length: > 0 } t && !t.Contains("\\u")) lines.Add($"Label: {t}");
                 return;
             case Button b:
                 Line(self && b.IsEnabled, $"Button \"{Shown(b, b.Text)}\"{(b.IsEnabled ? "" : " (disabled)")}",
@@ -358,14 +358,17 @@ public sealed class Screen : IDisposable
         _ => source.GetType().Name,
     };
 
-    /// <summary>The first text a user reads inside an element (its own, or the first visible label, button or image's), and where it is.</summary>
-    static (string Text, Element From) FirstText(Element e)
+    /// <summary>The first text a user reads inside an element (its own, or the first visible label, button or image's; an
+    /// unnamed icon only when there is nothing else), and where it is.</summary>
+    static (string Text, Element From) FirstText(Element e) => FirstText(e, false) is { From: not null } found ? found : FirstText(e, true);
+
+    static (string Text, Element From) FirstText(Element e, bool icons)
     {
-        if (e is VisualElement { IsVisible: false }) return (null, null);
+        if (e is VisualElement { IsVisible: false }) return ("", null);
         string own = e switch { Label l => Text(l), Button b => Shown(b, b.Text), Image i => Source(i.Source), InputView iv => iv.Text ?? iv.Placeholder, _ => null };
-        if (!string.IsNullOrEmpty(own)) return (own, e);
+        if (!string.IsNullOrEmpty(own) && (icons || !own.Contains("\\u"))) return (own, e);
         foreach (var child in (e as IVisualTreeElement)?.GetVisualChildren().OfType<Element>() ?? [])
-            if (FirstText(child) is { Text: { Length: > 0 } } found) return found;
+            if (FirstText(child, icons) is { From: not null } found) return found;
         return ("", null);
     }
 

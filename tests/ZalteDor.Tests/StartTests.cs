@@ -17,6 +17,7 @@ public class StartTests
         screen = await app.Tap("Button \"Login\"");
         Assert.StartsWith("== LoginPage", screen);
         Assert.Contains("Toast: ", screen);
+        Assert.DoesNotContain("Error: ", screen);
     }
 
     [Fact]

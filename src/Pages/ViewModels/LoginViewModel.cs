@@ -74,7 +74,7 @@ public partial class LoginViewModel : BaseViewModel
             }
 
             // Trailing whitespace is removed from the host before it is used.
-            User.Host = User.Host.TrimEnd();
+            User.Host = User.Host?.TrimEnd();
 
             if (IsManager)
             {

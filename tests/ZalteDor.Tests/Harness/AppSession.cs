@@ -1,6 +1,7 @@
 // Test harness: each test boots the app as the phone does (stubs/Android's start, so the app's own MauiProgram) on a fresh
 // phone data folder, with the server replacement in-process on a free 127.0.0.1 port, and drives it through the phone's screen.
 using System.Reflection;
+using System.Runtime.Loader;
 using AndroidHost;
 using Microsoft.AspNetCore.Builder;
 using Xunit;
@@ -13,8 +14,6 @@ namespace ZalteDor.Tests.Harness;
 
 public sealed class AppSession : IAsyncDisposable
 {
-    static bool booted;
-
     public WebApplication Server { get; private set; }
     public Screen Screen { get; } = new();
     public string DataFolder { get; } = Directory.CreateTempSubdirectory("zaltedor-phone-").FullName;
@@ -28,15 +27,18 @@ public sealed class AppSession : IAsyncDisposable
         return session;
     }
 
-    /// <summary>Opens the app (closing it first if open), as a new process would: the app's static state starts over, the phone's data stays.</summary>
+    /// <summary>The app's assembly of the current boot (loaded anew at each boot, so its static state starts over).</summary>
+    public Assembly App { get; private set; }
+
+    /// <summary>Opens the app (closing it first if open) as a newly started process would; the phone's data stays.</summary>
     public async Task BootAsync()
     {
         await Phone.Quit();
-        if (booted) StartOver(typeof(MainApplication).Assembly);
-        booted = true;
         Phone.DataFolder = DataFolder;
         Phone.Online = Phone.Gps = Phone.PermissionsGranted = true;
-        await Phone.Start<MainApplication, MainActivity>();
+        App = new NewProcess().LoadFromAssemblyName(new AssemblyName("ZalteDor"));
+        var start = typeof(Phone).GetMethod(nameof(Phone.Start)).MakeGenericMethod(App.GetType("ZalteDor.MainApplication"), App.GetType("ZalteDor.MainActivity"));
+        await (Task)start.Invoke(null, null);
         Screen.Settle();
     }
 
@@ -79,14 +81,10 @@ public sealed class AppSession : IAsyncDisposable
         try { Directory.Delete(DataFolder, true); } catch (IOException) { }
     }
 
-    /// <summary>Static fields back to their defaults and type initializers run again, as in a newly started process.</summary>
-    static void StartOver(Assembly app)
+    /// <summary>The assemblies whose static state is the app's (the app, its local store's mapping cache), loaded anew as in a new process.</summary>
+    sealed class NewProcess() : AssemblyLoadContext(null)
     {
-        foreach (var type in app.GetTypes().Where(t => !t.ContainsGenericParameters))
-        {
-            foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
-                f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            type.TypeInitializer?.Invoke(null, null);
-        }
+        protected override Assembly Load(AssemblyName name) =>
+            name.Name is "ZalteDor" or "SQLite-net" ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
     }
 }
