@@ -12,7 +12,7 @@ if (Environment.GetEnvironmentVariable("ZALTEDOR_ENDPOINT") == null)
 }
 await Phone.Start<ZalteDor.MainApplication, ZalteDor.MainActivity>();
 using var screen = new Screen();
-Screen.Settle();
+screen.Settle();
 Console.WriteLine(screen.Render());
 while (Phone.Running && Console.ReadLine() is { } line)
 {

@@ -56,17 +56,19 @@ public sealed class Screen : IDisposable
     void OnToast(string text) { lock (news) news.Add("Toast: " + text); }
     void OnRating() { lock (news) news.Add("Rating: the store's rating sheet"); }
 
-    /// <summary>Waits until no HTTP request of the app is in flight and the UI thread is idle, or has been busy for
-    /// busyMs on end (a page that keeps working, such as a countdown).</summary>
-    public static void Settle(int busyMs = 10000)
+    /// <summary>Waits until no HTTP request of the app is in flight and the UI thread is idle, or, on a page that keeps
+    /// working (a scan, a countdown), until the screen has not changed for two seconds.</summary>
+    public void Settle()
     {
         var end = DateTime.UtcNow.AddMinutes(1);
+        var (shown, since) = ("", DateTime.UtcNow);
         while (Phone.Running && DateTime.UtcNow < end)
         {
-            bool quiet = Volatile.Read(ref requests) == 0;
-            Phone.WaitIdle(busyMs);
-            if (quiet && Volatile.Read(ref requests) == 0) return;
-            Thread.Sleep(10);
+            bool quiet = Volatile.Read(ref requests) == 0, idle = Phone.WaitIdle(250);
+            if (!quiet || Volatile.Read(ref requests) > 0) shown = "";
+            else if (idle) return;
+            else if (Render() is var now && now != shown) (shown, since) = (now, DateTime.UtcNow);
+            else if (DateTime.UtcNow - since > TimeSpan.FromSeconds(2)) return;
         }
     }
 
@@ -187,7 +189,7 @@ public sealed class Screen : IDisposable
         }
         if (prompt != null)
             lines.Add($"Fingerprint \"{prompt.Title}\": {prompt.Reason}  {Number("accept", () => prompt.Answer(true))}  {Number("refuse", () => prompt.Answer(false))}");
-        return string.Join('\n', lines);
+        return string.Join('\n', lines.Select(l => l.ReplaceLineEndings(" / ")));
     }
 
     string Number(string text, Action tap, Action<string> type = null, Action<string> pick = null)
