@@ -44,7 +44,7 @@ public class TabBarView : ContentView, ITabBarView
         pages = pageTypes;
         for (int i = 0; i < tabs.Length; i++)
         {
-            tabs[i].AutomationId = pages[i].ToString();
+            SemanticProperties.SetDescription(tabs[i], pages[i].ToString());
         }
         graphicsView.Drawable = new TabBarViewDrawable(20, 32, Color.FromArgb(color));
         MoveCircle();
