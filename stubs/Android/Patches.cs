@@ -29,6 +29,16 @@ namespace AndroidHost
             Patch(alerts, "RequestActionSheet", nameof(ActionSheet));
             Patch(alerts, "RequestPrompt", nameof(Prompt));
             Patch(typeof(FileBase), "PlatformOpenReadAsync", nameof(OpenRead));
+            h.Patch(AccessTools.Method(typeof(Microsoft.Maui.Controls.ScrollView), "OnScrollToRequested"), postfix: new HarmonyMethod(typeof(Patches), nameof(Scrolled)));
+        }
+
+        // A scroll view has no platform view to scroll: the position is taken at once and the scroll reported finished.
+        static void Scrolled(Microsoft.Maui.Controls.ScrollView __instance, Microsoft.Maui.Controls.ScrollToRequestedEventArgs e)
+        {
+            var to = e.Mode == Microsoft.Maui.Controls.ScrollToMode.Element
+                ? __instance.GetScrollPositionForElement((Microsoft.Maui.Controls.VisualElement)e.Element, e.Position) : new Point(e.ScrollX, e.ScrollY);
+            __instance.SetScrolledPosition(to.X, to.Y);
+            __instance.SendScrollFinished();
         }
 
         static Exception PlainView(Exception __exception, ref object __result)

@@ -79,7 +79,7 @@ public sealed class Screen : IDisposable
         List<string> extra;
         lock (news) extra = [.. news];
         lock (Phone.Opened) extra.AddRange(Phone.Opened.Skip(openedSeen).Select(o => "Opened: " + o));
-        lock (Phone.Errors) extra.AddRange(Phone.Errors.Skip(errorsSeen).Select(e => $"Error: {e.GetType().Name}: {e.Message}"));
+        lock (Phone.Errors) extra.AddRange(Phone.Errors.Skip(errorsSeen).Select(e => { Console.Error.WriteLine(e); return $"Error: {e.GetType().Name}: {e.Message}"; }));
         return string.Join('\n', [text, .. extra]);
     }
 
