@@ -24,7 +24,7 @@ namespace AndroidHost
                     page.Appearing += (_, _) => ui.Dispatch(() => Layout(page, new Rect(0, 0, 1080 / 2.75, 2340 / 2.75)));
                 }
                 if (e is Shell or ShellItem or ShellSection)
-                    e.PropertyChanged += (_, a) => { if (a.PropertyName == nameof(Shell.CurrentItem)) ui.Dispatch(Realize); };
+                    e.PropertyChanged += (_, a) => { if (a.PropertyName == nameof(Shell.CurrentItem)) { Realize(); ui.Dispatch(Realize); } };
                 foreach (var child in (e as Shell)?.Items ?? (e as ShellItem)?.Items.Cast<Element>() ?? []) Watch(child);
             }
             window.DescendantAdded += (_, a) => Watch(a.Element);

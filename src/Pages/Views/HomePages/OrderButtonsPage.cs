@@ -16,7 +16,7 @@ public class OrderButtonsPage : BasePageNoVm
 
     public OrderButtonsPage()
     {
-        PageTitle = HomeText.Page_OrderButton_Title;
+        PageTitle = HomeText.Settings_OrderFrames;
         HasBackButton = true;
         cards = new(Settings.GetButtons().Select(x => new CardBorderModelMovement(x)));
 
@@ -36,7 +36,9 @@ public class OrderButtonsPage : BasePageNoVm
             Value = true,
             Setters = { new Setter { Property = OpacityProperty, Value = 0.5 } }
         });
-        border.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command<CardBorderModelMovement>(Tapped), CommandParameter = new Binding(".") });
+        var tap = new TapGestureRecognizer();
+        tap.Tapped += (sender, _) => Tapped((CardBorderModelMovement)((View)sender).BindingContext);
+        border.GestureRecognizers.Add(tap);
 
         var icon = new Label { FontFamily = "FontIcons", FontSize = 20, VerticalOptions = LayoutOptions.Center };
         icon.SetBinding(Label.TextProperty, nameof(CardBorderModelMovement.Icon));
