@@ -276,7 +276,8 @@ public class BleService : IBleService
         var characteristic = await service.GetCharacteristicAsync(CHARACTER_UUID);
         CurrentCharacteristic = characteristic;
         // The handler must be attached before updates start, or the terminal's first reply could
-        // be missed.
+        // be missed. A characteristic seen on an earlier connection keeps one handler, not two.
+        CurrentCharacteristic.ValueUpdated -= ValueUpdated;
         CurrentCharacteristic.ValueUpdated += ValueUpdated;
         await CurrentCharacteristic.StartUpdatesAsync();
     }
