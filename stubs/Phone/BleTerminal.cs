@@ -4,32 +4,34 @@ using System.Security.Cryptography;
 using System.Text;
 using Plugin.BLE;
 
-namespace ZalteDor.Phone;
+namespace TextPhone;
 
 public sealed class BleTerminal
 {
     static readonly Guid Service = new("1e74eb3a-50ee-4ec8-a85f-e535af269649"), Characteristic = new("7dac50cd-7e77-4aa9-9229-f37e3f7e77e7");
+    static BleTerminal held;
+    readonly BlePeripheral peripheral;
     readonly HashSet<string> cards;
+    readonly Action<string> heard;
     byte[] seed;
     string incidence;
 
-    /// <summary>A terminal that reads the given cards (none given: any card).</summary>
-    public BleTerminal(int rssi, params string[] cards)
+    BleTerminal(int rssi, string[] cards, Action<string> heard)
     {
-        Peripheral = new("BLESpec-T1", rssi, Service, Characteristic, Answer);
-        this.cards = [.. cards];
+        peripheral = new("BLESpec-T1", rssi, Service, Characteristic, Answer);
+        (this.cards, this.heard) = ([.. cards], heard);
+        BleRadio.InRange.Add(peripheral);
     }
 
-    public BlePeripheral Peripheral { get; }
-    /// <summary>What it read: "card CARD" or "card CARD incidence ID", one line a clocking.</summary>
-    public List<string> Read { get; } = [];
-    /// <summary>Frames it refused, with the reason.</summary>
-    public List<string> Refused { get; } = [];
-
-    public bool InRange
+    /// <summary>The phone's "terminal" command. "RSSI [CARD...]": the phone is held at a terminal whose signal is RSSI dBm and
+    /// that reads those cards (any card when none are given), until the terminal has answered a card; "off": taken away.
+    /// heard gets what the terminal did.</summary>
+    public static void Hold(string args, Action<string> heard)
     {
-        get => BleRadio.InRange.Contains(Peripheral);
-        set { BleRadio.InRange.Remove(Peripheral); if (value) BleRadio.InRange.Add(Peripheral); }
+        var words = args.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words is not ["off"] && (words.Length == 0 || !int.TryParse(words[0], out _))) throw new ArgumentException("terminal RSSI [CARD...] | terminal off");
+        if (held != null) BleRadio.InRange.Remove(held.peripheral);
+        held = words is ["off"] ? null : new BleTerminal(int.Parse(words[0]), words[1..], heard);
     }
 
     /// <summary>Frames are [command, data..., XOR of the bytes before]. 01: seed request; 04: incidence; 03: card.</summary>
@@ -55,14 +57,21 @@ public sealed class BleTerminal
                 why = text.Length == 0 || !text.All(char.IsAsciiLetterOrDigit) ? "card unreadable" : cards.Count > 0 && !cards.Contains(text) ? $"card {text} not enrolled" : null;
                 if (why == null)
                 {
-                    Read.Add($"card {text}" + (incidence == null ? "" : $" incidence {incidence}"));
-                    seed = null;
+                    Done($"read card {text}" + (incidence == null ? "" : $" with incidence {incidence}"));
                     return Frame([0x03, 0x00]);
                 }
             }
-            Refused.Add(why ?? $"unknown command {frame[0]:X2}");
+            Done("refused: " + (why ?? $"unknown command {frame[0]:X2}"));
             return Frame([frame.Length > 0 ? frame[0] : (byte)0, 0x01]);
         }
+    }
+
+    void Done(string what)
+    {
+        seed = null;
+        BleRadio.InRange.Remove(peripheral);
+        if (held == this) held = null;
+        heard?.Invoke(what);
     }
 
     /// <summary>Decrypts a 19-byte card or incidence frame: byte 1 is the key index, bytes 2..17 one AES block under

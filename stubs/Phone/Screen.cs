@@ -5,12 +5,15 @@ using System.Collections;
 using System.Diagnostics;
 using System.Globalization;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using AndroidHost;
 using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Views;
 using LiveChartsCore.SkiaSharpView.Maui;
 using Microsoft.Maui.Controls.Maps;
 using Microsoft.Maui.Devices.Sensors;
+using Plugin.BLE;
+using Plugin.BLE.Abstractions.Contracts;
 using Plugin.Fingerprint;
 using Plugin.Maui.AppRating;
 using SimpleToolkit.SimpleShell;
@@ -67,7 +70,7 @@ public sealed class Screen : IDisposable
             bool quiet = Volatile.Read(ref requests) == 0, idle = Phone.WaitIdle(250);
             if (!quiet || Volatile.Read(ref requests) > 0) shown = "";
             else if (idle) return;
-            else if (Render() is var now && now != shown) (shown, since) = (now, DateTime.UtcNow);
+            else if (Regex.Replace(Render(), "Progress: .*", "") is var now && now != shown) (shown, since) = (now, DateTime.UtcNow);
             else if (DateTime.UtcNow - since > TimeSpan.FromSeconds(2)) return;
         }
     }
@@ -91,7 +94,7 @@ public sealed class Screen : IDisposable
     }
 
     /// <summary>Carries out one command: tap N, type N text, pick N value, back, wait S, say text, net on|off,
-    /// gps LAT LON|on|off, file PATH, quit. Then waits until the app is idle.</summary>
+    /// gps LAT LON|on|off, file PATH, terminal RSSI [CARD...]|off, bluetooth on|off, quit. Then waits until the app is idle.</summary>
     public async Task Do(string command)
     {
         var words = command.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
@@ -109,6 +112,8 @@ public sealed class Screen : IDisposable
             "net" => () => Phone.Online = OnOff(rest),
             "gps" => rest is "on" or "off" ? () => Phone.Gps = OnOff(rest) : Position(rest),
             "file" => () => Phone.NextFilePick = Path.GetFullPath(rest),
+            "terminal" => () => BleTerminal.Hold(rest, t => { lock (news) news.Add("Terminal: " + t); }),
+            "bluetooth" => () => BleRadio.State = OnOff(rest) ? BluetoothState.On : BluetoothState.Off,
             "wait" => double.TryParse(rest, CultureInfo.InvariantCulture, out _) ? null : throw new ArgumentException("wait SECONDS"),
             "back" or "say" or "quit" => null,
             _ => throw new ArgumentException($"Unknown command \"{words[0]}\"."),
@@ -236,7 +241,7 @@ public sealed class Screen : IDisposable
                 Line(self, $"Switch \"{Beside(sw)}\" {(sw.IsToggled ? "on" : "off")}", () => sw.IsToggled = !sw.IsToggled, null, s => sw.IsToggled = Toggle(s, sw.IsToggled));
                 return;
             case Picker p:
-                Line(self, $"Picker \"{p.Title}\" = \"{p.SelectedItem ?? ""}\" [{string.Join(" | ", p.Items.Select((x, i) => $"{i} {x}"))}]", null, null,
+                Line(self, $"Picker \"{p.Title}\" = \"{(p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "")}\" [{string.Join(" | ", p.Items.Select((x, i) => $"{i} {x}"))}]", null, null,
                     s => p.SelectedIndex = int.TryParse(s, out var i) && i >= -1 && i < p.Items.Count ? i : throw new ArgumentException("pick N index"));
                 return;
             case DatePicker dp:
@@ -250,6 +255,9 @@ public sealed class Screen : IDisposable
                 return;
             case ActivityIndicator ai:
                 if (ai.IsRunning) lines.Add("ActivityIndicator: running");
+                return;
+            case GraphicsView g when g.GetType().GetProperty("Progress")?.GetValue(g) is double progress:
+                lines.Add($"Progress: {progress * 100:0} %");
                 return;
             case BarcodeGeneratorView qr:
                 lines.Add($"Barcode {qr.Format}: \"{qr.Value}\"");
