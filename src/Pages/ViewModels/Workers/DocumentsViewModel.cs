@@ -46,12 +46,12 @@ public partial class DocumentsViewModel : BaseViewModel
     public ICommand FlipCommand { get; set; }
 
     [ObservableProperty] string buttonImageSource;
-    [ObservableProperty] string navigationPath = "Documents";
+    [ObservableProperty] string navigationPath = Documents.Title;
 
     bool isGridView;
 
     readonly List<string> parentsId = ["-1"];
-    readonly List<string> parentsName = ["Documents"];
+    readonly List<string> parentsName = [Documents.Title];
     readonly byte[] documentData;
 
     List<DocumentContent> completeList = new();
