@@ -69,7 +69,7 @@ public sealed class AppSession : IAsyncDisposable
         await Type("Host", "DEMO");
         await Type("User", user);
         if (remember) await Pick("Remember me", "on");
-        if (manager) await Tap("zalteDor");
+        if (manager) await Tap("Tap \"zalteDor\"");
         return await Type("Password", password ?? user + "1234");
     }
 
