@@ -285,6 +285,8 @@ public sealed class Screen : IDisposable
     }
 
     /// <summary>A CollectionView's items, each realized once through its item template (as the platform list would) and kept while the item stays.</summary>
+    readonly Dictionary<View, DataTemplate> itemTemplates = [];
+
     void Items(ItemsView view, bool live)
     {
         var source = (view.ItemsSource as IEnumerable)?.Cast<object>().ToList() ?? [];
@@ -306,10 +308,16 @@ public sealed class Screen : IDisposable
         var selectable = view as SelectableItemsView;
         foreach (var item in source)
         {
-            if (!made.TryGetValue(item, out var itemView))
+            var template = view.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, view) : view.ItemTemplate;
+            if (made.TryGetValue(item, out var itemView) && itemTemplates.GetValueOrDefault(itemView) != template)
             {
-                var template = view.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, view) : view.ItemTemplate;
+                view.RemoveLogicalChild(itemView);
+                itemView = null;
+            }
+            if (itemView == null)
+            {
                 itemView = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
+                itemTemplates[itemView] = template;
                 itemView.BindingContext = item;
                 view.AddLogicalChild(itemView);
                 made[item] = itemView;
