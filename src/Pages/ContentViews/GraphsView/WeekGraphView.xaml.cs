@@ -144,6 +144,11 @@ public partial class WeekGraphView : ContentView
         }
     }
 
+    public WeekGraphView()
+    {
+        InitializeComponent();
+    }
+
     public Axis[] XAxis { get; set; }
     public Axis[] YAxis { get; set; }
 

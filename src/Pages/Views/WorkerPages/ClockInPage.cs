@@ -137,11 +137,13 @@ public partial class ClockInPage : BasePageNoVm
         // Preselects the incidence with id "0"; if there is none, input stays null until the
         // worker picks one, and Send refuses to go on.
         input = inputs.Find(x => x.id == "0");
+        InputPicker.SelectedItem = input;
 
         action = "Auto";
         if (Settings.User.HasInOut)
         {
             ActionsPicker.ItemsSource = new List<string> { "In", "Out", "Auto" };
+            ActionsPicker.SelectedItem = action;
             ActionsPicker.IsVisible   = true;
             ActionsLabel.IsVisible    = true;
         }

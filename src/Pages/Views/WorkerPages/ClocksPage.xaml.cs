@@ -36,6 +36,8 @@ public partial class ClocksPage : BasePageNoVm
         InitializeComponent();
 
         CurrentDate = dateTime;
+        // The week cached at start-up is the current one, not this one.
+        loaded = true;
 
         calendarService = ServicesHelpers.Current.GetService<ICalendarService>();
 
@@ -78,10 +80,9 @@ public partial class ClocksPage : BasePageNoVm
 
     private void GetNameDaysWeek()
     {
-        // Moves back to the Monday of CurrentDate's week, since DayOfWeek counts Sunday as 0 and
-        // Monday as 1. For Wednesday (3), this is -3 + 1 = -2 days. A Sunday gives +1, which lands
-        // on the following Monday.
-        var dateStart = CurrentDate.AddDays(-(int)CurrentDate.DayOfWeek + 1);
+        // Moves back to the Monday of CurrentDate's week, as CalendarService.GetWeek does: for
+        // Wednesday 2 days back, for Sunday 6.
+        var dateStart = CurrentDate.AddDays(-(((int)CurrentDate.DayOfWeek + 6) % 7));
         var dateEnd = dateStart.AddDays(6);
 
         var dateStartString = dateStart.ToString("dd MMM", CultureInfo.CurrentCulture);
@@ -192,18 +193,15 @@ public partial class ClocksPage : BasePageNoVm
         if (userId != 0)
             Settings.CurrentUserId = userId;
 
-        if (!isLoaded)
+        // The flag forces a reload after a clock or a logout, even when the page was already
+        // loaded, and makes the week cached at start-up stale; it is cleared so that it triggers
+        // only once.
+        if (!isLoaded || Settings.UserHasDoLogoutClocks)
         {
             isLoaded = true;
-            Refresh();
-        }
-
-        // This forces a reload after a logout, even when the page was already loaded. The flag is
-        // then cleared so that it triggers only once.
-        if (Settings.UserHasDoLogoutClocks)
-        {
-            Refresh();
+            loaded |= Settings.UserHasDoLogoutClocks;
             Settings.UserHasDoLogoutClocks = false;
+            Refresh();
         }
 
         await Main.ShowMainView();
