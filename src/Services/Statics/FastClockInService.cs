@@ -72,6 +72,7 @@ public static class FastClockInService
         }
 
         await SqliteService.InsertAsync(new ClockRequestOffline(mark) { offline = !online });
+        SyncService.CheckConnection();
         BaseContentPage.ShowMessage(HomeText.ClockInSucces_Offline);
         return true;
     }
