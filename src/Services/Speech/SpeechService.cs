@@ -112,10 +112,11 @@ namespace ZalteDor.Services.Speech
                     }
                 }), token.Token);
 
-                // An empty result shows a message and returns early, so the mic loading animation
-                // is never stopped on this path.
+                // An empty result stops the mic loading animation, shows a message and returns
+                // early.
                 if (string.IsNullOrEmpty(resultText))
                 {
+                    StopLoadingMic();
                     BaseContentPage.ShowMessage(ServicesText.UnableToRecognizeSpeech);
 
                     return;
@@ -167,7 +168,11 @@ namespace ZalteDor.Services.Speech
                 { }
             }
             catch (Exception)
-            { }
+            {
+                // A recognizer error (no speech, no match, engine failure) ends the listening.
+                if (IsHome ? home != null : myTeamHome != null) StopLoadingMic();
+                BaseContentPage.ShowMessage(ServicesText.UnableToRecognizeSpeech);
+            }
         }
 
         /// <summary>
