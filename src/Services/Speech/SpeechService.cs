@@ -169,8 +169,11 @@ namespace ZalteDor.Services.Speech
             }
             catch (Exception)
             {
-                // A recognizer error (no speech, no match, engine failure) ends the listening.
-                if (IsHome ? home != null : myTeamHome != null) StopLoadingMic();
+                // Nothing heard: a recognizer error (no speech, no match, engine failure) ends the
+                // listening. Later failures, once a text was heard, stay silent.
+                if (!string.IsNullOrEmpty(resultText)) return;
+
+                StopLoadingMic();
                 BaseContentPage.ShowMessage(ServicesText.UnableToRecognizeSpeech);
             }
         }
@@ -376,6 +379,8 @@ namespace ZalteDor.Services.Speech
                     #region Navigate MyTeam
                     if (!IsHome) return;
 
+                    // The page that shows the loading, as the current page changes on the way.
+                    var loadingPage = BasePage;
                     try
                     {
                         // A stored manager password counts as a saved session. Without one, the
@@ -389,7 +394,7 @@ namespace ZalteDor.Services.Speech
                         }
                         else
                         {
-                            BasePage.StartLoading(LoginText.LoadingText_Login);
+                            loadingPage.StartLoading(LoginText.LoadingText_Login);
 
                             var loginService = ServicesHelpers.Current.GetService<ILoginService>();
                             var login = new UserModel
@@ -415,7 +420,7 @@ namespace ZalteDor.Services.Speech
                                     break;
                                 }
 
-                                BasePage.UpdateLoadingText(LoginText.LoadingText_Sync);
+                                loadingPage.UpdateLoadingText(LoginText.LoadingText_Sync);
 
                                 // The worker sync is started without awaiting it, so it runs
                                 // alongside the awaited general sync and navigation does not wait
@@ -434,7 +439,7 @@ namespace ZalteDor.Services.Speech
                     {
                         BaseContentPage.ShowMessage(ex.Message);
                     }
-                    finally { BasePage.StopLoading(); }
+                    finally { loadingPage.StopLoading(); }
                     break;
                 #endregion
 
