@@ -116,7 +116,7 @@ public static class PdfService
             AddTable_Month(month.Days, response, ref document, planificationService);
             AddFooter(ref document);
 
-            await SaveShowPdf(document);
+            await SaveShowPdf(document, $"{docDateTime:MMMM-yyyy}");
         }
         catch (Exception ex)
         {
@@ -136,8 +136,7 @@ public static class PdfService
             return;
         }
 
-        // The year report uses the current date for its title and file name, so a new year report
-        // saved in the same month overwrites the file from the previous one.
+        // The year report uses the current date for its title and the year for its file name.
         docDateTime = DateTime.Now;
         var document = CreateDocument();
 
@@ -154,7 +153,7 @@ public static class PdfService
         AddLegend_Year(selectors, ref document);
         AddFooter(ref document);
 
-        await SaveShowPdf(document);
+        await SaveShowPdf(document, $"{year}");
     }
 
     private static Document CreateDocument() => new()
@@ -236,11 +235,10 @@ public static class PdfService
         section.Footers.EvenPage.Add(paraFooter);
     }
 
-    private static async Task SaveShowPdf(Document document)
+    private static async Task SaveShowPdf(Document document, string name)
     {
-        // The file name comes only from the month and year, so reports for the same month
-        // overwrite each other in the app data directory.
-        var fileName = $"{docDateTime:MMMM-yyyy}-Report.pdf";
+        // Reports for the same month (or year) overwrite each other in the app data directory.
+        var fileName = $"{name}-Report.pdf";
         var path = Path.Combine(FileSystem.AppDataDirectory, fileName);
         var pdfRenderer = new PdfDocumentRenderer() { Document = document };
 
