@@ -73,6 +73,7 @@ public class ManagerTests
         var screen = await app.Tap("myTeam");
         Assert.StartsWith("== MyTeamHomePage \"Elena Sanz\"", screen);
         Assert.Contains("Button \"‹\"", screen);
+        Assert.DoesNotContain("Error: ", screen);
         Assert.DoesNotContain("MyTeamSettingsPage", screen);
         Assert.StartsWith("== HomePage", await app.Do("back"));
     }
