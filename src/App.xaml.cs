@@ -132,7 +132,7 @@ namespace ZalteDor
                 Settings.CurrentDaysWeek = await calendarService.GetWeek(DateTime.Now, true);
                 // The week and month are loaded in order within one task, so the month is set only
                 // after the week call returns.
-                Settings.CurrentMonthCalendar = await calendarService.GetMonth(DateTime.Now.Year, DateTime.Now.Month);
+                Settings.CurrentMonthCalendar = await calendarService.GetMonth(DateTime.Now.Year, DateTime.Now.Month, true, true);
             });
             Task.Run(() =>
             {
@@ -163,8 +163,8 @@ namespace ZalteDor
         protected override void OnStart()
         {
             base.OnStart();
-            // PdfSharpCore needs a font resolver set globally before any PDF is rendered.
-            GlobalFontSettings.FontResolver = new GenericFontResolver();
+            // PdfSharpCore needs a font resolver set globally, once, before any PDF is rendered.
+            if (GlobalFontSettings.FontResolver is not GenericFontResolver) GlobalFontSettings.FontResolver = new GenericFontResolver();
         }
         protected override void OnResume()
         {

@@ -46,7 +46,9 @@ namespace AndroidHost
         public static void UseTicker(Microsoft.Maui.Animations.ITicker ticker, UiThread ui)
         {
             var fire = ticker.Fire;
-            ticker.Fire = () => { if (Interlocked.Exchange(ref tickPending, 1) == 0) ui.Dispatch(() => { tickPending = 0; fire(); }); };
+            // A tick still pending when the last app closed never ran: this app's ticks start afresh.
+            tickPending = 0;
+            ticker.Fire = () => { if (Interlocked.Exchange(ref tickPending, 1) == 0 && !ui.Dispatch(() => { tickPending = 0; fire(); })) tickPending = 0; };
             current.ticker = ticker;
         }
 

@@ -15,12 +15,11 @@ namespace ZalteDor.Tests;
 
 public class SpeechTests
 {
-    /// <summary>Taps the microphone of the page (the team home has none: the assistant is started as its button would) and says the text.</summary>
+    /// <summary>Taps the microphone of the page and says the text.</summary>
     static async Task<string> Say(AppSession app, string text)
     {
-        for (int i = 0; i < 20 && app.Screen.Find("Asistente de voz") == 0 && !app.Text.StartsWith("== MyTeamHomePage"); i++) await app.Do("wait 0.5");
-        if (app.Screen.Find("Asistente de voz") > 0) await app.Tap("Asistente de voz");
-        else await Phone.RunOnUi(() => { _ = (Task)app.App.GetType("ZalteDor.Services.Speech.SpeechService").GetMethod("ListenAndroidAsync").Invoke(null, null); });
+        for (int i = 0; i < 20 && app.Screen.Find("Asistente de voz") == 0; i++) await app.Do("wait 0.5");
+        await app.Tap("Asistente de voz");
         app.Screen.Settle();
         Assert.True(Phone.MicrophoneOpen, app.Text);
         return await app.Do("say " + text);

@@ -16,7 +16,8 @@ public class StartTests
             Assert.Contains(field, screen);
         screen = await app.Tap("Button \"Login\"");
         Assert.StartsWith("== LoginPage", screen);
-        Assert.Contains("Toast: ", screen);
+        Assert.Contains("Toast: Introduce la empresa, el usuario y la contraseña.", screen);
+        Assert.Single(screen.Split('\n'), line => line.StartsWith("Toast: "));
         Assert.DoesNotContain("Error: ", screen);
     }
 

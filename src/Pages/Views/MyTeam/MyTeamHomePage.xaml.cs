@@ -256,4 +256,9 @@ public partial class MyTeamHomePage
     }
     
     #endregion
+
+    /// <summary>
+    /// The team's voice assistant: a worker's name opens that worker (SpeechService.Set(this) on appearing).
+    /// </summary>
+    private async void VoiceAssistant_Clicked(object sender, EventArgs e) => await SpeechService.ListenAndroidAsync();
 }
