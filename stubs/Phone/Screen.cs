@@ -64,12 +64,19 @@ public sealed class Screen : IDisposable
     public void Settle()
     {
         var end = DateTime.UtcNow.AddMinutes(1);
-        var (shown, since) = ("", DateTime.UtcNow);
+        var (shown, since, still) = ("", DateTime.UtcNow, (string)null);
         while (Phone.Running && DateTime.UtcNow < end)
         {
-            bool quiet = Volatile.Read(ref requests) == 0, idle = Phone.WaitIdle(250);
+            bool quiet = Volatile.Read(ref requests) == 0 && ThreadPool.PendingWorkItemCount == 0, idle = Phone.WaitIdle(250);
             if (!quiet || Volatile.Read(ref requests) > 0) shown = "";
-            else if (idle) return;
+            // Idle twice with the same screen in between: work the app started on the thread pool has shown itself by then.
+            else if (idle)
+            {
+                var seen = Regex.Replace(Render(), "Progress: .*", "");
+                if (seen == still) return;
+                still = seen;
+                Thread.Sleep(150);
+            }
             else if (Regex.Replace(Render(), "Progress: .*", "") is var now && now != shown) (shown, since) = (now, DateTime.UtcNow);
             else if (DateTime.UtcNow - since > TimeSpan.FromSeconds(2)) return;
         }

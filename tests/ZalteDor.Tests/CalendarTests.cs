@@ -149,7 +149,6 @@ public class CalendarTests
         await File.WriteAllBytesAsync(file, "%PDF-1.4 informe"u8.ToArray());
         await app.Do($"file {file}");
         Assert.Contains("Tap \"pdf_icon\"", await app.Tap("Tap \"+\""));
-        await CompleteScrolls();
         screen = await app.Tap("Button \"Enviar\"");
         Assert.Contains("Label: Solicitud enviada", screen);
         Assert.Contains($"Desde {new DateTime(Today.Year, Today.Month, 1):dd/MM/yyyy} - Hasta {new DateTime(Today.Year, Today.Month, 3):dd/MM/yyyy}", screen);
@@ -204,7 +203,6 @@ public class CalendarTests
         await app.Pick("TimePicker", "09:00");
         await app.Pick("TimePicker = 00:00", "11:30");
         await app.Pick("Picker \"\"", "0");
-        await CompleteScrolls();
         screen = await app.Tap("Button \"Enviar\"");
         Assert.Contains("Label: 09:00 - 11:30", screen);
         var request = (await Requests(app)).Single();
@@ -279,14 +277,6 @@ public class CalendarTests
             return Task.FromResult((R)response);
         }
     }
-
-    /// <summary>The host gives no handler to the views inside a page, so ScrollView.ScrollToAsync never completes there;
-    /// a phone's scroll view reports the scroll finished. Stands in for that until the host does.</summary>
-    static Task CompleteScrolls() => Phone.RunOnUi(() =>
-    {
-        foreach (var scroll in ((IVisualTreeElement)Shell.Current.CurrentPage).GetVisualTreeDescendants().OfType<ScrollView>())
-            scroll.ScrollToRequested += (_, _) => scroll.Dispatcher.Dispatch(() => ((IScrollView)scroll).ScrollFinished());
-    });
 
     /// <summary>The number of day <paramref name="day"/> of the month shown, counted from the first "1" among the day cells.</summary>
     static int Day(string screen, int day) => Days(screen)[day - 1];
