@@ -163,8 +163,8 @@ namespace ZalteDor
         protected override void OnStart()
         {
             base.OnStart();
-            // PdfSharpCore needs a font resolver set globally, once, before any PDF is rendered.
-            if (GlobalFontSettings.FontResolver is not GenericFontResolver) GlobalFontSettings.FontResolver = new GenericFontResolver();
+            // PdfSharpCore needs a font resolver set globally before any PDF is rendered.
+            GlobalFontSettings.FontResolver = new GenericFontResolver();
         }
         protected override void OnResume()
         {

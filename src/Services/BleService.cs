@@ -276,8 +276,7 @@ public class BleService : IBleService
         var characteristic = await service.GetCharacteristicAsync(CHARACTER_UUID);
         CurrentCharacteristic = characteristic;
         // The handler must be attached before updates start, or the terminal's first reply could
-        // be missed. A characteristic seen on an earlier connection keeps one handler, not two.
-        CurrentCharacteristic.ValueUpdated -= ValueUpdated;
+        // be missed.
         CurrentCharacteristic.ValueUpdated += ValueUpdated;
         await CurrentCharacteristic.StartUpdatesAsync();
     }

@@ -116,7 +116,7 @@ public static class PdfService
             AddTable_Month(month.Days, response, ref document, planificationService);
             AddFooter(ref document);
 
-            await SaveShowPdf(document, $"{docDateTime:MMMM-yyyy}");
+            await SaveShowPdf(document);
         }
         catch (Exception ex)
         {
@@ -136,7 +136,8 @@ public static class PdfService
             return;
         }
 
-        // The year report uses the current date for its title and the year for its file name.
+        // The year report uses the current date for its title and file name, so a new year report
+        // saved in the same month overwrites the file from the previous one.
         docDateTime = DateTime.Now;
         var document = CreateDocument();
 
@@ -153,7 +154,7 @@ public static class PdfService
         AddLegend_Year(selectors, ref document);
         AddFooter(ref document);
 
-        await SaveShowPdf(document, $"{year}");
+        await SaveShowPdf(document);
     }
 
     private static Document CreateDocument() => new()
@@ -235,10 +236,11 @@ public static class PdfService
         section.Footers.EvenPage.Add(paraFooter);
     }
 
-    private static async Task SaveShowPdf(Document document, string name)
+    private static async Task SaveShowPdf(Document document)
     {
-        // Reports for the same month (or year) overwrite each other in the app data directory.
-        var fileName = $"{name}-Report.pdf";
+        // The file name comes only from the month and year, so reports for the same month
+        // overwrite each other in the app data directory.
+        var fileName = $"{docDateTime:MMMM-yyyy}-Report.pdf";
         var path = Path.Combine(FileSystem.AppDataDirectory, fileName);
         var pdfRenderer = new PdfDocumentRenderer() { Document = document };
 
@@ -333,7 +335,7 @@ public static class PdfService
             // - DAY
             var cellDay = row.Cells[1];
             cellDay.Format.Alignment = ParagraphAlignment.Center;
-            cellDay.AddParagraph(day.Shift?.texto ?? string.Empty);
+            cellDay.AddParagraph(day.Shift.texto);
 
             // - CLOCKINGS
             var sb = new StringBuilder();
@@ -342,11 +344,11 @@ public static class PdfService
             {
                 // Looks up the clocking's incidence by id. An id of "0" is shown as a plain entry
                 // or exit based on the direction "e"; any other id shows the incidence text.
-                var input = Settings.InputsList.Find(x => x.id == clock.inputs?.incidencia);
+                var input = Settings.InputsList.Find(x => x.id == clock.inputs.incidencia);
                 var time = clock.hora.ToDateTime();
                 var clockHour = time.ToString("HH:mm");
 
-                if (input is null || input.id == "0")
+                if (input.id == "0")
                 {
                     var typeEE = clock.sentido.Equals("e") ? PdfText.Entry : PdfText.Exit;
                     sb.AppendLine($"  {clockHour}\t{typeEE}");
@@ -429,11 +431,11 @@ public static class PdfService
                 {
                     case "S.Min.Productivas":
                         day.WorkedHours = value.Value;
-                        totWorkedMin += Minutes(value.Value);
+                        totWorkedMin += value.Value.ToMinutes();
                         break;
                     case "S.Min.Jornada_teorica":
                         day.TheoreticalHours = value.Value;
-                        totTheoricalMin += Minutes(value.Value);
+                        totTheoricalMin += value.Value.ToMinutes();
                         break;
                     case "A.Available.Saldo_Diario":
                         day.DayBalance = value.Value;
@@ -452,15 +454,24 @@ public static class PdfService
                 day.DayBalance = "00:00";
         }
 
-        totTheorical = HHMM(totTheoricalMin);
-        totWorked = HHMM(totWorkedMin);
-        dayBalance = HHMM(totDayBalanceMin);
+        totTheorical = totTheoricalMin.ToMinutesToHHMM();
+        totWorked = totWorkedMin.ToMinutesToHHMM();
+        dayBalance = (totDayBalanceMin < 0 ? "-" : "") + Math.Abs(totDayBalanceMin).ToMinutesToHHMM();
+
+        // ToMinutesToHHMM can return "0" for zero minutes; it is shown as "00:00" so it matches
+        // the other cells.
+        if (totTheorical == "0")
+            totTheorical = "00:00";
+
+        if (totWorked == "0")
+            totWorked = "00:00";
+
+        if (dayBalance == "0")
+            dayBalance = "00:00";
     }
 
-    // Balances may be negative ("-00:30"); the sign applies to the hours and the minutes alike.
-    static int Minutes(string hhmm) => hhmm?.StartsWith('-') == true ? -hhmm[1..].ToMinutes() : hhmm?.ToMinutes() ?? 0;
-
-    static string HHMM(int minutes) => (minutes < 0 ? "-" : "") + Math.Abs(minutes).ToMinutesToHHMM();
+    // A balance may be negative ("-00:30"); the sign applies to the hours and the minutes alike.
+    static int Minutes(string hhmm) => hhmm.StartsWith('-') ? -hhmm[1..].ToMinutes() : hhmm.ToMinutes();
 
     static void AddHeader_Year(int year, ref Document document)
     {
@@ -542,7 +553,7 @@ public static class PdfService
                         cell.AddParagraph(day.DateTime.Day.ToString());
                         // Prefixing "0x50" gives the shift colour a partial alpha, so the day
                         // number stays readable over the shading.
-                        var colorHex = (day.Shift?.color ?? 0xFFFFFF).ToIntColor().ToHex().Replace("#", "");
+                        var colorHex = day.Shift.color.ToIntColor().ToHex().Replace("#", "");
                         Color customColor = Color.Parse("0x50" + colorHex);
                         cell.Shading.Color = customColor;
                         cell.Format.Alignment = ParagraphAlignment.Center;

@@ -211,8 +211,6 @@ namespace ZalteDor.Services
                 {
                     if (planification.DayType is PlanDayType.AllDay && IsPlanificationDay(day.DateTime, planification))
                     {
-                        // A day whose shift is unknown still shows the absence.
-                        day.Shift ??= new();
                         day.Shift.color = planification.incidencia.ToIdColor();
                         day.Shift.texto = planification.ToInputName();
                     }
@@ -236,7 +234,6 @@ namespace ZalteDor.Services
                                         var endDate = hour.ToEndHour();
                                         if (now >= startDate && now <= endDate)
                                         {
-                                            day.Shift ??= new();
                                             day.Shift.texto = hour.ToIncidenceName();
                                             day.Shift.color = hour.ToShiftIntColor();
                                         }

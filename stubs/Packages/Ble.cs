@@ -127,7 +127,7 @@ namespace Plugin.BLE
         {
             if (BleRadio.State != BluetoothState.On || device is not BlePeripheral p || !BleRadio.InRange.Contains(p))
                 throw new InvalidOperationException($"Cannot connect to {device?.Name}");
-            p.IsConnected = true;
+            p.Connect();
             return Task.CompletedTask;
         }
 
@@ -168,6 +168,13 @@ namespace Plugin.BLE
         public byte[] Value { get; private set; } = [];
         public bool CanWrite => true;
         public event EventHandler<CharacteristicUpdatedEventArgs> ValueUpdated;
+
+        /// <summary>A connection discovers its services anew: handlers of an earlier connection's characteristic hear no more.</summary>
+        internal void Connect()
+        {
+            IsConnected = true;
+            ValueUpdated = null;
+        }
 
         public Task<IService> GetServiceAsync(Guid id) => Task.FromResult<IService>(IsConnected && id == ServiceId ? this : null);
         public Task<ICharacteristic> GetCharacteristicAsync(Guid id) => Task.FromResult<ICharacteristic>(IsConnected && id == CharacteristicId ? this : null);

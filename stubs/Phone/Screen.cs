@@ -34,6 +34,9 @@ public sealed class Screen : IDisposable
     readonly HashSet<Element> named = [];
     List<Target> targets = [];
     List<string> lines;
+
+    /// <summary>The screen's height in device-independent units.</summary>
+    static double ScreenHeight => DeviceDisplay.Current.MainDisplayInfo.Height / DeviceDisplay.Current.MainDisplayInfo.Density;
     int errorsSeen, openedSeen;
 
     static Screen() => ActivitySource.AddActivityListener(new ActivityListener
@@ -65,6 +68,7 @@ public sealed class Screen : IDisposable
     {
         var end = DateTime.UtcNow.AddMinutes(1);
         var (shown, since, still) = ("", DateTime.UtcNow, (string)null);
+        string Steady() => Regex.Replace(Render(), "Progress: .*", "");
         while (Phone.Running && DateTime.UtcNow < end)
         {
             bool quiet = Volatile.Read(ref requests) == 0 && ThreadPool.PendingWorkItemCount == 0, idle = Phone.WaitIdle(250);
@@ -72,12 +76,12 @@ public sealed class Screen : IDisposable
             // Idle twice with the same screen in between: work the app started on the thread pool has shown itself by then.
             else if (idle)
             {
-                var seen = Regex.Replace(Render(), "Progress: .*", "");
+                var seen = Steady();
                 if (seen == still) return;
                 still = seen;
                 Thread.Sleep(150);
             }
-            else if (Regex.Replace(Render(), "Progress: .*", "") is var now && now != shown) (shown, since) = (now, DateTime.UtcNow);
+            else if (Steady() is var now && now != shown) (shown, since) = (now, DateTime.UtcNow);
             else if (DateTime.UtcNow - since > TimeSpan.FromSeconds(2)) return;
         }
     }
@@ -217,7 +221,8 @@ public sealed class Screen : IDisposable
     {
         if (e is SimpleNavigationHost || named.Contains(e)) return;
         var v = e as VisualElement;
-        if (v != null && (!v.IsVisible || v.Opacity <= 0.01)) return;
+        // Hidden, transparent, or slid off the screen (a panel parked below it, as the app's expanders wait).
+        if (v != null && (!v.IsVisible || v.Opacity <= 0.01 || Math.Abs(v.TranslationY) >= ScreenHeight)) return;
         bool self = live && (v == null || v.IsEnabled && !v.InputTransparent);
         if (v != null && v.InputTransparent && (v is not Layout l || l.CascadeInputTransparent)) live = false;
         var taps = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();

@@ -29,9 +29,10 @@ public class DayCalc
         Start = Date + Time(Shift.inicio);
         End = Date + Time(Shift.fin);
         if (End < Start) End = End.AddDays(1);
-        int theo = Shift.festiva == 0 ? (int)(End - Start).TotalMinutes : 0;
-        bool today = Date == now.Date, closed = Date < now.Date || (today && now > End);
+        // Before the worker's start (alta) a day has no duty.
         bool active = Date >= Store.Day(u.alta ?? "00010101");
+        int theo = Shift.festiva == 0 && active ? (int)(End - Start).TotalMinutes : 0;
+        bool today = Date == now.Date, closed = Date < now.Date || (today && now > End);
 
         // Marks in time order: In/Out as sent, Auto (or anything else) toggles; time inside counts by the entry's incidence,
         // time away after an exit with an incidence other than "0" counts by that incidence until the next entry.

@@ -102,7 +102,7 @@ public static partial class Api
         var states = new[] { ("accepted", "A"), ("rejected", "R"), ("requested", "S") }.Where(s => (bool?)f[s.Item1] == true).Select(s => s.Item2).ToList();
         DateTime from = Store.Day((string)c.B["inicio"]), to = Store.Day((string)c.B["fin"]);
         if (to == DateTime.MinValue) to = DateTime.MaxValue;
-        var list = c.Co.requests.Where(r => ids.Contains(r.idEmp) && states.Contains(r.estado) && r.Dates().Any(d => d >= from && d <= to));
+        var list = c.Co.requests.Where(r => ids.Contains(r.idEmp) && states.Contains(r.estado) && (asManager ? new[] { Store.Day(r.made) } : r.Dates()).Any(d => d >= from && d <= to));
         return Json(new { sesion = c.S.Token, op = 0, request = list.Select(r => r.ToJson(c.Co)), origen = 0 });
     }
 
@@ -143,7 +143,7 @@ public static partial class Api
         if (req == null || req.idEmp != c.U.id) return Answer(false, id, "Solicitud no encontrada.");
         if (req.estado != "S") return Answer(false, id, "Solo se pueden cambiar solicitudes pendientes.");
         if (accion == "E") { c.Co.requests.Remove(req); return Answer(true, id); }
-        var edited = new Req { id = req.id, idEmp = req.idEmp, estado = "S" };
+        var edited = new Req { id = req.id, idEmp = req.idEmp, estado = "S", made = req.made };
         string err = Fill(c.Co, c.U, edited, content, req);
         if (err != null) return Answer(false, id, err);
         c.Co.requests[c.Co.requests.IndexOf(req)] = edited;

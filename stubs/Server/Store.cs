@@ -19,10 +19,14 @@ public class Store
         foreach (var co in store.companies)
         {
             foreach (var u in co.users)
+            {
+                u.alta = Rel(u.alta);
                 foreach (var m in u.marks) m.at = Day(Rel(m.dia)).Add(TimeSpan.Parse(m.hora, CultureInfo.InvariantCulture));
+            }
             foreach (var r in co.requests)
             {
                 r.dia = Rel(r.dia);
+                r.made = Rel(r.made);
                 r.dias?.ForEach(s => { s.inicio = Rel(s.inicio); s.fin = Rel(s.fin); });
             }
             foreach (var d in co.documentos.Where(d => d.text != null))
@@ -127,6 +131,8 @@ public class Req
 {
     public string id, tipo, estado, dia, hora, incidencia, comentario, jornada;
     public int idEmp;
+    /// <summary>The day the request was made (yyyyMMdd): a manager's listing selects by it, a worker's by the days asked for.</summary>
+    public string made = DateTime.Today.ToString("yyyyMMdd");
     public List<Span> dias, horas;
 
     /// <summary>Every date the request covers (dia, or each dias range).</summary>

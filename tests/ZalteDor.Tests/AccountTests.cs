@@ -77,7 +77,7 @@ public class AccountTests
         await app.LogIn();
         var screen = await app.Tap("ProfilePage");
         Assert.StartsWith("== ProfilePage", screen);
-        Assert.Contains("Label: Ana García", screen);
+        Assert.Contains("Label: García, Ana", screen);
         Assert.Contains("Label: 0004512345", screen);
         Assert.Contains("Label: Empresa / DEMO", screen);
 

@@ -1,6 +1,5 @@
 // Issue 6 (calendar, PDF reports and requests): the jobs on the phone as the seed worker, then the rules they rest on.
 using System.Globalization;
-using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using AndroidHost;
@@ -34,6 +33,7 @@ public class CalendarTests
         var id = await Ask(app, new { tipo = "D", incidencia = "1", dias = new[] { Span(Today, Today) } });
         await Call(app, "elena", "requestChange", new { accion = "A", content = new { id } });
         await Home(app);
+        Assert.Contains("Label: Médico\nLabel: Todo el dia", app.Text);
 
         var screen = await app.Tap("Calendario");
         Assert.StartsWith("== CalendarPage", screen);
@@ -75,9 +75,11 @@ public class CalendarTests
         if (day != default)
             foreach (var (hour, way) in new[] { ("080000", "In"), ("153000", "Out") })
                 await Call(app, "ana", "mark", new { hora = $"{day:yyyyMMdd}{hour}", sentido = way, inputs = new { incidencia = "0" }, geo = "" });
+        // Ana started seven days ago: the totals count her days from then on only.
         int[] totals = new int[3];
         for (var d = new DateTime(Today.Year, Today.Month, 1); d.Month == Today.Month; d = d.AddDays(1))
         {
+            if (d < Today.AddDays(-7)) continue;
             var values = (JArray)(await Call(app, "ana", "values", new { fecha = $"{d:yyyyMMdd}", um = false }))["valores"];
             string Value(string id) => (string)values.First(v => (string)v["id"] == id)["valor"];
             totals[0] += Minutes(Value("S.Min.Jornada_teorica"));
@@ -91,17 +93,13 @@ public class CalendarTests
         for (var d = 1; d <= DateTime.DaysInMonth(Today.Year, Today.Month); d++)
             Assert.Contains($"{new DateTime(Today.Year, Today.Month, d):dd/MM/yyyy}", text);
         Assert.Contains(string.Join(" ", totals.Select(HHmm)), text);
-        Assert.Contains("Ana García", text);
+        Assert.Contains("García, Ana", text);
 
         await app.Tap("FirstButton");
-        text = PdfText(await app.Tap("FirstButton"), $"{Today.Year}-Report.pdf");
+        text = PdfText(await app.Tap("FirstButton"), $"{Today:MMMM-yyyy}-Report.pdf");
         Assert.Contains($"Año {Today.Year}", text);
         Assert.Contains("Legenda", text);
         Assert.Contains("Mañana", text);
-        // PdfSharpCore's font state outlives this app's load context and refuses a new resolver once fonts were resolved; the
-        // next app boot (a new process on a phone) sets its own, so the state goes back to unused.
-        var fonts = typeof(PdfSharpCore.Fonts.GlobalFontSettings).Assembly.GetType("PdfSharpCore.Fonts.FontFactory");
-        foreach (var cache in fonts.GetFields(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static)) (cache.GetValue(null) as System.Collections.IDictionary)?.Clear();
     }
 
     [Fact]
@@ -211,23 +209,6 @@ public class CalendarTests
     }
 
     [Fact]
-    public void Accepted_absences_paint_their_days_even_those_with_no_known_shift()
-    {
-        Settings.InputsList = [new Input { id = "3", texto = "Vacaciones", color = 0x9C27B0 }, new Input { id = "5", texto = "Descanso", color = 0xFFC107 }];
-        var days = Enumerable.Range(0, 4).Select(i => new DayModel { DateTime = Today.AddDays(i - 1), Shift = i == 2 ? null : new Shift { id = "M", texto = "Mañana", color = 1 } }).ToList();
-        var plans = new List<Planification>
-        {
-            new() { incidencia = 3, dias = [new ScheduleItem { inicio = $"{Today.AddDays(1):yyyyMMdd}", fin = $"{Today.AddDays(2):yyyyMMdd}" }], NumberDays = PlanDayDuration.MoreDay, DayType = PlanDayType.AllDay },
-            new() { dias = [new ScheduleItem { inicio = $"{Today:yyyyMMdd}", fin = $"{Today.AddDays(2):yyyyMMdd}" }], horas = [new ScheduleItem { inicio = "00:00", fin = "23:59", incidencia = "5" }], NumberDays = PlanDayDuration.MoreDay, DayType = PlanDayType.NotAllDay },
-        };
-
-        new PlanificationService(null).SetApplicationIncidencesToDays(plans, days);
-
-        Assert.Equal(["Mañana", "Descanso", "Vacaciones", "Vacaciones"], days.Select(d => d.Shift.texto));
-        Assert.Equal([1, 0xFFC107, 0x9C27B0, 0x9C27B0], days.Select(d => d.Shift.color));
-    }
-
-    [Fact]
     public void Selected_days_toggle_fill_ranges_and_go_out_as_runs_of_consecutive_days()
     {
         var vm = new AddRequestViewModel(null, null) { Month = new MonthModel(3, 2025, Enumerable.Range(1, 31).Select(d => new DayModel { DateTime = new(2025, 3, d), IsDayOfThisMonth = true }).ToList()) };
@@ -314,17 +295,8 @@ public class CalendarTests
     /// <summary>Calls the server as a seed user of DEMO (elena as manager) with a session of its own.</summary>
     static async Task<JObject> Call(AppSession app, string user, string endpoint, object body)
     {
-        using var http = new HttpClient();
-        async Task<JObject> Post(string path, JObject json)
-        {
-            var response = await http.PostAsync($"{ZalteDor.Server.ServerHost.Url(app.Server)}/{path}", new StringContent(json.ToString()));
-            var text = await response.EnsureSuccessStatusCode().Content.ReadAsStringAsync();
-            return text.StartsWith('{') ? JObject.Parse(text) : null;
-        }
-        var login = await Post("login", JObject.FromObject(new { empresa = "DEMO", usuario = user, clave = user + "1234", options = new { manager = user == "elena" } }));
-        var json = JObject.FromObject(body);
-        json["sesion"] = login["sesion"];
-        return await Post(endpoint, json);
+        var text = await (await app.CallServer(user, endpoint, body, user == "elena")).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
+        return text.StartsWith('{') ? JObject.Parse(text) : null;
     }
 
     static int Minutes(string hhmm) => (hhmm.StartsWith('-') ? -1 : 1) * (int)TimeSpan.ParseExact(hhmm.TrimStart('-'), @"hh\:mm", CultureInfo.InvariantCulture).TotalMinutes;

@@ -18,16 +18,8 @@ public class ClockTests
     const string Office = "40.4169,-3.7035";
 
     /// <summary>Posts to the server as user (a fresh login of its own) and returns the answer's text.</summary>
-    static async Task<string> Server(AppSession app, string endpoint, object body, string user = "ana")
-    {
-        using var http = new HttpClient { BaseAddress = new Uri(app.Server.Url()) };
-        async Task<string> Post(string path, JObject json) =>
-            await (await http.PostAsync(path, new StringContent(json.ToString(), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
-        var login = JObject.Parse(await Post("login", JObject.FromObject(new { empresa = "DEMO", usuario = user, clave = user + "1234" })));
-        var request = JObject.FromObject(body);
-        request["sesion"] = login["sesion"];
-        return await Post(endpoint, request);
-    }
+    static async Task<string> Server(AppSession app, string endpoint, object body, string user = "ana") =>
+        await (await app.CallServer(user, endpoint, body)).Content.ReadAsStringAsync();
 
     static object Mark(DateTime at, string sentido = "In", string geo = "") =>
         new { hora = at.ToString("yyyyMMddHHmmss"), sentido, geo, inputs = new { incidencia = "0" } };
@@ -86,7 +78,7 @@ public class ClockTests
         await using var app = await AppSession.StartAsync();
         await app.LogIn("luis");
         var screen = await app.Do("gps 41 2", $"tap {app.Number("Tap \"Fichar\"")}");
-        Assert.Contains("Button \"Tu posición no es válida para fichar.", screen);
+        Assert.Contains("Button \"Tu posición no es válida para fichar. / Revisa que tengas activado el permiso GPS", screen);
         Assert.DoesNotContain("¡Fichar!", screen);
 
         await app.Do("gps 40.4169 -3.7035", "back");

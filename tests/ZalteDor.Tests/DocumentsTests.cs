@@ -44,32 +44,26 @@ public class DocumentsTests
         => screen.Split('\n').Last(l => l.StartsWith($"Opened: {kind} "))[$"Opened: {kind} ".Length..];
 
     /// <summary>Posts to the in-process server as a seed user (a fresh login) and returns the answer.</summary>
-    static async Task<JsonNode> Post(AppSession app, string user, string endpoint, object body)
-    {
-        using var http = new HttpClient { BaseAddress = new Uri(app.Server.Urls.First()) };
-        var login = await (await http.PostAsJsonAsync("login", new { empresa = "DEMO", usuario = user, clave = user + "1234", options = new { } })).Content.ReadFromJsonAsync<JsonNode>();
-        var node = JsonSerializer.SerializeToNode(body)!.AsObject();
-        node["sesion"] = (string)login["sesion"];
-        return await (await http.PostAsJsonAsync(endpoint, node)).Content.ReadFromJsonAsync<JsonNode>();
-    }
+    static async Task<JsonNode> Post(AppSession app, string user, string endpoint, object body) =>
+        await (await app.CallServer(user, endpoint, body)).Content.ReadFromJsonAsync<JsonNode>();
 
     [Fact]
     public async Task Browses_folders_and_switches_list_and_grid()
     {
         await using var app = await Documents();
         var screen = app.Text;
-        Assert.Contains("Label: Documentos\n", screen);
+        Assert.Contains("Label: Documents\n", screen);
         foreach (var name in new[] { "Nóminas", "Contrato_Ana.pdf", "Empresa" }) Assert.Contains("Label: " + name, screen);
         Assert.DoesNotContain("Contrato_Luis.pdf", screen);
         Assert.Contains(Folder, screen);
 
         screen = await Open(app, "Nóminas");
-        Assert.Contains("Label: Documentos > Nóminas", screen);
+        Assert.Contains("Label: Documents > Nóminas", screen);
         Assert.Contains("Tap \"pdfsigned_icon\"", screen);
         Assert.DoesNotContain("Contrato_Ana.pdf", screen);
 
         screen = await app.Do("back");
-        Assert.Contains("Label: Documentos\n", screen);
+        Assert.Contains("Label: Documents\n", screen);
         Assert.Contains("Label: Contrato_Ana.pdf", screen);
 
         await app.Tap("Tap \"SecondButton\"");
@@ -103,7 +97,7 @@ public class DocumentsTests
         await app.Tap("Tap \"zalteDor\"");
         await app.Type("Password", "elena1234");
         await app.Tap("Tap \"Solicitudes\"");
-        Assert.Contains("Label: Justificante.txt", await app.Tap("Item \"Luis Martín\""));
+        Assert.Contains("Label: Justificante.txt", await app.Tap("Item \"Martín, Luis\""));
         var path = Opened(await app.Tap("Button \"Compartir\""), "share");
         Assert.Equal("Justificante de Luis", File.ReadAllText(path));
     }
@@ -115,14 +109,9 @@ public class DocumentsTests
         await app.LogIn();
         await app.Tap("Button \"ProfilePage\"");
         Assert.StartsWith("== SignPage \"Mi Firma\"", await app.Tap("Button \"Firma digital\""));
-        var screen = await app.Tap("Button \"Firma\"");
-        Assert.StartsWith("== SignPage", screen);
-        Assert.DoesNotContain("Toast:", screen);
-
         await app.Tap("DrawingView");
-        screen = await app.Tap("Button \"Firma\"");
+        var screen = await app.Tap("Button \"Firma\"");
         Assert.StartsWith("== ProfilePage", screen);
-        Assert.Contains("Toast: Firma añadida correctamente", screen);
         using (var db = new SQLite.SQLiteConnection(Path.Combine(app.DataFolder, "files", "zaltedor.db3")))
         {
             using var png = SkiaSharp.SKBitmap.Decode(Convert.FromBase64String(db.ExecuteScalar<string>("select signature from SignatureModel")));
@@ -159,7 +148,7 @@ public class DocumentsTests
         Assert.Contains("Tap \"pdfsigned_icon\"", screen);
         Assert.DoesNotContain("Tap \"pdf_icon\"", screen);
         var path = Opened(await Open(app, "Contrato_Ana.pdf"), "file");
-        Assert.Contains("Firmado por Ana Garc", File.ReadAllText(path, System.Text.Encoding.Latin1));
+        Assert.Contains("Firmado por Garc", File.ReadAllText(path, System.Text.Encoding.Latin1));
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 // Issue 8 (My team): the manager's dashboard, the team's list and a worker's day, the team's requests answered.
+using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -10,13 +11,8 @@ namespace ZalteDor.Tests;
 public class ManagerTests
 {
     /// <summary>Posts to the in-process server as a seed user (a fresh session of its own) and returns the answer's text.</summary>
-    static async Task<string> Post(AppSession app, string user, string endpoint, object body, bool manager = false)
-    {
-        using var http = new HttpClient(new HttpClientHandler { CookieContainer = new() }) { BaseAddress = new Uri(app.Server.Url() + "/") };
-        async Task<string> Send(string ep, object b) => await (await http.PostAsync(ep, new StringContent(JsonConvert.SerializeObject(b)))).Content.ReadAsStringAsync();
-        await Send("login", new { empresa = "DEMO", usuario = user, clave = user + "1234", options = new { manager } });
-        return await Send(endpoint, body);
-    }
+    static async Task<string> Post(AppSession app, string user, string endpoint, object body, bool manager = false) =>
+        await (await app.CallServer(user, endpoint, body, manager)).Content.ReadAsStringAsync();
 
     static Task<string> Mark(AppSession app, string user, DateTime at) => Post(app, user, "mark",
         new { hora = at.ToString("yyyyMMddHHmmss"), sentido = "In", inputs = new { incidencia = "0" }, geo = "" });
@@ -47,7 +43,7 @@ public class ManagerTests
         var counts = JObject.Parse(await Post(app, "elena", "dashboard", new { id_user = "5", asManager = true }, true))["resultado"];
         var screen = await LogInManager(app);
 
-        Assert.StartsWith("== MyTeamHomePage \"Elena Sanz\"", screen);
+        Assert.StartsWith("== MyTeamHomePage", screen);
         Assert.Equal(1, (int)counts["Working"]);
         foreach (var (caption, key) in new[] { ("Trabajando", "Working"), ("En la empresa", "Presential"), ("Teletrabajando", "RemoteWorking"),
                      ("Ausencias justificadas", "JustifiedAbsence"), ("Ausencias sin justificar", "NoJustifiedAbsence"), ("Próximas ausencias", "FutureAbsences") })
@@ -71,11 +67,11 @@ public class ManagerTests
         await app.Tap("HomePage");
 
         var screen = await app.Tap("myTeam");
-        Assert.StartsWith("== MyTeamHomePage \"Elena Sanz\"", screen);
+        Assert.StartsWith("== MyTeamHomePage", screen);
         Assert.Contains("Button \"‹\"", screen);
         Assert.DoesNotContain("Error: ", screen);
         Assert.DoesNotContain("MyTeamSettingsPage", screen);
-        Assert.StartsWith("== HomePage", await app.Do("back"));
+        Assert.StartsWith("== HomePage", await app.Tap("Button \"‹\""));
     }
 
     [Fact]
@@ -89,14 +85,14 @@ public class ManagerTests
 
         var screen = await app.Tap("Próximas ausencias");
         Assert.StartsWith("== WorkersPage \"Próximas ausencias\"", screen);
-        Assert.Contains("Luis Martín", screen);
-        Assert.DoesNotContain("Ana García", screen);
+        Assert.Contains("Martín, Luis", screen);
+        Assert.DoesNotContain("García, Ana", screen);
         await app.Do("back");
         screen = await app.Tap("Empleados");
         Assert.StartsWith("== WorkersPage \"Empleados\"", screen);
-        Assert.All(new[] { "Ana García", "Luis Martín", "Marta López", "Pablo Ruiz" }, name => Assert.Contains(name, screen));
+        Assert.All(new[] { "García, Ana", "Martín, Luis", "López, Marta", "Ruiz, Pablo" }, name => Assert.Contains(name, screen));
         screen = await app.Type("Buscar empleado", "garc");
-        Assert.DoesNotContain("Luis Martín", screen);
+        Assert.DoesNotContain("Martín, Luis", screen);
 
         screen = await app.Tap("Item");
         Assert.Contains("Label: Fichajes del día", screen);
@@ -122,13 +118,13 @@ public class ManagerTests
         Assert.Contains("Notificaciones pendientes: 3", await LogInManager(app));
         var screen = await app.Tap("Notificaciones");
         Assert.StartsWith("== WorkersRequestsPage \"Solicitudes pendientes\"", screen);
-        await app.Tap("Item \"Marta López\"");
+        await app.Tap("Item \"López, Marta\"");
         Assert.Contains("Planificación aceptada", await app.Tap("Aceptar"));
         screen = await app.Tap("Entendido");
-        Assert.DoesNotContain("Marta López", screen);
-        await app.Tap("Item \"Luis Martín\"");
+        Assert.DoesNotContain("López, Marta", screen);
+        await app.Tap("Item \"Martín, Luis\"");
         Assert.Contains("Planificación rechazada", await app.Tap("Rechazar"));
-        Assert.DoesNotContain("Luis Martín", await app.Tap("Entendido"));
+        Assert.DoesNotContain("Martín, Luis", await app.Tap("Entendido"));
 
         Assert.Contains("Notificaciones pendientes: 1", await app.Do("back"));
         Assert.Equal("A", await State(app, "marta", id));
@@ -141,7 +137,7 @@ public class ManagerTests
         await using var app = await AppSession.StartAsync();
         await LogInManager(app);
         await app.Tap("Notificaciones");
-        await app.Tap("Item \"Luis Martín\"");
+        await app.Tap("Item \"Martín, Luis\"");
         await Post(app, "elena", "requestChange", new { id_user = 2, session_user = 5, accion = "D", content = new { id = "101", tipo = "D" } }, true);
 
         var screen = await app.Tap("Aceptar");
@@ -167,7 +163,7 @@ public class ManagerTests
         await LogInManager(app);
         await app.Tap("Empleados");
         Assert.Contains("Label: Estado actual", await app.Tap("Item \"3\""));
-        Assert.DoesNotContain("Estado actual", await app.Tap("Tap \"Marta López\""));
+        Assert.DoesNotContain("Estado actual", await app.Tap("Tap \"López, Marta\""));
         Assert.Contains("Label: Estado actual", await app.Tap("Item \"3\""));
     }
 
@@ -175,20 +171,16 @@ public class ManagerTests
     public async Task The_team_requests_page_lists_by_the_chosen_period_and_tab()
     {
         await using var app = await AppSession.StartAsync();
-        var day = DateTime.Today.AddDays(-20).ToString("yyyyMMdd");
-        await Post(app, "marta", "requestChange", new
-        {
-            id_user = 3, accion = "C", content = new { tipo = "D", incidencia = "1", dias = new[] { new { inicio = day, fin = day } } }
-        });
         await LogInManager(app);
 
+        // Luis made his pending request two days ago and his accepted one ten days ago; Marta's is a missed clock.
         var screen = await app.Tap("Solicitudes");
         Assert.StartsWith("== WorkersRequestsPage \"Solicitudes\"", screen);
-        Assert.Contains("Item \"Luis Martín\"", screen);
-        Assert.DoesNotContain("Marta López", screen);
-        Assert.Contains("Item \"Marta López\"", await app.Pick("Periodo", "1"));
+        Assert.Single(Regex.Matches(screen, "Item \"Martín, Luis\""));
+        Assert.DoesNotContain("López, Marta", screen);
+        Assert.Equal(2, Regex.Matches(await app.Pick("Periodo", "1"), "Item \"Martín, Luis\"").Count);
         screen = await app.Tap("Planificaciones");
-        Assert.Contains("Item \"Marta López\"", screen);
-        Assert.DoesNotContain("Luis Martín", screen);
+        Assert.Contains("Item \"López, Marta\"", screen);
+        Assert.DoesNotContain("Martín, Luis", screen);
     }
 }

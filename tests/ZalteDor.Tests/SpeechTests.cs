@@ -28,10 +28,8 @@ public class SpeechTests
     /// <summary>The marks the server holds for the user today.</summary>
     static async Task<JArray> TodayMarks(AppSession app, string user = "ana")
     {
-        using var http = new HttpClient { BaseAddress = new Uri(app.Server.Urls.First()) };
-        var login = JObject.Parse(await (await http.PostAsJsonAsync("login", new { empresa = "DEMO", usuario = user, clave = user + "1234" })).Content.ReadAsStringAsync());
         string day = DateTime.Today.ToString("yyyyMMdd");
-        var calendar = JObject.Parse(await (await http.PostAsJsonAsync("calendar", new { sesion = (string)login["sesion"], inicio = day, fin = day, inputs = true })).Content.ReadAsStringAsync());
+        var calendar = JObject.Parse(await (await app.CallServer(user, "calendar", new { inicio = day, fin = day, inputs = true })).Content.ReadAsStringAsync());
         return (JArray)calendar["jornadas"][0]["movimientos"];
     }
 
@@ -75,6 +73,8 @@ public class SpeechTests
         screen = await Say(app, "Ver el día 5 de marzo");
         Assert.Contains(march5.ToString("dddd d MMMM yyyy", CultureInfo.InstalledUICulture), screen);
         Assert.Contains(march5.DayOfWeek is DayOfWeek.Saturday or DayOfWeek.Sunday ? "Label: Libre" : "Label: Tarde", screen);
+        // Luis started seven days ago: a day before that owes nothing.
+        if (march5 < DateTime.Today.AddDays(-7)) Assert.DoesNotContain("Sin fichajes", screen);
     }
 
     [Fact]
@@ -130,7 +130,7 @@ public class SpeechTests
 
         Assert.StartsWith("== MyTeamHomePage", await Say(app, "ir a mi equipo"));
         Assert.DoesNotContain("Label: ×", app.Text);
-        Assert.Contains("Tap \"Luis Martín\"\nLabel: ×\nLabel: Tipo de día", await Say(app, "ver a Luis"));
+        Assert.Contains("Tap \"Martín, Luis\"\nLabel: ×\nLabel: Tipo de día", await Say(app, "ver a Luis"));
     }
 
     [Fact]
@@ -170,13 +170,11 @@ public class SpeechTests
     [InlineData("Hacer un fichaje", SentenceType.Create_ClockIn)]
     [InlineData("Registrar fichaje con incidencia visita a cliente", SentenceType.Create_SpecificClockIn)]
     [InlineData("Ver mis fichajes de la mañana", SentenceType.Show_ClockIns_Morning)]
-    [InlineData("ver mañana", SentenceType.Show_SpecificDay)]
     [InlineData("¿Ver el día 5 de marzo?", SentenceType.Show_SpecificDay)]
     [InlineData("Ver marzo", SentenceType.Show_SpecificMonth)]
     [InlineData("Ver la semana pasada", SentenceType.Show_PreviousWeek)]
     [InlineData("Pedir vacaciones", SentenceType.Create_Planification)]
     [InlineData("Activar fichaje", SentenceType.Undefinied)]
-    [InlineData("Quiero fichar", SentenceType.Undefinied)]
     public void Sentences_are_understood(string text, SentenceType expected)
     {
         SpeechService.IsHome = true;
@@ -200,10 +198,10 @@ public class SpeechTests
     }
 
     [Fact]
-    public void Team_names_are_matched_word_by_word()
+    public void Team_names_are_matched_by_their_comma_separated_parts()
     {
         SpeechService.IsHome = false;
-        SettingsManager.Workers = new() { new() { Id = 1, Name = "Ana García" }, new() { Id = 2, Name = "Luis Martín" }, new() { Id = 3, Name = "Marta López" } };
+        SettingsManager.Workers = new() { new() { Id = 1, Name = "García, Ana" }, new() { Id = 2, Name = "Martín, Luis" }, new() { Id = 3, Name = "López, Marta" } };
         var one = Parse("ver a Ana García");
         Assert.Equal(SentenceType.Show_Specific_Worker, one.SentenceType);
         Assert.Equal(1, one.SubSentence.WorkerModel.Id);

@@ -28,16 +28,18 @@ public partial class ClockDescriptor : Grid
 
                 // Only "e" counts as clocking in, with a green sign-in arrow. Any other value
                 // shows the red sign-out arrow.
-                clockDescriptor.DirectionIcon.TextColor = clocking.sentido == "e" ? Color.FromRgba("#B5E1BE") : Color.FromRgba("#E88989");
-                clockDescriptor.DirectionIcon.Text = clocking.sentido == "e" ? "\uF090" : "\uF08B";
+                clockDescriptor.DirectionIcon.TextColor = clocking.sentido.Equals("e") ? Color.FromRgba("#B5E1BE") : Color.FromRgba("#E88989");
+                clockDescriptor.DirectionIcon.Text = clocking.sentido.Equals("e") ? "\uF090" : "\uF08B";
 
-                // hora is yyyyMMddHHmmss, e.g. "20240315083000" shows as "08:30"; any other shape
-                // shows "00:00" rather than throwing inside the property-changed callback.
-                clockDescriptor.LastClockDate.Text = clocking.hora.ToDateTime().ToString("HH:mm");
+                // The hora value must be exactly 14 digits in yyyyMMddHHmmss form; any other shape
+                // throws a FormatException inside the property-changed callback. For example,
+                // "20240315083000" shows as "08:30".
+                var date = DateTime.ParseExact(clocking.hora, "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
+                clockDescriptor.LastClockDate.Text = date.ToString("HH:mm");
 
-                clockDescriptor.LastClockIncidenceColor.TextColor = clocking.inputs?.incidencia.ToInputColor();
+                clockDescriptor.LastClockIncidenceColor.TextColor = clocking.inputs.incidencia.ToInputColor();
 
-                clockDescriptor.LastClockIncidenceText.Text = clocking.inputs?.incidencia.ToInputName();
+                clockDescriptor.LastClockIncidenceText.Text = clocking.inputs.incidencia.ToInputName();
             }
         }
     }

@@ -47,9 +47,9 @@ public partial class ChangePasswordPage : BasePageNoVm
 
             var response = await networkService.Get<ChangePasswordResponse, Dictionary<string, string>>(dic, Endpoints.chpwd, false);
 
-            if (response == null || !string.IsNullOrEmpty(response.msg))
+            if (!string.IsNullOrEmpty(response?.msg))
             {
-                ShowMessage(response?.msg ?? ChangePassText.Error_GenericError);
+                ShowMessage(response.msg);
                 return;
             }
 

@@ -41,8 +41,18 @@ public partial class HomePage : BasePage<HomeViewModel>
         base.OnAppearing();
 
         ((ITabBarView)Shell.Current).SetTabBarVisibility(true);
+        // Yesterday's anomalies go to the banner once the view model has found them.
+        ViewModel.PropertyChanged -= ShowAnomalies;
+        ViewModel.PropertyChanged += ShowAnomalies;
+        ShowAnomalies(ViewModel, new(nameof(HomeViewModel.HasAnomalies)));
         SpeechService.Set(this);
         SetFastClock(Preferences.Get(Settings.FastClockEnabled, false));
+    }
+
+    void ShowAnomalies(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+    {
+        if (e.PropertyName == nameof(HomeViewModel.HasAnomalies) && ViewModel.HasAnomalies)
+            AnomaliesView.Anomalies = ViewModel.YesterdayAnomalies;
     }
 
     protected override bool OnBackButtonPressed()

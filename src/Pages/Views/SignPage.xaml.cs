@@ -59,9 +59,8 @@ public partial class SignPage : BasePageNoVm
         
 
 
-        // Stops a second tap from starting another save while one is still running; an empty
-        // drawing is not saved.
-        if(IsLoading || lines.Count == 0) 
+        // Stops a second tap from starting another save while one is still running.
+        if(IsLoading) 
         { 
             return; 
         }
@@ -74,12 +73,12 @@ public partial class SignPage : BasePageNoVm
 
             // Renders only the strokes kept in lines, onto a 300x300 image with a white
             // background, so strokes removed by the clear button are not included.
-            using var sign = await DrawingView.GetImageStream(lines, new Microsoft.Maui.Graphics.Size(300, 300), Colors.White);
+            var sign = await DrawingView.GetImageStream(lines, new Microsoft.Maui.Graphics.Size(300, 300), Colors.White);
 
             await SaveSignatureAsync(sign);
 
             await Navigation.PopAsync(false);
-            BaseContentPage.ShowMessage(HomeText.SignPageSucces);
+
 
         }
         catch 
@@ -117,9 +116,7 @@ public partial class SignPage : BasePageNoVm
 
     private void ShowEditMode(Stream sign)
     {
-        // The bytes are kept so each load of the image reads a fresh stream.
-        var bytes = sign.ToByteArray();
-        CurrentSignImage.Source = ImageSource.FromStream(()=> new MemoryStream(bytes));
+        CurrentSignImage.Source = ImageSource.FromStream(()=> sign);
         CurrentSignImage.IsVisible = true;
         CurrentSignImage.IsEnabled = true;
 
@@ -138,7 +135,8 @@ public partial class SignPage : BasePageNoVm
 
     public async Task SaveSignatureAsync(Stream sign)
     {
-        byte[] data = sign.ToByteArray();
+        byte[] data = new byte[sign.Length];
+        await sign.ReadAsync(data);
 
         string user64 = Convert.ToBase64String(data);
 

@@ -609,7 +609,7 @@ namespace ZalteDor.Services.Speech
                                 date = new DateTime(DateTime.Now.Year, DateTime.Now.Month, last);
                             }
                             else
-                                date = sentence.SubSentence.IsValid ? sentence.SubSentence.GetDate() : DateTime.Today;
+                                date = sentence.SubSentence.GetDate();
 
                             // The day is passed to the calendar service as a yyyyMMdd string. For
                             // 5 March 2024 that is "20240305".

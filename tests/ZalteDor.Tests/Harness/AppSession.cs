@@ -1,6 +1,8 @@
 // Test harness: each test boots the app as the phone does (stubs/Android's start, so the app's own MauiProgram) on a fresh
 // phone data folder, with the server replacement in-process on a free 127.0.0.1 port, and drives it through the phone's screen.
 using System.Reflection;
+using System.Text;
+using Newtonsoft.Json.Linq;
 using System.Runtime.Loader;
 using AndroidHost;
 using Microsoft.AspNetCore.Builder;
@@ -73,6 +75,17 @@ public sealed class AppSession : IAsyncDisposable
         return await Type("Password", password ?? user + "1234");
     }
 
+    /// <summary>Posts to the in-process server as a seed user of DEMO, with a login of its own whose session goes in the body.</summary>
+    public async Task<HttpResponseMessage> CallServer(string user, string endpoint, object body, bool manager = false)
+    {
+        using var http = new HttpClient { BaseAddress = new Uri(Server.Url() + "/") };
+        Task<HttpResponseMessage> Post(string path, JObject json) => http.PostAsync(path, new StringContent(json.ToString(), Encoding.UTF8, "application/json"));
+        var login = JObject.Parse(await (await Post("login", JObject.FromObject(new { empresa = "DEMO", usuario = user, clave = user + "1234", options = new { manager } }))).Content.ReadAsStringAsync());
+        var json = JObject.FromObject(body);
+        json["sesion"] = login["sesion"];
+        return await Post(endpoint, json);
+    }
+
     public async ValueTask DisposeAsync()
     {
         await Phone.Quit();
@@ -81,10 +94,11 @@ public sealed class AppSession : IAsyncDisposable
         try { Directory.Delete(DataFolder, true); } catch (IOException) { }
     }
 
-    /// <summary>The assemblies whose static state is the app's (the app, its local store's mapping cache), loaded anew as in a new process.</summary>
+    /// <summary>The assemblies whose static state is the app's (the app, its local store's mapping cache, the PDF library's
+    /// font resolver), loaded anew as in a new process.</summary>
     sealed class NewProcess() : AssemblyLoadContext(null)
     {
         protected override Assembly Load(AssemblyName name) =>
-            name.Name is "ZalteDor" or "SQLite-net" ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
+            name.Name is "ZalteDor" or "SQLite-net" || name.Name.StartsWith("PdfSharpCore") || name.Name.StartsWith("MigraDocCore") ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
     }
 }

@@ -20,8 +20,8 @@ public partial class AnomaliesBorderView : ContentView
 
     /// <summary>
     /// Runs only when a non-null List&lt;string&gt; is assigned; a null value leaves the banner
-    /// unchanged. The mode is OneTime, so Home binds it OneWay; each assignment replaces the rows
-    /// (the title stays first) and an empty list hides the banner.
+    /// unchanged. The mode is OneTime, so a binding sets the value once, and each assignment
+    /// appends rows without removing earlier ones.
     /// </summary>
     private static async void OnAnomaliesChanged(BindableObject bindable, object oldValue, object newValue)
     {
@@ -30,11 +30,6 @@ public partial class AnomaliesBorderView : ContentView
             var content = bindable as AnomaliesBorderView;
             if (content is not null)
             {
-                while (content.AnomaliesStack.Children.Count > 1)
-                    content.AnomaliesStack.Children.RemoveAt(1);
-                if (anomaliesList.Count == 0)
-                    content.IsVisible = false;
-
                 foreach (string anomaly in anomaliesList)
                 {
                     var stackLayout = new HorizontalStackLayout

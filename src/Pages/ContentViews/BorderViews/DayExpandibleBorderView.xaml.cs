@@ -31,9 +31,9 @@ public partial class DayExpandibleBorderView : ContentView
         if (bindable is not DayExpandibleBorderView view) return;
 
         view.DayNumber.Text = dayModel.DateTime.Day.ToString();
-        view.DayNumberBorder.BackgroundColor = dayModel.Shift?.color.ToIntColor() ?? Colors.Gray;
+        view.DayNumberBorder.BackgroundColor = dayModel.Shift.color.ToIntColor();
         view.DataLabel.Text = dayModel.DateTime.ToString("dddd", System.Globalization.CultureInfo.CurrentCulture);
-        view.DayTypeLabel.Text = dayModel.Shift?.texto;
+        view.DayTypeLabel.Text = dayModel.Shift.texto;
 
         if (dayModel.HasAnomalies)
         {

@@ -32,7 +32,7 @@ namespace ZalteDor.Pages.ContentViews.BorderViews;
 
 public partial class SpeechBorderView : ContentView
 {
-    private double _originalY = 1200;
+    private double _originalY;
 
     private TaskCompletionSource<bool> _taskCompletionSource;
 

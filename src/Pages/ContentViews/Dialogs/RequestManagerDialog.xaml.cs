@@ -55,7 +55,11 @@ public partial class RequestManagerDialog : ContentView
         }
     }
 
-    public static readonly BindableProperty PlanificationProperty = BindableProperty.Create(nameof(Planification), typeof(Planification), typeof(RequestManagerDialog), null, propertyChanged: OnPlanificationChanged);
+    /// <summary>
+    /// The registered name differs from the CLR property name, so a binding or style setter that
+    /// targets "Planification" by name may not find this property.
+    /// </summary>
+    public static readonly BindableProperty PlanificationProperty = BindableProperty.Create("PlanificationRequest", typeof(Planification), typeof(RequestManagerDialog), null, propertyChanged: OnPlanificationChanged);
     public Planification Planification
     {
         get => (Planification)GetValue(PlanificationProperty);

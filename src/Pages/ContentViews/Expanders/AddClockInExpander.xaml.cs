@@ -189,7 +189,7 @@ public partial class AddClockInExpander : ContentView
         await this.BackgroundColorTo(Colors.Transparent, length: 100);
         await Task.Delay(25);
         await this.TranslateTo(0, 1200, 200);
-        IsVisible = false;
+        IsVisible = true;
     }
 
     private async Task SetClocks(DayModel day)

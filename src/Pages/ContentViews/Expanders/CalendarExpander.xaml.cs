@@ -37,8 +37,8 @@ public partial class CalendarExpander : ContentView
 
             content.DateLabel.Text = model.Date;
             // Shift.color is a packed integer that ToIntColor turns into the dot's colour.
-            content.DayColorLabel.TextColor = NumberExtensions.ToIntColor(model.Shift?.color ?? 0);
-            content.DayTypeLabel.Text = model.Shift?.texto;
+            content.DayColorLabel.TextColor = NumberExtensions.ToIntColor(model.Shift.color);
+            content.DayTypeLabel.Text = model.Shift.texto;
 
             if (model.HasClockings)
             {

@@ -131,7 +131,7 @@ public partial class ChangeDayExpander : ContentView
             return;
 
         DayDateText.Text = day.Date;
-        IconLabel.TextColor = dayModel.Shift?.id.ToShiftColor();
-        TypeDayLabel.Text = dayModel.Shift?.texto;
+        IconLabel.TextColor = dayModel.Shift.id.ToShiftColor();
+        TypeDayLabel.Text = dayModel.Shift.texto;
     }
 }

@@ -182,7 +182,6 @@ public partial class RequestManagerExpander : ContentView
 		// Hour rows are added, not replaced, in SetHoursIncidence, so they must be cleared here or
 		// they pile up across requests.
 		HourStackLayout.Children.Clear();
-		DocumentsTitle.IsVisible = false;
 		DocumentsCollection.IsVisible = false;
 	}
 

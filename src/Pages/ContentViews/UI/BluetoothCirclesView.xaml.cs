@@ -14,7 +14,6 @@ public partial class BluetoothCirclesView
     private readonly Stopwatch stopWatch;
     private float timeSpan;
     private readonly SKPaint paint;
-    private bool animating;
 
     public bool IsActive
     {
@@ -34,10 +33,7 @@ public partial class BluetoothCirclesView
     {
         if (bindable is BluetoothCirclesView ctrl)
             if ((bool)newValue)
-            {
                 ctrl.CanvasView.FadeTo(1,300);
-                ctrl.StartHalos();
-            }
             else
                 ctrl.CanvasView.FadeTo(0,300);
 
@@ -65,13 +61,6 @@ public partial class BluetoothCirclesView
         CanvasView.PaintSurface += OnCanvasViewPaintSurface;
 
         stopWatch.Start();
-    }
-
-    // The halos are redrawn at 30 fps while the view is active; the timer ends when it goes inactive.
-    private void StartHalos()
-    {
-        if (animating) return;
-        animating = true;
         Dispatcher.StartTimer(TimeSpan.FromMilliseconds(1000 / 30), () =>
         {
             // Once the phase reaches 0.99, that tick skips the redraw and resets it to 0.5; the
@@ -87,7 +76,7 @@ public partial class BluetoothCirclesView
                 timeSpan = 0.5f;
             }
 
-            return animating = IsActive;
+            return true;
         });
     }
  

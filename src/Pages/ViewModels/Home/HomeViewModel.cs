@@ -132,8 +132,7 @@ namespace ZalteDor.Pages.ViewModels.Home
                     await Task.Delay(100);
                 }
                 // Schedule and day view load in parallel. The week chart follows because it makes
-                // seven sequential requests. A start-up preload arriving late would be stale here.
-                Settings.Init_FirstDayValue = null;
+                // seven sequential requests.
                 await Task.WhenAll(
                       SetCurrentPlanification(),
                       LoadDayView()
@@ -202,10 +201,11 @@ namespace ZalteDor.Pages.ViewModels.Home
             var clocks = response?.movimientos;
 
 
-            // Bound state is set here, on the caller's (UI) thread.
-            SetGraph(values);
-            SetLastClock(clocks);
-            SetDayValues(values);
+            // These run fire-and-forget, so LoadDayView and its callers finish before the graph,
+            // last clock and counters are set.
+            _ = Task.Run(() => SetGraph(values));
+            _ = Task.Run(() => SetLastClock(clocks));
+            _ = Task.Run(() => SetDayValues(values));
             Settings.Init_FirstDayValue = null;
         }
 
@@ -363,16 +363,15 @@ namespace ZalteDor.Pages.ViewModels.Home
                 var justified = new List<int>();
                 var noJustified = new List<int>();
 
-                // A day that did not answer counts as a day without values.
-                foreach (var valores in responses.Select(x => x?.valores ?? new List<Value>()))
+                foreach (var response in responses)
                 {
-                    productivesIn.Add(valores.Find(x => x.id == "S.Min.Productivas_en_el_centro")?.valor.ToMinutes() ?? 0);
-                    productivesOut.Add(valores.Find(x => x.id == "S.Min.Productivas_fuera_del_centro")?.valor.ToMinutes() ?? 0);
-                    noProductives.Add(valores.Find(x => x.id == "S.Min.No_productivas")?.valor.ToMinutes() ?? 0);
-                    justified.Add(valores.Find(x => x.id == "S.Min.Ausencias_justificadas")?.valor.ToMinutes() ?? 0);
-                    noJustified.Add(valores.Find(x => x.id == "S.Min.Ausencias_no_justificadas")?.valor.ToMinutes() ?? 0);
+                    productivesIn.Add(response.valores.Find(x => x.id == "S.Min.Productivas_en_el_centro")?.valor.ToMinutes() ?? 0);
+                    productivesOut.Add(response.valores.Find(x => x.id == "S.Min.Productivas_fuera_del_centro")?.valor.ToMinutes() ?? 0);
+                    noProductives.Add(response.valores.Find(x => x.id == "S.Min.No_productivas")?.valor.ToMinutes() ?? 0);
+                    justified.Add(response.valores.Find(x => x.id == "S.Min.Ausencias_justificadas")?.valor.ToMinutes() ?? 0);
+                    noJustified.Add(response.valores.Find(x => x.id == "S.Min.Ausencias_no_justificadas")?.valor.ToMinutes() ?? 0);
 
-                    var h = valores.Find(x => x.id == "S.Min.Jornada_teorica")?.valor.ToMinutes() ?? 0;
+                    var h = response.valores.Find(x => x.id == "S.Min.Jornada_teorica")?.valor.ToMinutes() ?? 0;
                     if (h > maxValue) maxValue = h;
                 }
 
@@ -425,16 +424,21 @@ namespace ZalteDor.Pages.ViewModels.Home
             return response;
         }
 
-        [ObservableProperty]
-        private List<string> yesterdayAnomalies = new();
+        public List<string> YesterdayAnomalies = new();
 
         private void CheckYesterdayAnomalies(List<ValueResponse> valueResponses)
         {
             // Matching on day of month alone is enough here: the seven requested dates are
-            // consecutive, so no two share a day number. Each check replaces the previous list.
-            var yesterday = valueResponses.Find(x => x?.fecha?.ToDate().Day == DateTime.Today.AddDays(-1).Day);
-            YesterdayAnomalies = yesterday?.anomalias?.ToList() ?? new();
-            HasAnomalies = YesterdayAnomalies.Count > 0;
+            // consecutive, so no two share a day number.
+            var yesterday = valueResponses.Find(x => x.fecha.ToDate().Day == DateTime.Today.AddDays(-1).Day);
+            if (yesterday is not null && yesterday.anomalias is not null && yesterday.anomalias.Count > 0)
+            {
+                foreach (var anomaly in yesterday.anomalias)
+                {
+                    YesterdayAnomalies.Add(anomaly);
+                }
+                HasAnomalies = true;
+            }
         }
 
         #endregion

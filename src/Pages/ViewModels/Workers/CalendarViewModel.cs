@@ -217,11 +217,9 @@ public partial class CalendarViewModel : BaseViewModel
     /// </summary>
     private void ApplyFiltersToDays()
     {
-        // The filter view sets its values before any month is loaded.
-        if (CurrentMonth is null) return;
-
         try
         {
+            // Throws if CurrentMonth is still null; the message is shown by the catch block.
             foreach (var day in CurrentMonth.Days)
             {
                 // Resets each day before filtering so days dropped by an earlier filter come back.
@@ -231,7 +229,7 @@ public partial class CalendarViewModel : BaseViewModel
                 {
                     if (Shift != null)
                     {
-                        day.IsEnabled = day.Shift?.id == Shift.id;
+                        day.IsEnabled = day.Shift.id == Shift.id;
                     }
 
                     if (Input != null)
@@ -240,7 +238,7 @@ public partial class CalendarViewModel : BaseViewModel
 
                         foreach (var clock in day.Clockings)
                         {
-                            if (clock.inputs?.incidencia == Input.id)
+                            if (clock.inputs.incidencia == Input.id)
                             {
                                 thereIsClocking = true;
                             }
@@ -254,6 +252,10 @@ public partial class CalendarViewModel : BaseViewModel
         catch (Exception ex)
         {
             BaseContentPage.ShowMessage(ex.Message);
+        }
+        finally
+        {
+            Page.StopLoading();
         }
     }
 

@@ -46,12 +46,12 @@ public partial class DocumentsViewModel : BaseViewModel
     public ICommand FlipCommand { get; set; }
 
     [ObservableProperty] string buttonImageSource;
-    [ObservableProperty] string navigationPath = Documents.Title;
+    [ObservableProperty] string navigationPath = "Documents";
 
     bool isGridView;
 
     readonly List<string> parentsId = ["-1"];
-    readonly List<string> parentsName = [Documents.Title];
+    readonly List<string> parentsName = ["Documents"];
     readonly byte[] documentData;
 
     List<DocumentContent> completeList = new();
@@ -215,11 +215,6 @@ public partial class DocumentsViewModel : BaseViewModel
 
     async Task Navigate(View view)
     {
-        // A second tap while a file is downloading or opening is dropped.
-        if (IsBusy)
-            return;
-
-        IsBusy = true;
         await view.TapEffect("#F0F0F0", false);
         
         try
@@ -267,10 +262,6 @@ public partial class DocumentsViewModel : BaseViewModel
         {
             BaseContentPage.ShowMessage(ex.Message);
         }
-        finally
-        {
-            IsBusy = false;
-        }
     }
 
     public async Task NavigateBack()
@@ -282,17 +273,22 @@ public partial class DocumentsViewModel : BaseViewModel
         
         isNavigatedBack = true;
         
-        // Only the root entry left on the stack means back from the root leaves the page instead of
-        // popping the stack.
-        if (parentsId.Count == 1)
+        // NavigationPath equals "Documents" only while parentsName holds just the root entry. That
+        // means back from the root leaves the page instead of popping the stack.
+        if (NavigationPath == "Documents")
         {
             await Shell.Current.GoToAsync("//HomePage", false);
             isNavigatedBack = false;
         }
         else
         {
-            parentsId.RemoveAt(parentsId.Count - 1);
-            parentsName.RemoveAt(parentsName.Count - 1);
+            var lastParent = parentsId.LastOrDefault();
+            if (!string.IsNullOrEmpty(lastParent))
+                parentsId.Remove(lastParent);
+
+            var lastName = parentsName.LastOrDefault();
+            if (!string.IsNullOrEmpty(lastName))
+                parentsName.Remove(lastName);
             
             RefreshView();
 

@@ -87,24 +87,29 @@ public partial class MyTeamHomePage
     /// </summary>
     private async Task GetWhoIsIn()
     {
-        if (isLoading)
-            return;
-
-        isLoading = true;
         try
         {
+            if (isLoading)
+                return;
+            
+            isLoading = true;
             StartLoading(MyTeamTexts.Loading_WhoIsIn);
             var response = await ServicesHelpers.GetService<INetworkService>().Get<DashboardResponse, IdUserRequest>(
                 new IdUserRequest(Settings.User.Id_User, true), Endpoints.dashboard);
 
-            if (response?.resultado != null)
+            if (response != null)
             {
                 Dashboard = response.resultado;
                 OnPropertyChanged(nameof(Dashboard));
                 RefreshText.Text = $"{MyTeamTexts.Home_RefreshLabel} {DateTime.Now:HH:mm}";
             }
 
-            await LoadPendingPlanifications();
+            // The pending requests, as the pending page lists them.
+            var pending = await ServicesHelpers.GetService<IPlanificationService>().GetPlanifications(DateTime.Now.AddYears(-1),
+                PlanFilterRequest.Pending, PlanType.All, PlanUserType.Manager, 1);
+            SettingsManager.PendingPlanifications = pending.Count;
+            PendingPlanificationLabel.Text = $"{MyTeamTexts.Home_PendingNotifications}: {pending.Count}";
+            PendingPlanificationBorder.IsVisible = pending.Count > 0;
         }
         catch (Exception ex)
         {
@@ -117,22 +122,6 @@ public partial class MyTeamHomePage
         }
     }
     
-    private async Task LoadPendingPlanifications()
-    {
-        try
-        {
-            var pending = await ServicesHelpers.GetService<IPlanificationService>().GetPlanifications(DateTime.Now.AddYears(-1),
-                PlanFilterRequest.Pending, PlanType.All, PlanUserType.Manager, 2);
-            SettingsManager.PendingPlanifications = pending?.Count ?? 0;
-        }
-        catch (Exception ex)
-        {
-            ShowMessage(ex.Message);
-        }
-        PendingPlanificationLabel.Text = $"{MyTeamTexts.Home_PendingNotifications}: {SettingsManager.PendingPlanifications}";
-        PendingPlanificationBorder.IsVisible = SettingsManager.PendingPlanifications > 0;
-    }
-
     public async void CloseApp()
     {
         if (DeviceInfo.Platform == DevicePlatform.iOS)
@@ -201,17 +190,13 @@ public partial class MyTeamHomePage
         SpeechService.Set(this);
         
         HasBackButton = SettingsManager.IsManagerSimpleAccess;
-        PageTitle = Settings.User.Name;
-
-        // After another manager session everything is reloaded; after an answered request only the
-        // pending count.
-        if (SettingsManager.UserHasDoLogoutManager)
+        
+        if (SettingsManager.NeedRefreshPendingPlanification || SettingsManager.UserHasDoLogoutManager)
+        {
+            SettingsManager.NeedRefreshPendingPlanification = false;
+            SettingsManager.UserHasDoLogoutManager = false;
             hasRefresh = false;
-        else if (SettingsManager.NeedRefreshPendingPlanification && hasRefresh)
-            await LoadPendingPlanifications();
-
-        SettingsManager.NeedRefreshPendingPlanification = false;
-        SettingsManager.UserHasDoLogoutManager = false;
+        }
         
         await MainGrid.ShowMainView();
         
@@ -235,11 +220,7 @@ public partial class MyTeamHomePage
 
     protected override bool OnBackButtonPressed()
     {
-        // In simple access back returns to the worker's home, as the title's back button does.
-        if (SettingsManager.IsManagerSimpleAccess)
-            Shell.Current.GoToAsync("//HomePage", false);
-        else
-            CloseApp();
+        CloseApp();
         return true;
     }
     

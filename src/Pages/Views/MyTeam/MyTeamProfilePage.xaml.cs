@@ -21,7 +21,8 @@ public partial class MyTeamProfilePage
 
         this.Name.Text = user.Name;
         this.HostLabel.Text = user.Host;
-        this.NameInitial.Text = string.IsNullOrEmpty(user.Name) ? string.Empty : user.Name[..1];
+        // An empty name throws here.
+        this.NameInitial.Text = user.Name[0].ToString();
     }
     protected override async void OnAppearing()
     {

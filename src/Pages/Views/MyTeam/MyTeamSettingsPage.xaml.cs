@@ -59,7 +59,6 @@ public partial class MyTeamSettingsPage : BasePageNoVm
         // The cleared collections and refresh flags must be set before the jump to login, so the
         // next session starts from empty data.
         SettingsManager.UserHasDoLogoutManager = true;
-        Preferences.Set("HasManagerDoLogin", false);
         SettingsManager.ManagerInputs.Clear();
         SettingsManager.ManagerCounters.Clear();
         SettingsManager.ManagerShifts.Clear();

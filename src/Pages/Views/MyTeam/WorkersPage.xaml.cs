@@ -47,7 +47,7 @@ public partial class WorkersPage
     void RefreshView_Refreshing(object sender, EventArgs e)
     {
         (sender as RefreshView).IsRefreshing = false;
-        Refresh(true);
+        Refresh();
     }
 
     void WorkersFilterEntry_TextChanged(object sender, TextChangedEventArgs e)
@@ -68,7 +68,7 @@ public partial class WorkersPage
 
     #region Methods
 
-    async void Refresh(bool fromServer = false)
+    async void Refresh()
     {
         // Guards against overlapping loads from pull-to-refresh and OnAppearing, which would both
         // clear and refill fullWorkersList.
@@ -83,8 +83,8 @@ public partial class WorkersPage
             StartLoading(MyTeamTexts.Loading_Workers);
 
             // The cached SettingsManager.Workers list is used only for the "All" filter when it is
-            // non-empty and no pull-to-refresh asked for the server. Every other filter goes to the server.
-            if (fromServer || SettingsManager.Workers.Count == 0 || filterWorker != "All")
+            // non-empty. Every other filter, or an empty cache, goes to the server.
+            if (SettingsManager.Workers.Count == 0 || filterWorker != "All")
             {
                 WorkerResponse response = await networkService!.Get<WorkerResponse, WorkerRequest>(new()
                 {
@@ -131,7 +131,7 @@ public partial class WorkersPage
     {
         // Recomputes from the full list on every keystroke. An empty search text matches every
         // name, so clearing the entry restores all rows.
-        WorkersCollection.ItemsSource = fullWorkersList.Where(x => (x.Name ?? "").Contains(workerName, StringComparison.CurrentCultureIgnoreCase));
+        WorkersCollection.ItemsSource = fullWorkersList.Where(x => x.Name.Contains(workerName, StringComparison.CurrentCultureIgnoreCase));
     }
 
     public void ResetWorker()

@@ -21,7 +21,7 @@ public partial class WorkersRequestsPage : BasePageNoVm
     bool isSolicitation;
     DateTime currentDate;
     Planification selectedPlanification;
-    List<Planification> fullList = [];
+    List<Planification> fullList;
     string workerName = string.Empty;
 
     public WorkersRequestsPage()
@@ -139,9 +139,12 @@ public partial class WorkersRequestsPage : BasePageNoVm
             var filter = isPendingPage ? PlanFilterRequest.Pending : PlanFilterRequest.Managed;
             var planType = PlanType.All;
             var userType = PlanUserType.Manager;
-            // Both pages look two years on from their start, so requests for coming days are listed.
+            // The pending page sends action type 1 and the managed page sends 2, alongside the
+            // matching filter.
+            var actionType = isPendingPage ? 1 : 2;
+
             fullList = await planificationService.GetPlanifications(currentDate, filter, planType,
-                                                                    userType, 2);
+                                                                    userType, actionType);
             
             Filter();
         }

@@ -97,10 +97,7 @@ public partial class AddClockInPage : BasePageNoVm
         if (selected == null || !selected.IsDayOfThisMonth)
             return;
 
-        // Cleared so that the same day, picked again after closing the expander, opens it again.
-        Expander.Day = null;
         Expander.Day = selected;
-        CalendarDays.SelectedItem = null;
     }
 
     #endregion

@@ -92,7 +92,7 @@ public partial class ChangeTypeOfDayPage : BasePageNoVm
 		if (IsLoading)
 			return;
 
-		IsLoading = true;
+		IsLoading = false;
 
 		try
 		{

@@ -70,7 +70,7 @@ public partial class ClockInPage : BasePageNoVm
 
             if (input == null)
             {
-                ShowMessage(AddClockIn.Error_NoSelectedIncidence);
+                ShowMessage("Need select an Input for ClockIn");
                 return;
             }
 
@@ -109,12 +109,12 @@ public partial class ClockInPage : BasePageNoVm
     }
 
     /// <summary>
-    /// Runs on a System.Timers thread pool thread, so Refresh, which touches the page, is sent to
-    /// the main thread every 30 seconds.
+    /// Runs on a System.Timers thread pool thread, not the UI thread, so Refresh and everything it
+    /// touches can run off the main thread every 30 seconds.
     /// </summary>
     private void TimerElapsed(object? sender, ElapsedEventArgs e)
     {
-        MainThread.BeginInvokeOnMainThread(Refresh);
+        Refresh();
     }
 
     private void InputSelected(object? sender, EventArgs e)
@@ -137,13 +137,11 @@ public partial class ClockInPage : BasePageNoVm
         // Preselects the incidence with id "0"; if there is none, input stays null until the
         // worker picks one, and Send refuses to go on.
         input = inputs.Find(x => x.id == "0");
-        InputPicker.SelectedItem = input;
 
         action = "Auto";
         if (Settings.User.HasInOut)
         {
             ActionsPicker.ItemsSource = new List<string> { "In", "Out", "Auto" };
-            ActionsPicker.SelectedItem = action;
             ActionsPicker.IsVisible   = true;
             ActionsLabel.IsVisible    = true;
         }
@@ -225,14 +223,9 @@ public partial class ClockInPage : BasePageNoVm
             .Get<string, ClockRequest>(mark, Endpoints.mark, true);
 
         // An empty response shows no dialog and leaves UserHasDoClock unset, but the flags after
-        // the send call are still raised. A send that timed out turned emergency mode on: the mark
-        // is kept on the phone.
+        // the send call are still raised.
         if (string.IsNullOrEmpty(response))
-        {
-            if (LocalService.IsEmergencyMode)
-                await SendEmergencyMode(mark);
             return;
-        }
 
         ShowDialogUser(true, response);
         Settings.UserHasDoClock = true;

@@ -193,15 +193,21 @@ public partial class ClocksPage : BasePageNoVm
         if (userId != 0)
             Settings.CurrentUserId = userId;
 
-        // The flag forces a reload after a clock or a logout, even when the page was already
-        // loaded, and makes the week cached at start-up stale; it is cleared so that it triggers
-        // only once.
-        if (!isLoaded || Settings.UserHasDoLogoutClocks)
+        // After a clock or a logout the week cached at start-up is stale.
+        loaded |= Settings.UserHasDoLogoutClocks;
+
+        if (!isLoaded)
         {
             isLoaded = true;
-            loaded |= Settings.UserHasDoLogoutClocks;
-            Settings.UserHasDoLogoutClocks = false;
             Refresh();
+        }
+
+        // This forces a reload after a logout, even when the page was already loaded. The flag is
+        // then cleared so that it triggers only once.
+        if (Settings.UserHasDoLogoutClocks)
+        {
+            Refresh();
+            Settings.UserHasDoLogoutClocks = false;
         }
 
         await Main.ShowMainView();

@@ -125,7 +125,6 @@ public partial class QrCodeCardPage : BasePageNoVm
             // Refresh QR Code
             BarcodeGenerator.Value = QrCodeService.GenerateQrCode();
         }
-        loaded = false;
     }
 
     /// <summary>
@@ -163,7 +162,6 @@ public partial class QrCodeCardPage : BasePageNoVm
     protected override void OnDisappearing()
     {
         base.OnDisappearing();
-        isPageFocused = false;
 
         GridMain.IsVisible = false;
         GridMain.Opacity = 0;

@@ -224,7 +224,6 @@ public partial class VirtualCardPage : BasePageNoVm
     {
         base.OnDisappearing();
         PickerSelection.IsEnabled = false;
-        BluetoothCircle.IsActive = false;
         Main.IsVisible = false;
         Main.Opacity = 0;
 

@@ -32,5 +32,7 @@ public enum Subject
     Month9,
     Month10,
     Month11,
-    Month12
+    Month12,
+    January = Month1,
+    December = Month12
 }

@@ -59,8 +59,8 @@ namespace ZalteDor.Services.Speech.Helpers
         }
 
         /// <summary>
-        /// Returns the workers for which any spoken word scores above 80 against any word of the
-        /// name; the result is empty, never null, when none match.
+        /// Returns the workers for which any spoken word scores above 80 against any
+        /// comma-separated part of the name; the result is empty, never null, when none match.
         /// </summary>
         public static List<WorkerModel>? IsSimilar(string[] words, List<WorkerModel> workers)
         {
@@ -68,21 +68,21 @@ namespace ZalteDor.Services.Speech.Helpers
             bool inside = false;
             foreach (WorkerModel workerModel in workers)
             {
-                string[] workerPreSplit = workerModel.Name.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] workerPreSplit = workerModel.Name.Split(",");
                 inside = false;
                 foreach (string word in words)
                 {
                     if (!inside)
                     {
-                        // The inside flag skips the remaining words and parts once a match is
-                        // found, so a worker is added once.
+                        // The inside flag only skips the remaining words once a match is found;
+                        // further parts of the same name are still checked, so one word matching
+                        // two parts adds the worker twice.
                         foreach (string split in workerPreSplit)
                         {
                             if (Fuzz.Ratio(word.ToLower(), split.ToLower()) > 80)
                             {
                                 workersSimilar.Add(workerModel);
                                 inside = true;
-                                break;
                             }
                         }
                     }

@@ -50,8 +50,8 @@ namespace ZalteDor.Services.Speech.Models
                     else if (Subject == Subject.MyTeam) SentenceType = SentenceType.Navigate_MyTeam;
                     else if (Subject == Subject.Workers) SentenceType = SentenceType.Navigate_Workers;
                     else if (Subject == Subject.Week) SentenceType = SentenceType.Show_Week;
-                    else if (Subject >= Subject.Month1 && Subject <= Subject.Month12) SentenceType = SentenceType.Show_SpecificMonth;
-                    // This range test relies on Month1 through Month12 being declared
+                    else if (Subject >= Subject.January && Subject <= Subject.December) SentenceType = SentenceType.Show_SpecificMonth;
+                    // This range test relies on January through December being declared
                     // consecutively in the Subject enum; reordering those members changes which
                     // subjects count as months.
                     break;
@@ -73,7 +73,7 @@ namespace ZalteDor.Services.Speech.Models
                     else if (Subject == Subject.MyTeam) SentenceType = SentenceType.Navigate_MyTeam;
                     else if (Subject == Subject.Workers) SentenceType = SentenceType.Navigate_Workers;
                     else if (Subject == Subject.Week) SentenceType = SentenceType.Show_Week;
-                    else if (Subject >= Subject.Month1 && Subject <= Subject.Month12) SentenceType = SentenceType.Show_SpecificMonth;
+                    else if (Subject >= Subject.January && Subject <= Subject.December) SentenceType = SentenceType.Show_SpecificMonth;
                     break;
 
                 // Give is handled exactly like Show, so "give me the calendar" and "show the
@@ -93,7 +93,7 @@ namespace ZalteDor.Services.Speech.Models
                     else if (Subject == Subject.MyTeam) SentenceType = SentenceType.Navigate_MyTeam;
                     else if (Subject == Subject.Workers) SentenceType = SentenceType.Navigate_Workers;
                     else if (Subject == Subject.Week) SentenceType = SentenceType.Show_Week;
-                    else if (Subject >= Subject.Month1 && Subject <= Subject.Month12) SentenceType = SentenceType.Show_SpecificMonth;
+                    else if (Subject >= Subject.January && Subject <= Subject.December) SentenceType = SentenceType.Show_SpecificMonth;
                     break;
 
                 // Only these four subjects can be created; any other subject with Create leaves
