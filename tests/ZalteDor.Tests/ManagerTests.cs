@@ -71,7 +71,17 @@ public class ManagerTests
         Assert.Contains("Button \"‹\"", screen);
         Assert.DoesNotContain("Error: ", screen);
         Assert.DoesNotContain("MyTeamSettingsPage", screen);
+
+        // A worker's calendar seen from the team leaves her own calendar hers.
+        await app.Tap("Empleados");
+        await app.Tap("Item \"2\"");
+        Assert.Contains("Label: Tarde", await app.Tap("Calendario"));
+        await app.Do("back");
+        await app.Tap("Button \"‹\"");
         Assert.StartsWith("== HomePage", await app.Tap("Button \"‹\""));
+        screen = await app.Tap("Calendario");
+        Assert.Contains("Label: Intensiva", screen);
+        Assert.DoesNotContain("Label: Tarde", screen);
     }
 
     [Fact]
