@@ -101,13 +101,13 @@ namespace ZalteDor.Helpers
                             BasePage.StartLoading(LoginText.LoadingText_Login);
 
                             var loginService = ServicesHelpers.Current.GetService<ILoginService>();
-                            // The team login uses the manager credentials kept in Preferences, not
-                            // those of the current user.
+                            // The team login uses the manager credentials kept in Preferences (the
+                            // password in SecureStorage), not those of the current user.
                             var manager = new UserModel
                             {
                                 Host = Preferences.Get("manager_host", string.Empty),
                                 User = Preferences.Get("manager_user", string.Empty),
-                                Pass = Preferences.Get("manager_pass", string.Empty),
+                                Pass = await SecureStorage.GetAsync("manager_pass") ?? string.Empty,
                             };
 
                             var loginResult = await loginService.LoginManager(manager);

@@ -123,6 +123,8 @@ public class AccountTests
 
         await app.Type("Password", "elena1234");
         Assert.Contains("Toast: Verificación de usuario correcta.", await app.Tap("Continuar"));
+        // The manager's password is kept in secure storage, not in the plain preferences.
+        Assert.DoesNotContain("elena1234", File.ReadAllText(Directory.GetFiles(Path.Combine(app.DataFolder, "shared_prefs"), "*_preferences.json").Single()));
         var screen = await app.Tap("HomePage");
         Assert.Contains("Tap \"myTeam\"", screen);
         Assert.Contains("Label: Valores", screen);

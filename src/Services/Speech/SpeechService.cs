@@ -385,7 +385,7 @@ namespace ZalteDor.Services.Speech
                     {
                         // A stored manager password counts as a saved session. Without one, the
                         // manager login page is opened instead of logging in automatically.
-                        var has_session = !string.IsNullOrEmpty(Preferences.Get("manager_pass", string.Empty));
+                        var has_session = !string.IsNullOrEmpty(await SecureStorage.GetAsync("manager_pass"));
 
                         if (!has_session)
                         {
@@ -401,7 +401,7 @@ namespace ZalteDor.Services.Speech
                             {
                                 Host = Preferences.Get("manager_host", string.Empty),
                                 User = Preferences.Get("manager_user", string.Empty),
-                                Pass = Preferences.Get("manager_pass", string.Empty)
+                                Pass = await SecureStorage.GetAsync("manager_pass") ?? string.Empty
                             };
 
                             var result = await loginService.LoginManager(login);

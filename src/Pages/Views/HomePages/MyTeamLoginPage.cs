@@ -64,7 +64,7 @@ public class MyTeamLoginPage : BasePageNoVm
 
             Preferences.Set(SettingsManager.MANAGER_HOST, manager.Host);
             Preferences.Set(SettingsManager.MANAGER_USER, manager.User);
-            Preferences.Set(SettingsManager.MANAGER_PASS, manager.Pass);
+            await SecureStorage.SetAsync(SettingsManager.MANAGER_PASS, manager.Pass);
             Preferences.Set(SettingsManager.MANAGER_VINCULATED_USER, Settings.User.User);
             Preferences.Set(SettingsManager.HAVEUSER_MYTEAM_ENABLE, true);
             Settings.IsChangeFrameOrder = true;
