@@ -643,12 +643,14 @@ namespace ZalteDor.Services.Speech
                         // The short delay keeps the loading indicator visible while the expander
                         // opens, before it is hidden.
                         await Task.Delay(500);
-
-                        BasePage.StopLoading();
                     }
                     catch (Exception ex)
                     {
                         BaseContentPage.ShowMessage(ex.Message);
+                    }
+                    finally
+                    {
+                        BasePage.StopLoading();
                     }
                     break;
                 #endregion

@@ -31,7 +31,7 @@ namespace ZalteDor.Platforms.Android.Classes
                 }
             };
 
-            speechRecognizer = SpeechRecognizer.CreateSpeechRecognizer(global::Android.App.Application.Context);
+            var recognizer = speechRecognizer = SpeechRecognizer.CreateSpeechRecognizer(global::Android.App.Application.Context);
 
             if (speechRecognizer is null)
             {
@@ -58,6 +58,11 @@ namespace ZalteDor.Platforms.Android.Classes
                 // Disposed on every exit, so a later cancel cannot stop a recognizer that a newer
                 // Listen call has stored in the field.
                 await linkedCancellationTokenRegistration.DisposeAsync();
+
+                // This call's own recognizer is stopped and destroyed on every exit (result, error
+                // or cancellation), so none stays alive once the field holds a newer one.
+                recognizer.StopListening();
+                recognizer.Destroy();
             }
         }
 
