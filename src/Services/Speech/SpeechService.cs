@@ -164,17 +164,17 @@ namespace ZalteDor.Services.Speech
 
                     await ExecuteAction(_sentence);
                 }
-                catch
-                { }
+                catch (Exception ex)
+                {
+                    BaseContentPage.ShowMessage(ex.Message);
+                }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 // Nothing heard: a recognizer error (no speech, no match, engine failure) ends the
-                // listening. Later failures, once a text was heard, stay silent.
-                if (!string.IsNullOrEmpty(resultText)) return;
-
+                // listening. Later failures, once a text was heard, end it with their own message.
                 StopLoadingMic();
-                BaseContentPage.ShowMessage(ServicesText.UnableToRecognizeSpeech);
+                BaseContentPage.ShowMessage(string.IsNullOrEmpty(resultText) ? ServicesText.UnableToRecognizeSpeech : ex.Message);
             }
         }
 
@@ -218,6 +218,14 @@ namespace ZalteDor.Services.Speech
                 // A cancelled token cannot be reused, so a fresh one is created after any failure
                 // or cancellation. Otherwise the next Listen call would stop at once.
                 token = new CancellationTokenSource();
+
+                // A failure other than the stop request ends the listening here, so the next tap
+                // listens again.
+                if (ex is OperationCanceledException) return;
+
+                HomeViewModel.isListening = false;
+                BasePage.StopLoadingMic();
+                BaseContentPage.ShowMessage(ServicesText.UnableToRecognizeSpeech);
             }
         }
 

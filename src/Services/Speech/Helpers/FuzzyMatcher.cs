@@ -23,9 +23,10 @@ namespace ZalteDor.Services.Speech.Helpers
                 if (Dictionaries.Dictionary_ES.Subject_Incidences.Any((subject) => { return ComparatorUtility.CompareStrings(userSpeech[i], subject); }))
                 {
                     // Drops everything up to and including a word matching the incidences subject
-                    // list, so only the words after it are compared. With several such words, the
-                    // last one decides.
+                    // list, so only the words after it are compared. The scan then starts again over
+                    // those words, so with several such words the last one decides.
                     userSpeech = userSpeech.Skip(i+1).ToArray();
+                    i = -1;
                 }
             }
             var userSpeechJoin = "";
@@ -74,15 +75,16 @@ namespace ZalteDor.Services.Speech.Helpers
                 {
                     if (!inside)
                     {
-                        // The inside flag only skips the remaining words once a match is found;
-                        // further parts of the same name are still checked, so one word matching
-                        // two parts adds the worker twice.
+                        // The inside flag skips the remaining words once a match is found, and the
+                        // remaining parts of the same name are skipped too, so a worker is added
+                        // once.
                         foreach (string split in workerPreSplit)
                         {
                             if (Fuzz.Ratio(word.ToLower(), split.ToLower()) > 80)
                             {
                                 workersSimilar.Add(workerModel);
                                 inside = true;
+                                break;
                             }
                         }
                     }
