@@ -337,7 +337,7 @@ public class BleService : IBleService
             }
             catch (Exception ex)
             {
-                BaseContentPage.ShowMessage(ex.Message);
+                await ShowError(ex.Message);
             }
         });
     }

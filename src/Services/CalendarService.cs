@@ -143,7 +143,7 @@ public class CalendarService : ICalendarService
             walletRequest.id_user = userId;
         }
         var walletResponce = await networkService.Get<CalendarResponse, CalendarRequest>(walletRequest, Endpoints.calendar);
-        var days = walletResponce.jornadas.Select(x => new DayModel(x)).ToList();
+        var days = walletResponce?.jornadas?.Select(x => new DayModel(x)).ToList() ?? [];
         if (dayWhitValues)
         {
             foreach (var day in days)

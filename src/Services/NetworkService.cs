@@ -67,6 +67,7 @@ namespace ZalteDor.Services
                 
                 if (IsString<ResultType>())
                 {
+                    LocalService.DisableEmergencyMode();
                     return (ResultType)(object)json;
                 }
 
@@ -121,6 +122,7 @@ namespace ZalteDor.Services
                 
                 if (IsString<ResultType>())
                 {
+                    LocalService.DisableEmergencyMode();
                     return (ResultType)(object)json;
                 }
                 

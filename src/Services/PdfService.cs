@@ -224,6 +224,7 @@ public static class PdfService
         paragraph.Style = "SpecFooter";
 
         Section section = document.LastSection;
+        section.PageSetup.OddAndEvenPagesHeaderFooter = true;
         section.Footers.Primary.Add(paragraph);
 
         // The even-page footer is a copy of the primary one with the date field added. Odd pages
@@ -343,19 +344,20 @@ public static class PdfService
             foreach (Clocking clock in day.Clockings)
             {
                 // Looks up the clocking's incidence by id. An id of "0" is shown as a plain entry
-                // or exit based on the direction "e"; any other id shows the incidence text.
+                // or exit based on the direction "e"; any other id shows the incidence text, or
+                // none when the id is not in the cached inputs.
                 var input = Settings.InputsList.Find(x => x.id == clock.inputs.incidencia);
                 var time = clock.hora.ToDateTime();
                 var clockHour = time.ToString("HH:mm");
 
-                if (input.id == "0")
+                if (clock.inputs.incidencia == "0")
                 {
                     var typeEE = clock.sentido.Equals("e") ? PdfText.Entry : PdfText.Exit;
                     sb.AppendLine($"  {clockHour}\t{typeEE}");
                 }
                 else
                 {
-                    sb.AppendLine($"  {clockHour}\t{input.texto}");
+                    sb.AppendLine($"  {clockHour}\t{input?.texto}");
                 }
             }
 
@@ -579,10 +581,9 @@ public static class PdfService
         tableMonths.AddColumn(tableWidth).Format.Alignment = ParagraphAlignment.Center;
         tableMonths.AddColumn(tableWidth).Format.Alignment = ParagraphAlignment.Center;
 
-        var rowMonths = tableMonths.AddRow();
+        Row rowMonths = null;
 
-        // Months are placed three to a row, in column con 0..2. This loop only uses rowMonths, so
-        // every month is drawn into the same single row.
+        // Months are placed three to a row, in column con 0..2; each new row starts at column 0.
         var con = 0;
 
         foreach (var table in tables)
@@ -590,6 +591,7 @@ public static class PdfService
             switch (con)
             {
                 case 0:
+                    rowMonths = tableMonths.AddRow();
                     var cel0cel = rowMonths.Cells[con].AddTextFrame();
                     cel0cel.Width = docSecWidth / 3;
                     cel0cel.Height = 140;

@@ -34,10 +34,9 @@ namespace ZalteDor.Services
                 if (userId > 0) {
                     request.id_user = userId.ToString();
                 }
-                // A null response or null request list becomes null, which
-                // FilterPlanificationByType returns only for PlanType.All.
+                // A null response or null request list becomes an empty list.
                 var response = await networkService.Get<PlanificationResponse, PlanificationRequest>(request, Helpers.Enums.Endpoints.requests);
-				List<Planification>? requests = response?.request?.ToList();
+				List<Planification>? requests = response?.request?.ToList() ?? [];
 				var filteredList = FilterPlanificationByType(requests, type);
                 var list = filteredList.Select(SetPlanificationType).ToList();
                 return list;
@@ -58,7 +57,7 @@ namespace ZalteDor.Services
                     request.id_user = userId.ToString();
                 }
 				var response = await networkService.Get<PlanificationResponse, PlanificationRequest>(request, Helpers.Enums.Endpoints.requests);
-				List<Planification>? requests = response?.request?.ToList();
+				List<Planification>? requests = response?.request?.ToList() ?? [];
 				var filteredList = FilterPlanificationByType(requests, type);
                 var list = filteredList.Select(SetPlanificationType).ToList();
                 return list;
@@ -324,12 +323,12 @@ namespace ZalteDor.Services
         {
             if (type is PlanType.All)
             {
-                // When every kind is requested the list is returned as is, so a null list from an
-                // empty response comes back as null instead of an empty list.
+                // When every kind is requested the list is returned as is, so a null list comes
+                // back as null instead of an empty list.
                 return list;
             }
             // Flags combine, so Days | Hours keeps both "D" and "H" requests; a null list with any
-            // other filter throws here and the caller's catch rethrows it.
+            // other filter throws here.
             return list.Where(plan =>
                 (type.HasFlag(PlanType.Days) && plan.tipo == "D") ||
                 (type.HasFlag(PlanType.Hours) && plan.tipo == "H") ||

@@ -100,6 +100,14 @@ public class CalendarTests
         Assert.Contains($"Año {Today.Year}", text);
         Assert.Contains("Legenda", text);
         Assert.Contains("Mañana", text);
+        // Three months to a row, January to March first.
+        var names = Enumerable.Range(1, 12).Select(m => new MonthModel(m, Today.Year, []).Name).ToList();
+        Assert.Equal(names, names.OrderBy(text.IndexOf));
+
+        // With the server gone, the month report says it has no data.
+        await app.Server.StopAsync();
+        await app.Do("back");
+        Assert.Contains("Toast: No se han podido obtener los datos para el informe.", await app.Tap("SecondButton"));
     }
 
     [Fact]
