@@ -92,10 +92,10 @@ namespace ZalteDor.Helpers
                     Icon = "\uF500",
                     ClickCommand = new Command<View>( async (view) =>
                     {
+                        if (isBusy) return;
+                        isBusy = true;
                         try
                         {
-                            if (isBusy) return;
-                            isBusy = true;
                             await view.ClickEffect();
 
                             BasePage.StartLoading(LoginText.LoadingText_Login);
@@ -116,15 +116,14 @@ namespace ZalteDor.Helpers
                                 return;
                             }
 
-                            // Manager mode is set before the password check, so it stays set even
-                            // when that check stops navigation.
-                            IsManager = true;
                             // A masked or expired password blocks team access until it is changed.
                             if (User.Pass.Equals("****") || User.MustChangePassword)
                             {
                                 BaseContentPage.ShowMessage(LoginText.MyTeamAccess_UserNeedChangePass);
                                 return;
                             }
+                            // Manager mode is set only once the password check lets navigation go on.
+                            IsManager = true;
 
                             BasePage.UpdateLoadingText(LoginText.LoadingText_Sync);
 
@@ -155,13 +154,13 @@ namespace ZalteDor.Helpers
                     Icon = "\uF017",
                     ClickCommand = new Command<View>( async ( view) =>
                     {
+                        if (isBusy) return;
+
+                        isBusy = true;
                         try {
                             // The page is built on a background task while permissions are
                             // checked, to save time once they are granted.
                             ClockInPage? page = null;
-                            if (isBusy) return;
-
-                            isBusy = true;
                             Task<ClockInPage> initTask = Task.Run(delegate
                             {
                                 return page = new ClockInPage();
@@ -250,11 +249,10 @@ namespace ZalteDor.Helpers
                     Icon = "\uF09D",
                     ClickCommand = new Command<View>(async(view) =>
                     {
+                        if (isBusy) return;
+                        isBusy = true;
                         try
                         {
-                            if (isBusy) return;
-                            isBusy = true;
-
                             await view.ClickEffect();
                             if (string.IsNullOrEmpty(User.IdCard))
                             {
@@ -292,9 +290,9 @@ namespace ZalteDor.Helpers
                             else
                                 await Shell.Current.GoToAsync("//VirtualCardPage", false);
                         }
-                        catch
+                        catch (Exception ex)
                         {
-                            // Nada
+                            BaseContentPage.ShowMessage(ex.Message);
                         }
                         finally
                         {

@@ -10,12 +10,12 @@ namespace ZalteDor.Helpers.Extensions
                 value.DayOfWeek switch
                 {
                     DayOfWeek.Sunday => CalendarText.Day0,
-                    DayOfWeek.Monday => CalendarText.Day0,
-                    DayOfWeek.Tuesday => CalendarText.Day0,
-                    DayOfWeek.Wednesday => CalendarText.Day0,
-                    DayOfWeek.Thursday => CalendarText.Day0,
-                    DayOfWeek.Friday => CalendarText.Day0,
-                    _ => CalendarText.Day0
+                    DayOfWeek.Monday => CalendarText.Day1,
+                    DayOfWeek.Tuesday => CalendarText.Day2,
+                    DayOfWeek.Wednesday => CalendarText.Day3,
+                    DayOfWeek.Thursday => CalendarText.Day4,
+                    DayOfWeek.Friday => CalendarText.Day5,
+                    _ => CalendarText.Day6
                 };
 
         /// <summary>
