@@ -428,8 +428,11 @@ namespace ZalteDor.Pages.ViewModels.Home
 
         private void CheckYesterdayAnomalies(List<ValueResponse> valueResponses)
         {
-            // Matching on day of month alone is enough here: the seven requested dates are
-            // consecutive, so no two share a day number.
+            // Each refresh starts over, so anomalies are not appended again and the flag follows
+            // the latest answer. Matching on day of month alone is enough here: the seven
+            // requested dates are consecutive, so no two share a day number.
+            YesterdayAnomalies.Clear();
+            HasAnomalies = false;
             var yesterday = valueResponses.Find(x => x.fecha.ToDate().Day == DateTime.Today.AddDays(-1).Day);
             if (yesterday is not null && yesterday.anomalias is not null && yesterday.anomalias.Count > 0)
             {

@@ -148,12 +148,12 @@ public partial class AddRequestViewModel : BaseViewModel
     [RelayCommand]
     private async Task AddDocument(View view)
     {
+        if (IsBusy)
+            return;
+
+        IsBusy = true;
         try
         {
-            if (IsBusy)
-                return;
-
-            IsBusy = true;
             await view.ClickEffect();
 
             // From Android 13 (API 33) the file picker works without the storage-read permission,
@@ -171,7 +171,7 @@ public partial class AddRequestViewModel : BaseViewModel
 
             foreach (var document in documents)
             {
-                var stream = await document.OpenReadAsync();
+                using var stream = await document.OpenReadAsync();
                 var doc = new DocumentModel(document.FileName, stream.ToByteArray());
                 Documents.Add(doc);
             }
@@ -200,14 +200,15 @@ public partial class AddRequestViewModel : BaseViewModel
     {
         await button.ClickEffect();
         
+        // Guards against a second tap starting a second send while one is running; it stays
+        // outside the try so that the second tap's return does not clear the first one's state.
+        if (IsBusy)
+            return;
+        
+        IsBusy = true;
+        
         try
         {
-            // Guards against a second tap starting a second send while one is running.
-            if (IsBusy)
-                return;
-            
-            IsBusy = true;
-            
             if (!CanSendPlanification())
                 return;
 

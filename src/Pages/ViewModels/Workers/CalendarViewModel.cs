@@ -187,8 +187,8 @@ public partial class CalendarViewModel : BaseViewModel
         await Microsoft.Maui.Controls.Application.Current.Dispatcher.DispatchAsync(async () =>
         {
             // On the first load a worker uses the month kept in Settings instead of loading it
-            // again.
-            if(!viewModelLoaded && Settings.CurrentMonthCalendar != null && !Settings.IsManager) 
+            // again, when that is the month asked for.
+            if(!viewModelLoaded && Settings.CurrentMonthCalendar != null && !Settings.IsManager && Settings.CurrentMonthCalendar.DateTime == new DateTime(Year, Month, 1)) 
             {
                 CurrentMonth = Settings.CurrentMonthCalendar;
                 viewModelLoaded = true;
@@ -212,8 +212,7 @@ public partial class CalendarViewModel : BaseViewModel
     }
 
     /// <summary>
-    /// A day is enabled only if it is in this month and matches both filters; with both filters
-    /// set, the clock-in filter result overwrites the shift result.
+    /// A day is enabled only if it is in this month and matches both filters.
     /// </summary>
     private void ApplyFiltersToDays()
     {
@@ -244,7 +243,7 @@ public partial class CalendarViewModel : BaseViewModel
                             }
                         }
 
-                        day.IsEnabled = thereIsClocking;
+                        day.IsEnabled &= thereIsClocking;
                     }
                 }
             }

@@ -91,12 +91,12 @@ public partial class DocumentsViewModel : BaseViewModel
                 ImageSource = "openfile_icon.png",
                 Action = new Command<View>(async view =>
                 {
+                    if (IsBusy)
+                        return;
+
+                    IsBusy = true;
                     try
                     {
-                        if (IsBusy)
-                            return;
-
-                        IsBusy = true;
                         await view.ClickEffect(0.975);
                         await (Page as DocumentsPage)!.CloseViews();
                         Page.StartLoading(Documents.Loading_OpeningFile);
@@ -122,12 +122,12 @@ public partial class DocumentsViewModel : BaseViewModel
                 ImageSource = "sign_icon.png",
                 Action = new Command<View>(async view =>
                 {
+                    if (IsBusy)
+                        return;
+
+                    IsBusy = true;
                     try
                     {
-                        if (IsBusy)
-                            return;
-
-                        IsBusy = true;
                         await view.ClickEffect(0.975);
                         await (Page as DocumentsPage)!.CloseViews();
                         Page.StartLoading(Documents.Loading_SigningFile);
@@ -170,12 +170,12 @@ public partial class DocumentsViewModel : BaseViewModel
     [RelayCommand]
     async Task Refresh()
     {
+        if (IsBusy)
+            return;
+
+        IsBusy = true;
         try
         {
-            if (IsBusy)
-                return;
-
-            IsBusy = true;
             Page.StartLoading(Documents.Loading_Generic);
 
             completeList = await FileService.GetDocuments();

@@ -45,10 +45,9 @@ public partial class BaseContentPage : ContentPage, IBasePage
             if (page is not null)
             {
                 page.TitleFrame.IsVisible = (bool)newValue;
-                // Row 0 is collapsed to zero height whenever this callback runs, whether the new
-                // value is true or false. The callback runs only when the value changes from its
-                // default of true, so in practice it runs when the title bar is hidden.
-                page.BaseGrid.RowDefinitions[0] = new(new(0));
+                // Row 0 is collapsed to zero height when the title bar is hidden and gets its XAML
+                // star height back when it is shown again.
+                page.BaseGrid.RowDefinitions[0] = new((bool)newValue ? GridLength.Star : new(0));
             }
         }
     }
@@ -130,9 +129,8 @@ public partial class BaseContentPage : ContentPage, IBasePage
             var page = bindable as BaseContentPage;
             if (page is not null)
             {
-                // ButtonStack visibility follows whichever of the two buttons was set last, so
-                // hiding one button can hide the stack while the other is still meant to show.
-                page.ButtonStack.IsVisible = (bool)newValue;
+                // ButtonStack stays visible while either of the two buttons is meant to show.
+                page.ButtonStack.IsVisible = page.HasFirstButton || page.HasSecondButton;
                 page.FirstButton.IsVisible = (bool)newValue;
                 page.FirstButton.IsEnabled = (bool)newValue;
             }
@@ -228,7 +226,7 @@ public partial class BaseContentPage : ContentPage, IBasePage
 
             if (page is not null)
             {
-                page.ButtonStack.IsVisible = (bool)newValue;
+                page.ButtonStack.IsVisible = page.HasFirstButton || page.HasSecondButton;
                 page.SecondButton.IsVisible = (bool)newValue;
                 page.SecondButton.IsEnabled = (bool)newValue;
             }

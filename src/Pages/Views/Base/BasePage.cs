@@ -75,7 +75,7 @@ public class BasePage<TViewModel> : BaseContentPage where TViewModel : BaseViewM
     {
         base.OnDisappearing();
 
-        ViewModel.OnDisappearing();
+        ViewModel?.OnDisappearing();
     }
     protected override bool OnBackButtonPressed()
     {

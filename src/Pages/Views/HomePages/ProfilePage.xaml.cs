@@ -33,7 +33,7 @@ public partial class ProfilePage : BasePageNoVm
         NameLabel.Text = user.Name;
         HostLabel.Text = user.Host;
         IdCardLabel.Text = user.IdCard;
-        NameInitialsLabel.Text = user.Name[0].ToString();
+        NameInitialsLabel.Text = string.IsNullOrEmpty(user.Name) ? string.Empty : user.Name[0].ToString();
         SetUserPermission(user);
         VersionLabel.Text = Settings.IsSEVersion ? "netTime one SE" : "netTime one";
         SignButton.IsVisible = !Settings.IsSEVersion;
@@ -47,7 +47,7 @@ public partial class ProfilePage : BasePageNoVm
             collection.Add(new IconValueModel("\uF073", HomeText.Profile_Permissions_Calendar, "#FDD6E5"));
         if (user.CanChangePassword)
             collection.Add(new IconValueModel("\uF023", HomeText.Profile_Permissions_ChangePassword, "#B4EBEE"));
-        if (user.CannotClock)
+        if (!user.CannotClock)
             collection.Add(new IconValueModel("\uF017", HomeText.Profile_Permissions_Clocks, "#FFD5E0"));
         if (!user.CannotSeeClocks)
             collection.Add(new IconValueModel("\uF03A", HomeText.Profile_Permissions_ViewClocks, "#FBE5B9"));

@@ -21,8 +21,8 @@ public partial class MyTeamProfilePage
 
         this.Name.Text = user.Name;
         this.HostLabel.Text = user.Host;
-        // An empty name throws here.
-        this.NameInitial.Text = user.Name[0].ToString();
+        // An empty name leaves the initial empty.
+        this.NameInitial.Text = string.IsNullOrEmpty(user.Name) ? string.Empty : user.Name[0].ToString();
     }
     protected override async void OnAppearing()
     {

@@ -71,6 +71,9 @@ public partial class AddClockInPage : BasePageNoVm
     async void GoPreviusMonth(object sender, TappedEventArgs e)
     {
         await CloseExpander();
+        // A tap while a load or a send runs is dropped, so currentDate keeps to the month shown.
+        if (IsLoading)
+            return;
 
         // Only the year and month of currentDate are used to load the calendar, so AddMonths
         // clamping the day (for example the 31st becoming the 30th or 28th) has no effect on which
@@ -82,6 +85,8 @@ public partial class AddClockInPage : BasePageNoVm
     async void GoNextMonth(object sender, TappedEventArgs e)
     {
         await CloseExpander();
+        if (IsLoading)
+            return;
 
         currentDate = currentDate.AddMonths(1);
         FillCalendar();
@@ -320,11 +325,12 @@ public partial class AddClockInPage : BasePageNoVm
             // request's day in the expander.
             await Task.Delay(400); 
 
-            // Only DateTime is set on this DayModel. IsDayOfThisMonth keeps its default, so this
-            // path does not go through the check in DaySelectionChanged.
+            // Only DateTime is set on this DayModel, the edited request's day even when the user
+            // has changed month meanwhile. IsDayOfThisMonth keeps its default, so this path does
+            // not go through the check in DaySelectionChanged.
             Expander.Day = new DayModel()
             {
-                DateTime = currentDate
+                DateTime = editPlanification.ToDayDate()
             };
 
         }

@@ -62,6 +62,9 @@ public partial class ChangeTypeOfDayPage : BasePageNoVm
 		// The expander is closed before the month changes, so it never stays open on a day from
 		// the month that is no longer shown.
 		await CloseExpander();
+		// A tap while a load or a send runs is dropped, so currentDate keeps to the month shown.
+		if (IsLoading)
+			return;
 		// AddMonths clamps the day to the target month, so 31 March minus one month gives 28 or 29
 		// February. Only the year and month are used afterwards.
 		currentDate = currentDate.AddMonths(-1);
@@ -71,6 +74,8 @@ public partial class ChangeTypeOfDayPage : BasePageNoVm
 	async void GoNextMonth(object sender, TappedEventArgs e)
 	{
 		await CloseExpander();
+		if (IsLoading)
+			return;
 		currentDate = currentDate.AddMonths(1);
 		FillCalendar();
 	}
@@ -92,7 +97,7 @@ public partial class ChangeTypeOfDayPage : BasePageNoVm
 		if (IsLoading)
 			return;
 
-		IsLoading = false;
+		IsLoading = true;
 
 		try
 		{
@@ -234,8 +239,9 @@ public partial class ChangeTypeOfDayPage : BasePageNoVm
 		if (isEditMode)
 		{
 			await Task.Delay(400);
-			// The expander opens preselected on the edited day once the main view has been shown.
-			Expander.Day = new DayModel { DateTime = currentDate };
+			// The expander opens preselected on the edited day once the main view has been shown,
+			// even when the user has changed month meanwhile.
+			Expander.Day = new DayModel { DateTime = editPlanification.ToDayDate() };
 		}
 	}
 

@@ -109,12 +109,12 @@ public partial class ClockInPage : BasePageNoVm
     }
 
     /// <summary>
-    /// Runs on a System.Timers thread pool thread, not the UI thread, so Refresh and everything it
-    /// touches can run off the main thread every 30 seconds.
+    /// Runs on a System.Timers thread pool thread, not the UI thread, so Refresh is handed to the
+    /// main thread every 30 seconds.
     /// </summary>
     private void TimerElapsed(object? sender, ElapsedEventArgs e)
     {
-        Refresh();
+        MainThread.BeginInvokeOnMainThread(Refresh);
     }
 
     private void InputSelected(object? sender, EventArgs e)

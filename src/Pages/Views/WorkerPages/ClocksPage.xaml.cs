@@ -65,6 +65,11 @@ public partial class ClocksPage : BasePageNoVm
 
     private void GoPreviuosWeek(object sender, TappedEventArgs e)
     {
+        // A tap while a week is loading is dropped like the refresh it would ask for, so the date
+        // keeps to the week shown.
+        if (IsLoading)
+            return;
+
         // CurrentDate only changes by whole weeks, so the day of the week is preserved.
         CurrentDate = CurrentDate.AddDays(-7);
 
@@ -73,6 +78,9 @@ public partial class ClocksPage : BasePageNoVm
 
     private void GoNextWeek(object sender, TappedEventArgs e)
     {
+        if (IsLoading)
+            return;
+
         CurrentDate = CurrentDate.AddDays(7);
 
         Refresh();
@@ -93,8 +101,8 @@ public partial class ClocksPage : BasePageNoVm
 
     public async void Refresh()
     {
-        // This guard drops overlapping refreshes. A pull, a week tap and OnAppearing can all call
-        // Refresh before the previous await finishes.
+        // This guard drops overlapping refreshes. A pull and OnAppearing can both call Refresh
+        // before the previous await finishes; a week tap meanwhile is dropped before it.
         if (IsLoading)
         {
             return;
