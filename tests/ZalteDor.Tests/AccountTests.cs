@@ -80,6 +80,7 @@ public class AccountTests
         Assert.Contains("Label: García, Ana", screen);
         Assert.Contains("Label: 0004512345", screen);
         Assert.Contains("Label: Empresa / DEMO", screen);
+        Assert.Contains("Label: PERMISO FICHAJES", screen);
 
         await app.Tap("SettingsPage");
         Assert.Contains("Switch \"Fichaje rapido\" on", await app.Tap("Tap \"Fichaje rapido\""));

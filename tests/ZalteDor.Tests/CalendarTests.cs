@@ -51,6 +51,33 @@ public class CalendarTests
     }
 
     [Fact]
+    public async Task A_month_asked_for_by_voice_after_a_remembered_login_is_the_month_shown()
+    {
+        await using var app = await AppSession.StartAsync();
+        await app.LogIn(remember: true);
+        await app.BootAsync();
+        for (int i = 0; i < 5 && app.Screen.Find("Asistente de voz") == 0; i++) await app.Do("wait 1");
+        // February (March in February): its length differs from the current month's, which the start keeps.
+        int month = Today.Month == 2 ? 3 : 2;
+        await app.Tap("Asistente de voz");
+        var screen = await app.Do($"say ver {CultureInfo.GetCultureInfo("es-ES").DateTimeFormat.GetMonthName(month)}");
+        Assert.Equal(DateTime.DaysInMonth(Today.Year, month), Days(screen).Count);
+    }
+
+    [Fact]
+    public async Task A_day_opens_under_both_filters_only_when_it_matches_both()
+    {
+        await using var app = await AppSession.StartAsync();
+        await Call(app, "ana", "mark", new { hora = $"{Today:yyyyMMddHHmmss}", sentido = "In", geo = "", inputs = new { incidencia = "2" } });
+        await Home(app);
+        await app.Tap("Calendario");
+        await app.Pick("Picker \"Incidencia\"", "3");
+        var screen = await app.Pick("Picker \"Tipo de día\"", "4");
+        Assert.Contains("Picker \"Tipo de día\" = \"Tarde\"", screen);
+        Assert.DoesNotContain("Label: Detalles", await app.Do($"tap {Day(screen, Today.Day)}"));
+    }
+
+    [Fact]
     public async Task Year_calendar_lists_twelve_months_that_expand()
     {
         await using var app = await AppSession.StartAsync();
@@ -147,8 +174,9 @@ public class CalendarTests
         await File.WriteAllBytesAsync(file, "%PDF-1.4 informe"u8.ToArray());
         await app.Do($"file {file}");
         Assert.Contains("Tap \"pdf_icon\"", await app.Tap("Tap \"+\""));
-        screen = await app.Tap("Button \"Enviar\"");
+        screen = await app.TapAtOnce("Button \"Enviar\"", 3);
         Assert.Contains("Label: Solicitud enviada", screen);
+        Assert.DoesNotContain("Toast: ", screen);
         Assert.Contains($"Desde {new DateTime(Today.Year, Today.Month, 1):dd/MM/yyyy} - Hasta {new DateTime(Today.Year, Today.Month, 3):dd/MM/yyyy}", screen);
         Assert.Contains("Label: Médico", screen);
 

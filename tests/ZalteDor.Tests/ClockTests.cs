@@ -152,6 +152,9 @@ public class ClockTests
         Assert.Contains("Map: 40.4169, -3.7035", map);
 
         Assert.Contains($"Label: {Monday(DateTime.Today.AddDays(-7))} -", await app.Tap("Tap \"‹\""));
+        // Two quick taps on the next week while it loads move one week, so the one before is the week left.
+        Assert.Contains($"Label: {Monday(DateTime.Today)} -", await app.TapAtOnce("Tap \"›\""));
+        Assert.Contains($"Label: {Monday(DateTime.Today.AddDays(-7))} -", await app.Tap("Tap \"‹\""));
     }
 
     [Fact]

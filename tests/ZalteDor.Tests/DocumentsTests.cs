@@ -143,7 +143,7 @@ public class DocumentsTests
         await app.Tap("Button \"HomePage\"");
         await app.Tap("Tap \"Documentos\"");
         await Open(app, "Contrato_Ana.pdf");
-        screen = await app.Tap("Tap \"sign_icon.png\"");
+        screen = await app.TapAtOnce("Tap \"sign_icon.png\"");
         Assert.Contains("Toast: Documento firmado correctamente.", screen);
         Assert.Contains("Tap \"pdfsigned_icon\"", screen);
         Assert.DoesNotContain("Tap \"pdf_icon\"", screen);
@@ -165,7 +165,7 @@ public class DocumentsTests
         var screen = await Open(app, "Contrato_Ana.pdf");
         Assert.DoesNotContain("Opened:", screen);
         Assert.Contains("Label: Firmar", screen);
-        screen = await app.Tap("Tap \"openfile_icon.png\"");
+        screen = await app.TapAtOnce("Tap \"openfile_icon.png\"");
         Assert.EndsWith("Contrato_Ana.pdf", Opened(screen, "file"));
         Assert.DoesNotContain("Label: Firmar", screen);
     }

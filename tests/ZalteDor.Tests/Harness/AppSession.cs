@@ -54,6 +54,14 @@ public sealed class AppSession : IAsyncDisposable
     }
 
     public Task<string> Tap(string text) => Do($"tap {Number(text)}");
+
+    /// <summary>Taps the element times times in quick succession: each tap lands before the earlier ones have settled.</summary>
+    public async Task<string> TapAtOnce(string text, int times = 2)
+    {
+        int n = Number(text);
+        await Task.WhenAll(Enumerable.Range(0, times).Select(_ => Screen.Do($"tap {n}")));
+        return Screen.Render();
+    }
     public Task<string> Type(string field, string text) => Do($"type {Number(field)} {text}");
     public Task<string> Pick(string field, string value) => Do($"pick {Number(field)} {value}");
 
