@@ -134,6 +134,11 @@ public partial class AddRequestViewModel : BaseViewModel
     [RelayCommand]
     private async Task GoPreviousMonth()
     {
+        // A tap while a load or a send runs is dropped, as Refresh would drop it, so currentDate
+        // keeps to the month shown.
+        if (IsBusy)
+            return;
+
         currentDate = currentDate.AddMonths(-1);
         await Refresh();
     }
@@ -141,6 +146,9 @@ public partial class AddRequestViewModel : BaseViewModel
     [RelayCommand]
     private async Task GoNextMonth()
     {
+        if (IsBusy)
+            return;
+
         currentDate = currentDate.AddMonths(1);
         await Refresh();
     }
