@@ -1,7 +1,6 @@
 // Issue 5 (Home and clocking): Home, the clock form, fast clock, offline marks, the week of clocks and a missed-clock
 // request, run on the phone against the server replacement; then the rules they rest on.
 using System.Globalization;
-using System.Reflection;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -28,16 +27,6 @@ public class ClockTests
     /// <summary>The user's clockings of a day as the server keeps them.</summary>
     static async Task<List<JToken>> Clocks(AppSession app, string user = "ana", DateTime? day = null) =>
         JObject.Parse(await Server(app, "values", new { fecha = $"{day ?? DateTime.Today:yyyyMMdd}", um = true }, user))["movimientos"].ToList();
-
-    /// <summary>Three taps on an element at once, as a quick finger gives them; returns the screen once the phone settles.</summary>
-    static async Task<string> TapThrice(AppSession app, string text)
-    {
-        var target = ((System.Collections.IList)typeof(TextPhone.Screen).GetField("targets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app.Screen))[app.Number(text) - 1];
-        var tap = (Action)target.GetType().GetProperty("Tap").GetValue(target);
-        await AndroidHost.Phone.RunOnUi(() => { tap(); tap(); tap(); });
-        app.Screen.Settle();
-        return app.Text;
-    }
 
     static string Monday(DateTime day) => day.AddDays(-(((int)day.DayOfWeek + 6) % 7)).ToString("dd MMM", CultureInfo.CurrentCulture);
 
@@ -69,7 +58,7 @@ public class ClockTests
         await using var app = await AppSession.StartAsync();
         await app.LogIn();
         // Three quick taps on the card open one clock page.
-        var screen = await TapThrice(app, "Tap \"Fichar\"");
+        var screen = await app.TapAtOnce("Tap \"Fichar\"", 3);
         Assert.StartsWith("== ClockInPage", screen);
         Assert.DoesNotContain("ClockInPage)", screen);
         Assert.Contains("Map: 40.4168, -3.7038", screen);
