@@ -416,10 +416,8 @@ namespace ZalteDor.Services.Speech
 
                             if (result)
                             {
-                                Settings.IsManager = true;
-
                                 // When the password still has to be changed, the loop stops here
-                                // after the manager flag is set, and no sync or navigation to the
+                                // before the manager flag is set, and no sync or navigation to the
                                 // team home takes place.
                                 if (Settings.User.Pass.Equals("****") || Settings.User.MustChangePassword)
                                 {
@@ -427,6 +425,8 @@ namespace ZalteDor.Services.Speech
 
                                     break;
                                 }
+
+                                Settings.IsManager = true;
 
                                 loadingPage.UpdateLoadingText(LoginText.LoadingText_Sync);
 
