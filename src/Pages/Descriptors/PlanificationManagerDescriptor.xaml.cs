@@ -64,14 +64,12 @@ public partial class PlanificationManagerDescriptor : Grid
     {
         if (bindable is PlanificationManagerDescriptor view)
         {
-            // The tap parameter is the Planification held at the moment the command is set, so
-            // Planification must be set first or taps pass its previous value. Every change adds
-            // another recognizer and never removes the old one.
-            view.GestureRecognizers.Add(new TapGestureRecognizer()
-            {
-                Command = (Command)newValue,
-                CommandParameter = view.Planification
-            });
+            // The tap parameter is bound to Planification, so a tap passes the row's current
+            // planification whichever is set first. Every change adds another recognizer and never
+            // removes the old one.
+            var tap = new TapGestureRecognizer() { Command = (Command)newValue };
+            tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding(nameof(Planification), source: view));
+            view.GestureRecognizers.Add(tap);
         }
     }
     public PlanificationManagerDescriptor()

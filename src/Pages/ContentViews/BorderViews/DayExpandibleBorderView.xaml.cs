@@ -31,9 +31,10 @@ public partial class DayExpandibleBorderView : ContentView
         if (bindable is not DayExpandibleBorderView view) return;
 
         view.DayNumber.Text = dayModel.DateTime.Day.ToString();
-        view.DayNumberBorder.BackgroundColor = dayModel.Shift.color.ToIntColor();
+        // A day with no shift (its id not among the loaded shifts) shows no colour and no day type.
+        view.DayNumberBorder.BackgroundColor = dayModel.Shift?.color.ToIntColor() ?? Colors.Transparent;
         view.DataLabel.Text = dayModel.DateTime.ToString("dddd", System.Globalization.CultureInfo.CurrentCulture);
-        view.DayTypeLabel.Text = dayModel.Shift.texto;
+        view.DayTypeLabel.Text = dayModel.Shift?.texto;
 
         if (dayModel.HasAnomalies)
         {

@@ -36,9 +36,10 @@ public partial class CalendarExpander : ContentView
             await content.Close();
 
             content.DateLabel.Text = model.Date;
-            // Shift.color is a packed integer that ToIntColor turns into the dot's colour.
-            content.DayColorLabel.TextColor = NumberExtensions.ToIntColor(model.Shift.color);
-            content.DayTypeLabel.Text = model.Shift.texto;
+            // Shift.color is a packed integer that ToIntColor turns into the dot's colour; a day
+            // with no shift shows no dot and no day type.
+            content.DayColorLabel.TextColor = model.Shift is null ? Colors.Transparent : NumberExtensions.ToIntColor(model.Shift.color);
+            content.DayTypeLabel.Text = model.Shift?.texto;
 
             if (model.HasClockings)
             {

@@ -69,13 +69,14 @@ public partial class RequestManagerExpander : ContentView
 
 	private async void SeeButton_Clicked(object sender, EventArgs e)
 	{
+		// One flag guards both document buttons, so a second See or Share tap is ignored while
+		// a file is opening or sharing. It is checked before the try, so an ignored tap does not
+		// run the finally that clears the flag of the tap still running.
+		if (isBusy) return;
+		isBusy = true;
+
 		try
 		{
-			// One flag guards both document buttons, so a second See or Share tap is ignored while
-			// a file is opening or sharing.
-			if (isBusy) return;
-			isBusy = true;
-
 			await StartLoading();
 
 			DocumentContent content = (sender as View).BindingContext as DocumentContent;
@@ -95,11 +96,11 @@ public partial class RequestManagerExpander : ContentView
 	}
 	private async void ShareButton_Clicked(object sender, EventArgs e)
 	{
+		if (isBusy) return;
+		isBusy = true;
+
 		try
 		{
-			if (isBusy) return;
-			isBusy = true;
-
 			await StartLoading();
 
 			DocumentContent content = (sender as View).BindingContext as DocumentContent;
@@ -182,6 +183,7 @@ public partial class RequestManagerExpander : ContentView
 		// Hour rows are added, not replaced, in SetHoursIncidence, so they must be cleared here or
 		// they pile up across requests.
 		HourStackLayout.Children.Clear();
+		DocumentsTitle.IsVisible = false;
 		DocumentsCollection.IsVisible = false;
 	}
 
@@ -285,7 +287,8 @@ public partial class RequestManagerExpander : ContentView
 	{
 		try
 		{
-			// Type "J" requests never load documents, and the list stays hidden after Close.
+			// Type "J" requests never load documents, and the list and its title stay hidden after
+			// Close.
 			if (plan.tipo == "J")
 				return;
 

@@ -119,10 +119,13 @@ public partial class WorkerExpander : ContentView
 
 			DayModel workerDay = await calendarService.GetDayModel(DateTime.Now.ToString("yyyyMMdd"), true, id_user: worker.Id);
 
-			// With no day model, the name is already shown but the shift, clock, anomaly and value
-			// sections keep what the previous worker showed.
+			// With no day model, only the name is shown: the shift, clock, anomaly and value
+			// sections are hidden so none of the previous worker's stays.
 			if (workerDay == null)
+			{
+				StackDayType.IsVisible = ClocksStack.IsVisible = AnomaliesStack.IsVisible = ValuesStack.IsVisible = false;
 				return;
+			}
 
 			if (workerDay.Shift != null)
 			{

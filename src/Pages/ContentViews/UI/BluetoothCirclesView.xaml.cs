@@ -61,7 +61,9 @@ public partial class BluetoothCirclesView
         CanvasView.PaintSurface += OnCanvasViewPaintSurface;
 
         stopWatch.Start();
-        Dispatcher.StartTimer(TimeSpan.FromMilliseconds(1000 / 30), () =>
+        // The redraw timer runs while the view is loaded: it starts at each Loaded and stops at the
+        // first tick after Unloaded, so a view that has left the screen is neither redrawn nor kept.
+        Loaded += (_, _) => Dispatcher.StartTimer(TimeSpan.FromMilliseconds(1000 / 30), () =>
         {
             // Once the phase reaches 0.99, that tick skips the redraw and resets it to 0.5; the
             // next tick recomputes it from the stopwatch.
@@ -76,7 +78,7 @@ public partial class BluetoothCirclesView
                 timeSpan = 0.5f;
             }
 
-            return true;
+            return IsLoaded;
         });
     }
  
