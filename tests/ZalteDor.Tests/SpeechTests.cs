@@ -129,8 +129,8 @@ public class SpeechTests
         Assert.StartsWith("== HomePage", app.Text);
 
         Assert.StartsWith("== MyTeamHomePage", await Say(app, "ir a mi equipo"));
-        Assert.DoesNotContain("Label: ×", app.Text);
-        Assert.Contains("Tap \"Martín, Luis\"\nLabel: ×\nLabel: Tipo de día", await Say(app, "ver a Luis"));
+        Assert.DoesNotContain("Tap \"×\"", app.Text);
+        Assert.Matches("Tap \"Martín, Luis\"\n\\[\\d+\\] Tap \"×\"\nLabel: Tipo de día", await Say(app, "ver a Luis"));
     }
 
     [Fact]

@@ -34,7 +34,7 @@ public partial class ClockDescriptor : Grid
                 // The hora value must be exactly 14 digits in yyyyMMddHHmmss form; any other shape
                 // throws a FormatException inside the property-changed callback. For example,
                 // "20240315083000" shows as "08:30".
-                var date = DateTime.ParseExact(clocking.hora, "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
+                var date = DateTime.ParseExact(clocking.hora, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
                 clockDescriptor.LastClockDate.Text = date.ToString("HH:mm");
 
                 clockDescriptor.LastClockIncidenceColor.TextColor = clocking.inputs.incidencia.ToInputColor();

@@ -29,9 +29,9 @@ public partial class PlanificationRequestDescriptor : Grid
             descriptor.PlanificationTypeLabel.Text = planification.ToTypeName();
             descriptor.PlanificationStatusLabel.Text = planification.ToStatusIcon();
             descriptor.PlanificationStatusLabel.TextColor = planification.ToStatusColor();
-            // An empty or null comment returns before the comment label is written, so that label
-            // keeps whatever text it already had.
-            if ( string.IsNullOrEmpty( planification.ComentarioModified ) ) return;
+            // An empty or null comment clears the comment label, so a reused row shows no earlier
+            // comment.
+            if ( string.IsNullOrEmpty( planification.ComentarioModified ) ) { descriptor.PlanificationCommentLabel.Text = string.Empty; return; }
             // Newlines become spaces so the comment stays on the one tail-truncated line; "\r" is
             // left as is.
             descriptor.PlanificationCommentLabel.Text = planification.ComentarioModified.Replace( "\n", " " );

@@ -944,38 +944,45 @@ public partial class SpeechBorderView : ContentView
     /// </summary>
     private async void ViewDaysRecords(int initialDaysFromToday, int finalDaysFromToday)
     {
-        // The toast is shown before the lookup and the request because both are awaited and can be
-        // slow.
-        IToast toast = Toast.Make(
-            message: ButtonsText.PleaseWaitForInformation,
-            duration: CommunityToolkit.Maui.Core.ToastDuration.Long,
-            textSize: 18
-        );
+        try
+        {
+            // The toast is shown before the lookup and the request because both are awaited and
+            // can be slow.
+            IToast toast = Toast.Make(
+                message: ButtonsText.PleaseWaitForInformation,
+                duration: CommunityToolkit.Maui.Core.ToastDuration.Long,
+                textSize: 18
+            );
 
-        await toast.Show();
+            await toast.Show();
 
-        // Get local employee
-        Employee employee = await LocalDB.GetEmployeeAsync();
+            // Get local employee
+            Employee employee = await LocalDB.GetEmployeeAsync();
 
-        // Register the dates
-        DateTimeOffset dateTimeToday = (DateTimeOffset)DateTime.Now.ConvertDateTimeNowBrasil();
+            // Register the dates
+            DateTimeOffset dateTimeToday = (DateTimeOffset)DateTime.Now.ConvertDateTimeNowBrasil();
 
-        // Initial date
-        DateTime initial = dateTimeToday.AddDays(initialDaysFromToday).Date;
+            // Initial date
+            DateTime initial = dateTimeToday.AddDays(initialDaysFromToday).Date;
 
-        // Final date
-        DateTime final = dateTimeToday.AddDays(finalDaysFromToday).Date;
+            // Final date
+            DateTime final = dateTimeToday.AddDays(finalDaysFromToday).Date;
 
-        // Get the informations about the date
-        ExtratoApiResponseModel clocksResponse = await GetClockApi.GetFullInformationsDatedClocks(
-            (DateTimeOffset)final,
-            (DateTimeOffset)initial,
-            employee.Code,
-            employee.Cpf
-        );
+            // Get the informations about the date
+            ExtratoApiResponseModel clocksResponse = await GetClockApi.GetFullInformationsDatedClocks(
+                (DateTimeOffset)final,
+                (DateTimeOffset)initial,
+                employee.Code,
+                employee.Cpf
+            );
 
-        // Prepare payload and send to clocks informations
-        ServicesUtils.ReceiveExtratoResponseData(clocksResponse);
+            // Prepare payload and send to clocks informations
+            ServicesUtils.ReceiveExtratoResponseData(clocksResponse);
+        }
+        catch (Exception ex)
+        {
+            await ex.DisplayErrorAlert();
+        }
     }
 
     #region Adjust clock

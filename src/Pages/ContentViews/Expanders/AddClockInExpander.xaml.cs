@@ -116,7 +116,7 @@ public partial class AddClockInExpander : ContentView
             // Each picked file is read fully into memory and added to the request's documents.
             foreach (var image in images)
             {
-                var stream = await image.OpenReadAsync();
+                using var stream = await image.OpenReadAsync();
                 var document = new DocumentModel(image.FileName, stream.ToByteArray());
                 request.Documents.Add(document);
             }
@@ -189,7 +189,7 @@ public partial class AddClockInExpander : ContentView
         await this.BackgroundColorTo(Colors.Transparent, length: 100);
         await Task.Delay(25);
         await this.TranslateTo(0, 1200, 200);
-        IsVisible = true;
+        IsVisible = false;
     }
 
     private async Task SetClocks(DayModel day)

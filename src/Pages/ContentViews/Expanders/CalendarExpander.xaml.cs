@@ -4,6 +4,7 @@ using ZalteDor.Helpers;
 using ZalteDor.Helpers.Extensions;
 using ZalteDor.Models.TimeModels;
 using ZalteDor.Pages.Descriptors;
+using ZalteDor.Pages.Views.Base;
 using ZalteDor.Resources.Texts.Pages;
 using ZalteDor.Services.Interfaces;
 using Colors = Microsoft.Maui.Graphics.Colors;
@@ -225,7 +226,13 @@ public partial class CalendarExpander : ContentView
 
             await ValuesList.FadeTo(1, 550);
         }
-        catch { }
+        catch (Exception ex)
+        {
+            // A failed counter load stops the spinner and says why.
+            ValuesActivityIndicator.IsRunning = false;
+            ValuesLoadingView.IsVisible = false;
+            BaseContentPage.ShowMessage(ex.Message);
+        }
     }
 
     void ResetExpander()

@@ -50,6 +50,7 @@ namespace ZalteDor.Pages.ContentViews.Expanders
                 ValuesStack.Children.Clear();
 
                 ValuesActivityIndicator.IsRunning = true;
+                ValuesLoadingView.IsVisible = true;
 
                 // The fade is not awaited, so loading continues while the spinner fades in over
                 // 2.5 s. A fast load can finish before the spinner is noticeably visible.

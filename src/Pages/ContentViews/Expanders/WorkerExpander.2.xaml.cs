@@ -170,6 +170,11 @@ public partial class WorkerExpander : ContentView
             HorizontalOptions = LayoutOptions.EndAndExpand
         };
         Grid.SetColumn(closeLabel, 1);
+        // The close symbol has a close tap of its own, which the body's recognizer updates below
+        // do not clear, so the panel can always be closed.
+        var closeSymbolTapGesture = new TapGestureRecognizer();
+        closeSymbolTapGesture.Tapped += CloseButton_Tapped;
+        closeLabel.GestureRecognizers.Add(closeSymbolTapGesture);
 
         WorkerDayColor = new Label
         {
@@ -502,11 +507,12 @@ public partial class WorkerExpander : ContentView
         var day = expander.ListDaysWorker.FirstOrDefault(day => day.WorkerScheduleDayLocation?.Date == expander.SelectedDay);
 
         // No schedule entry for the selected day. The name is greyed out, the day-type section is
-        // hidden, and every tap recognizer is removed from the body, including the close tap added
-        // in InitializeComponent.
+        // hidden, and every tap recognizer is removed from the body, including its close tap (the
+        // close symbol keeps its own).
         if (day is null)
         {
             expander.WorkerNameLabel.TextColor = Color.FromArgb("#B8B8B8");
+            expander.WorkerNameLabel.Text = expander.WorkerName;
             expander.StackDayType.IsVisible = false;
             expander.CalendarBody.GestureRecognizers.Clear();
         }
@@ -535,7 +541,7 @@ public partial class WorkerExpander : ContentView
             }
 
             // Clearing first leaves exactly one recognizer on the body. The new one carries the
-            // day as CommandParameter and replaces the close tap.
+            // day as CommandParameter and replaces the body's close tap.
             expander.CalendarBody.GestureRecognizers.Clear();
             expander.CalendarBody.GestureRecognizers.Add(new TapGestureRecognizer()
             {

@@ -18,7 +18,7 @@ public partial class DayGraphView : ContentView
     private static void OnItemsSourceChanged(BindableObject bindable, object oldValue, object newValue)
     {
         // Only a List<ISeries> is applied; null or any other type leaves the chart, rotation and
-        // visibility unchanged.
+        // visibility unchanged. An empty list hides the view and a later non-empty one shows it.
         if (newValue is List<ISeries> @categories)
         {
             DayGraphView view = bindable as DayGraphView;
@@ -27,6 +27,7 @@ public partial class DayGraphView : ContentView
                 if (categories.Count > 0)
                 {
                     view.DayGraph.Series = @categories;
+                    view.IsVisible = true;
                     // Rotation is set only once series exist.
                     view.DayGraph.Rotation = 270;
                 }

@@ -36,8 +36,8 @@ public partial class WeekGraphView : ContentView
                 try
                 {
                     view.WeekView.Series = seriesList;
-                    // The axes are read from the properties at this moment, so YAxis must already
-                    // be set by MaxValue for its limit to apply.
+                    // The axes are read from the properties at this moment; a MaxValue set later
+                    // applies its own axis.
                     view.WeekView.XAxes = view.XAxis;
                     view.WeekView.YAxes = view.YAxis;
 
@@ -99,6 +99,8 @@ public partial class WeekGraphView : ContentView
                     }
                     
                     view.MainView.Children.Add(view.valuesGrid);
+                    // A valid source shows the card again after an earlier one hid it.
+                    view.IsVisible = true;
                 }
                 catch
                 {
@@ -128,9 +130,8 @@ public partial class WeekGraphView : ContentView
     {
         if (bindable is WeekGraphView view)
         {
-            // Replacing the array only affects the chart on the next ItemsSource change, which
-            // assigns YAxes again.
-            view.YAxis =
+            // The chart takes the new axis at once; an ItemsSource change assigns YAxes again.
+            view.WeekView.YAxes = view.YAxis =
             [
                 new Axis
                 {
