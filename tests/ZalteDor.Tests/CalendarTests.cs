@@ -51,6 +51,16 @@ public class CalendarTests
     }
 
     [Fact]
+    public async Task A_remembered_login_opens_a_day_of_the_month_it_loaded_before_the_day_types()
+    {
+        await using var app = await AppSession.StartAsync();
+        await Home(app, remember: true);
+        await app.BootAsync();
+        var screen = await app.Tap("Calendario");
+        Assert.Contains("Label: Detalles", await app.Do($"tap {Day(screen, Today.Day)}"));
+    }
+
+    [Fact]
     public async Task Year_calendar_lists_twelve_months_that_expand()
     {
         await using var app = await AppSession.StartAsync();
@@ -269,9 +279,9 @@ public class CalendarTests
     }
 
     /// <summary>Logs ana in and waits for Home's cards, which can come a moment after the login settles.</summary>
-    static async Task Home(AppSession app)
+    static async Task Home(AppSession app, bool remember = false)
     {
-        var screen = await app.LogIn();
+        var screen = await app.LogIn(remember: remember);
         for (int i = 0; i < 5 && !screen.Contains("Tap \"Calendario\""); i++) screen = await app.Do("wait 1");
     }
 

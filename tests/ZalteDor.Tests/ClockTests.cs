@@ -136,7 +136,7 @@ public class ClockTests
         await using var app = await AppSession.StartAsync();
         var at = DateTime.Now.Date == DateTime.Now.AddMinutes(-5).Date ? DateTime.Now.AddMinutes(-5) : DateTime.Today;
         await Server(app, "mark", Mark(at, geo: Office));
-        await app.LogIn();
+        await app.LogIn(remember: true);
         var week = await app.Tap("Tap \"Fichajes\"");
         Assert.StartsWith("== ClocksPage", week);
         var monday = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
@@ -152,6 +152,10 @@ public class ClockTests
         Assert.Contains("Map: 40.4169, -3.7035", map);
 
         Assert.Contains($"Label: {Monday(DateTime.Today.AddDays(-7))} -", await app.Tap("Tap \"‹\""));
+
+        // The remembered login's next start shows the week it loaded before the day types.
+        await app.BootAsync();
+        Assert.Contains($"Tap \"{DateTime.Today.Day}\"", await app.Tap("Tap \"Fichajes\""));
     }
 
     [Fact]
