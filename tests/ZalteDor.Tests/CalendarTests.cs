@@ -51,6 +51,7 @@ public class CalendarTests
     }
 
     [Fact]
+<<<<<<< HEAD
     public async Task A_month_asked_for_by_voice_after_a_remembered_login_is_the_month_shown()
     {
         await using var app = await AppSession.StartAsync();
@@ -75,6 +76,15 @@ public class CalendarTests
         var screen = await app.Pick("Picker \"Tipo de día\"", "4");
         Assert.Contains("Picker \"Tipo de día\" = \"Tarde\"", screen);
         Assert.DoesNotContain("Label: Detalles", await app.Do($"tap {Day(screen, Today.Day)}"));
+=======
+    public async Task A_remembered_login_opens_a_day_of_the_month_it_loaded_before_the_day_types()
+    {
+        await using var app = await AppSession.StartAsync();
+        await Home(app, remember: true);
+        await app.BootAsync();
+        var screen = await app.Tap("Calendario");
+        Assert.Contains("Label: Detalles", await app.Do($"tap {Day(screen, Today.Day)}"));
+>>>>>>> 2046c4225109d883dc2f2570e62668a75fd8a09b
     }
 
     [Fact]
@@ -305,9 +315,9 @@ public class CalendarTests
     }
 
     /// <summary>Logs ana in and waits for Home's cards, which can come a moment after the login settles.</summary>
-    static async Task Home(AppSession app)
+    static async Task Home(AppSession app, bool remember = false)
     {
-        var screen = await app.LogIn();
+        var screen = await app.LogIn(remember: remember);
         for (int i = 0; i < 5 && !screen.Contains("Tap \"Calendario\""); i++) screen = await app.Do("wait 1");
     }
 

@@ -138,7 +138,7 @@ public class ClockTests
         await using var app = await AppSession.StartAsync();
         var at = DateTime.Now.Date == DateTime.Now.AddMinutes(-5).Date ? DateTime.Now.AddMinutes(-5) : DateTime.Today;
         await Server(app, "mark", Mark(at, geo: Office));
-        await app.LogIn();
+        await app.LogIn(remember: true);
         var week = await app.Tap("Tap \"Fichajes\"");
         Assert.StartsWith("== ClocksPage", week);
         var monday = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
@@ -157,6 +157,10 @@ public class ClockTests
         // Two quick taps on the next week while it loads move one week, so the one before is the week left.
         Assert.Contains($"Label: {Monday(DateTime.Today)} -", await app.TapAtOnce("Tap \"›\""));
         Assert.Contains($"Label: {Monday(DateTime.Today.AddDays(-7))} -", await app.Tap("Tap \"‹\""));
+
+        // The remembered login's next start shows the week it loaded before the day types.
+        await app.BootAsync();
+        Assert.Contains($"Tap \"{DateTime.Today.Day}\"", await app.Tap("Tap \"Fichajes\""));
     }
 
     [Fact]

@@ -4,6 +4,7 @@ using ZalteDor.Helpers;
 using ZalteDor.Helpers.Extensions;
 using ZalteDor.Models.TimeModels;
 using ZalteDor.Pages.Descriptors;
+using ZalteDor.Pages.Views.Base;
 using ZalteDor.Resources.Texts.Pages;
 using ZalteDor.Services.Interfaces;
 using Colors = Microsoft.Maui.Graphics.Colors;
@@ -36,9 +37,10 @@ public partial class CalendarExpander : ContentView
             await content.Close();
 
             content.DateLabel.Text = model.Date;
-            // Shift.color is a packed integer that ToIntColor turns into the dot's colour.
-            content.DayColorLabel.TextColor = NumberExtensions.ToIntColor(model.Shift.color);
-            content.DayTypeLabel.Text = model.Shift.texto;
+            // Shift.color is a packed integer that ToIntColor turns into the dot's colour; a day
+            // with no shift shows no dot and no day type.
+            content.DayColorLabel.TextColor = model.Shift is null ? Colors.Transparent : NumberExtensions.ToIntColor(model.Shift.color);
+            content.DayTypeLabel.Text = model.Shift?.texto;
 
             if (model.HasClockings)
             {
@@ -224,7 +226,13 @@ public partial class CalendarExpander : ContentView
 
             await ValuesList.FadeTo(1, 550);
         }
-        catch { }
+        catch (Exception ex)
+        {
+            // A failed counter load stops the spinner and says why.
+            ValuesActivityIndicator.IsRunning = false;
+            ValuesLoadingView.IsVisible = false;
+            BaseContentPage.ShowMessage(ex.Message);
+        }
     }
 
     void ResetExpander()
