@@ -51,7 +51,6 @@ public class CalendarTests
     }
 
     [Fact]
-<<<<<<< HEAD
     public async Task A_month_asked_for_by_voice_after_a_remembered_login_is_the_month_shown()
     {
         await using var app = await AppSession.StartAsync();
@@ -76,7 +75,9 @@ public class CalendarTests
         var screen = await app.Pick("Picker \"Tipo de día\"", "4");
         Assert.Contains("Picker \"Tipo de día\" = \"Tarde\"", screen);
         Assert.DoesNotContain("Label: Detalles", await app.Do($"tap {Day(screen, Today.Day)}"));
-=======
+    }
+
+    [Fact]
     public async Task A_remembered_login_opens_a_day_of_the_month_it_loaded_before_the_day_types()
     {
         await using var app = await AppSession.StartAsync();
@@ -84,7 +85,6 @@ public class CalendarTests
         await app.BootAsync();
         var screen = await app.Tap("Calendario");
         Assert.Contains("Label: Detalles", await app.Do($"tap {Day(screen, Today.Day)}"));
->>>>>>> 2046c4225109d883dc2f2570e62668a75fd8a09b
     }
 
     [Fact]
