@@ -100,6 +100,9 @@ public partial class CalendarPage : BasePage<CalendarViewModel>
                 {
                     case nameof(CalendarViewModel.MonthLoaded):
                         await MonthCalendar.FadeView(ViewModel.MonthLoaded);
+                        // A quick load's fade-in can be overtaken by the earlier fade-out; the
+                        // loaded month is shown again then.
+                        if (ViewModel.MonthLoaded && MonthCalendar.Opacity < 1) await MonthCalendar.FadeView();
                         break;
                     case nameof(ViewModel.IsError):
                         await SetErrorView(ViewModel.IsError, ClocksCalendarText.Calendar_ErrorMonthData, Main);
