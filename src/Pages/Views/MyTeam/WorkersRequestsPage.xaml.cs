@@ -139,12 +139,12 @@ public partial class WorkersRequestsPage : BasePageNoVm
             var filter = isPendingPage ? PlanFilterRequest.Pending : PlanFilterRequest.Managed;
             var planType = PlanType.All;
             var userType = PlanUserType.Manager;
-            // The pending page sends action type 1 and the managed page sends 2, alongside the
-            // matching filter.
-            var actionType = isPendingPage ? 1 : 2;
+            // The window runs from currentDate forward: one year on the pending page, two on the
+            // managed page.
+            var futureYears = isPendingPage ? 1 : 2;
 
             fullList = await planificationService.GetPlanifications(currentDate, filter, planType,
-                                                                    userType, actionType);
+                                                                    userType, futureYears);
             
             Filter();
         }
