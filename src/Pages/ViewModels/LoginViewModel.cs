@@ -213,13 +213,12 @@ public partial class LoginViewModel : BaseViewModel
         // After a logout, User is replaced with a copy so bindings refresh with the same values.
         if (Settings.UserHasDoLogoutLogin || SettingsManager.UserHasDoLogoutManager)
         {
-            var user = new UserModel
+            User = new UserModel
             {
                 Host = User.Host,
                 Pass = User.Pass,
                 User = User.User
             };
-            User = user;
         }
     }
 }

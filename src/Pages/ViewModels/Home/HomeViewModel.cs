@@ -371,8 +371,8 @@ namespace ZalteDor.Pages.ViewModels.Home
                     justified.Add(response.valores.Find(x => x.id == "S.Min.Ausencias_justificadas")?.valor.ToMinutes() ?? 0);
                     noJustified.Add(response.valores.Find(x => x.id == "S.Min.Ausencias_no_justificadas")?.valor.ToMinutes() ?? 0);
 
-                    var h = response.valores.Find(x => x.id == "S.Min.Jornada_teorica")?.valor.ToMinutes() ?? 0;
-                    if (h > maxValue) maxValue = h;
+                    var theoreticalDay = response.valores.Find(x => x.id == "S.Min.Jornada_teorica")?.valor.ToMinutes() ?? 0;
+                    if (theoreticalDay > maxValue) maxValue = theoreticalDay;
                 }
 
                 // The axis maximum is the larger of the longest theoretical day and the tallest

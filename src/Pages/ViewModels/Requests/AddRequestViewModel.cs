@@ -330,13 +330,13 @@ public partial class AddRequestViewModel : BaseViewModel
 
     private async Task SetSelectedDays()
     {
-        foreach (var day1 in actualDays)
+        foreach (var selectedDay in actualDays)
         {
-            foreach (var day2 in Month.Days)
+            foreach (var monthDay in Month.Days)
             {
-                if (day2.DateTime.Date == day1.DateTime.Date)
+                if (monthDay.DateTime.Date == selectedDay.DateTime.Date)
                 {
-                    day2.IsSelected = true;
+                    monthDay.IsSelected = true;
                 }
             }
         }
@@ -431,8 +431,7 @@ public partial class AddRequestViewModel : BaseViewModel
         if (lastDay == null)
             return;
         
-        var days = Month.Days;
-        foreach (var day in days)
+        foreach (var day in Month.Days)
         {
             if (day.DateTime.Date > firstDay.DateTime.Date && day.DateTime.Date < lastDay.DateTime.Date)
             {

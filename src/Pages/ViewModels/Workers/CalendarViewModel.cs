@@ -285,8 +285,7 @@ public partial class CalendarViewModel : BaseViewModel
         {
             if(parameters is int)
             {
-                var userId = (int)parameters;
-                this.userId = userId;
+                userId = (int)parameters;
             } else if(parameters is DateTime)
             {
                 var date = (DateTime)parameters;

@@ -52,7 +52,6 @@ public partial class DocumentsViewModel : BaseViewModel
 
     readonly List<string> parentsId = ["-1"];
     readonly List<string> parentsName = ["Documents"];
-    readonly byte[] documentData;
 
     List<DocumentContent> completeList = new();
     ObservableCollection<DocumentContent> currentList = new();
