@@ -188,7 +188,7 @@ public partial class LoginPage : BasePage<LoginViewModel>
 
         // Heights from 580 up to just under 700 get the medium layout. From 700 up, the sizes set
         // in XAML stay as they are.
-        if (!(App.ScreenHeight < 700)) return;
+        if (App.ScreenHeight < 700)
         {
             MainGrid.RowDefinitions =
             [

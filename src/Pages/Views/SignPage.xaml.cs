@@ -138,11 +138,11 @@ public partial class SignPage : BasePageNoVm
         byte[] data = new byte[sign.Length];
         await sign.ReadAsync(data);
 
-        string user64 = Convert.ToBase64String(data);
+        string signatureBase64 = Convert.ToBase64String(data);
 
         SignatureModel signModel = new()
         {
-            signature = user64
+            signature = signatureBase64
         };
 
         // Existing rows are deleted before the insert, so at most one signature is stored and
@@ -163,9 +163,7 @@ public partial class SignPage : BasePageNoVm
 
             byte[] imageBytes = Convert.FromBase64String(sign);
 
-            Stream stream = new MemoryStream(imageBytes);
-
-            return stream;
+            return new MemoryStream(imageBytes);
         }
         catch
         {

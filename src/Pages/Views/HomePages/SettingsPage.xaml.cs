@@ -26,8 +26,7 @@ public partial class SettingsPage : BasePageNoVm
     private async void GoToProfile(object sender, TappedEventArgs e)
     {
         await sender.TapEffect("#ECECEC", false);
-        var x = (ITabBarView)Shell.Current;
-        x.NavigateToProfilePage();
+        ((ITabBarView)Shell.Current).NavigateToProfilePage();
     }
 
     private async void EnterMyTeam(object sender, TappedEventArgs e)
@@ -77,8 +76,7 @@ public partial class SettingsPage : BasePageNoVm
         await sender.TapEffect("#ECECEC", false);
         // The page first switches to the home tab so the settings page is no longer shown when the
         // shell later routes to the login page.
-        var x = (ITabBarView)Shell.Current;
-        x.NavigateToHomePage();
+        ((ITabBarView)Shell.Current).NavigateToHomePage();
         await Task.Delay(50);
         StartLoading(ZalteDor.Resources.Texts.Pages.HomeText.Settings_Disconectiong);
         await Task.Delay(300);
@@ -225,8 +223,7 @@ public partial class SettingsPage : BasePageNoVm
     protected override bool OnBackButtonPressed()
     {
         // Back goes to the home tab, and returning true stops the system from handling the press.
-        var x = (ITabBarView)Shell.Current;
-        x.NavigateToHomePage();
+        ((ITabBarView)Shell.Current).NavigateToHomePage();
         return true;
     }
 }

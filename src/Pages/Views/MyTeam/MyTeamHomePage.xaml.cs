@@ -14,7 +14,7 @@ namespace ZalteDor.Pages.Views.MyTeam;
 
 public partial class MyTeamHomePage
 {
-    private bool isLoading, hasRefresh, isListening;
+    private bool isLoading, hasRefresh;
 
     public ICommand GetWhoIsInCommand { get; set; }
     public ICommand GoToWorkersCommand { get; set; }

@@ -94,9 +94,9 @@ public partial class ClocksPage : BasePageNoVm
         var dateEnd = dateStart.AddDays(6);
 
         var dateStartString = dateStart.ToString("dd MMM", CultureInfo.CurrentCulture);
-        var dateEndParesed = dateEnd.ToString("dd MMM", CultureInfo.CurrentCulture);
+        var dateEndString = dateEnd.ToString("dd MMM", CultureInfo.CurrentCulture);
 
-        WeekNameLabel.Text = $"{dateStartString} - {dateEndParesed}";
+        WeekNameLabel.Text = $"{dateStartString} - {dateEndString}";
     }
 
     public async void Refresh()
