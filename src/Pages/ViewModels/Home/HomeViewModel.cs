@@ -570,6 +570,5 @@ namespace ZalteDor.Pages.ViewModels.Home
         }
 
         public static bool isListening;
-        public static string SpeechTextPartial;
     }
 }

@@ -19,7 +19,6 @@ public class BasePage<TViewModel> : BaseContentPage where TViewModel : BaseViewM
     protected bool isLoaded;
     protected TViewModel ViewModel { get; set; }
     protected object ViewModelParameters { get; set; }
-    public bool sizeAllocated;
 
     public BasePage()
     {

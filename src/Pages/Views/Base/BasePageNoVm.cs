@@ -13,7 +13,6 @@ namespace ZalteDor.Pages.Views.Base;
 public class BasePageNoVm : BaseContentPage
 {
     protected bool isLoaded;
-    public bool sizeAllocated;
     public bool IsLoading { get; set; }
     public BasePageNoVm()
     {
