@@ -1,4 +1,4 @@
-// Issue 4 (core and account): login, biometrics, forced password change, profile and settings, the linked manager account,
+// Core and account: login, biometrics, forced password change, profile and settings, the linked manager account,
 // the tab bar; and the login rules they rest on (offline login, cards by rights).
 using Xunit;
 using ZalteDor.Tests.Harness;

@@ -1,4 +1,4 @@
-// Issue 9: the virtual card sent over Bluetooth to a terminal (stubs/Phone BleTerminal), the QR card, switching between
+// The virtual card sent over Bluetooth to a terminal (stubs/Phone BleTerminal), the QR card, switching between
 // them, and the NFC reader following the app's life.
 using System.Text.RegularExpressions;
 using AndroidHost;

@@ -1,4 +1,4 @@
-// Issue 6 (calendar, PDF reports and requests): the jobs on the phone as the seed worker, then the rules they rest on.
+// Calendar, PDF reports and requests: the jobs on the phone as the seed worker, then the rules they rest on.
 using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;

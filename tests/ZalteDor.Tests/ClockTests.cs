@@ -1,4 +1,4 @@
-// Issue 5 (Home and clocking): Home, the clock form, fast clock, offline marks, the week of clocks and a missed-clock
+// Home and clocking: Home, the clock form, fast clock, offline marks, the week of clocks and a missed-clock
 // request, run on the phone against the server replacement; then the rules they rest on.
 using System.Globalization;
 using System.Text;

@@ -1,4 +1,4 @@
-// Issue 7 (documents and signatures): browse, open, share and sign documents; draw the signature.
+// Documents and signatures: browse, open, share and sign documents; draw the signature.
 using System.Net.Http.Json;
 using System.Text.Json;
 using System.Text.Json.Nodes;

@@ -1,4 +1,4 @@
-// Issue 8 (My team): the manager's dashboard, the team's list and a worker's day, the team's requests answered.
+// My team: the manager's dashboard, the team's list and a worker's day, the team's requests answered.
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,4 +1,4 @@
-// Issue 10 (the voice assistant): each job said to the phone's microphone, then the rules the parser rests on.
+// The voice assistant: each job said to the phone's microphone, then the rules the parser rests on.
 using System.Globalization;
 using System.Net.Http.Json;
 using AndroidHost;

@@ -1,4 +1,4 @@
-// Issue 11 (the start): the app opens on the phone on its login page, or on Home after a remembered login.
+// The start: the app opens on the phone on its login page, or on Home after a remembered login.
 using Xunit;
 using ZalteDor.Tests.Harness;
 
