@@ -111,23 +111,23 @@ namespace ZalteDor
 
         public void NavigateToProfilePage()
         {
-            ((ITabBarView)tabBarView).NavigateToProfilePage();
+            tabBarView.NavigateToProfilePage();
         }
         public void NavigateToHomePage()
         {
-            ((ITabBarView)tabBarView).NavigateToHomePage();
+            tabBarView.NavigateToHomePage();
         }
         public void NavigateToSettingsPage()
         {
-            ((ITabBarView)tabBarView).NavigateToSettingsPage();
+            tabBarView.NavigateToSettingsPage();
         }
         public void SetManagerView()
         {
-            ((ITabBarView)tabBarView).SetManagerView();
+            tabBarView.SetManagerView();
         }
         public void SetUserView()
         {
-            ((ITabBarView)tabBarView).SetUserView();
+            tabBarView.SetUserView();
         }
         /// <summary>
         /// May be called from background threads, so the change is marshalled to the main thread;

@@ -71,14 +71,14 @@ namespace ZalteDor.Helpers
             {
                 // Uses the current Shell page; if that page is not a BaseContentPage the cast
                 // yields null.
-                await (((Page)(Settings.BasePage as Pages.Views.Base.BaseContentPage)))
+                await (Settings.BasePage as Pages.Views.Base.BaseContentPage)
                     .DisplayAlert(ErrorText.Permissions_Denied_Title,
                        RationaleText,
                        "Ok");
 
                 return false;
             }
-            else if (await ((((Page)(Settings.BasePage as Pages.Views.Base.BaseContentPage)))
+            else if (await ((Settings.BasePage as Pages.Views.Base.BaseContentPage)
                         .DisplayAlert(ErrorText.Permissions_Denied_Title,
                         DialogText,
                         ErrorText.Permissions_Denied_GoSettingsButton,
