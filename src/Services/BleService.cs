@@ -273,8 +273,7 @@ public class BleService : IBleService
     {
         var service = await CurrentDevice.GetServiceAsync(SERVICE_UUID);
 
-        var characteristic = await service.GetCharacteristicAsync(CHARACTER_UUID);
-        CurrentCharacteristic = characteristic;
+        CurrentCharacteristic = await service.GetCharacteristicAsync(CHARACTER_UUID);
         // The handler must be attached before updates start, or the terminal's first reply could
         // be missed.
         CurrentCharacteristic.ValueUpdated += ValueUpdated;

@@ -35,8 +35,7 @@ public class CalendarService : ICalendarService
         var shift = responce?.jornadas?.FirstOrDefault();
         if (shift is null) return null;
 
-        DayModel day = new DayModel(shift);
-        return day;
+        return new DayModel(shift);
     }
 
     public async Task<List<Clocking>> GetDayModelClocks(DayModel dayModel)

@@ -32,8 +32,7 @@ namespace ZalteDor.Services
         
         private async Task<HttpResponseMessage> Post(string url)
         {
-            HttpResponseMessage response = await PostAsync(url, null);
-            return response;
+            return await PostAsync(url, null);
         }
         
         public async Task TryLogin()

@@ -38,8 +38,7 @@ namespace ZalteDor.Services
                 var response = await networkService.Get<PlanificationResponse, PlanificationRequest>(request, Helpers.Enums.Endpoints.requests);
 				List<Planification>? requests = response?.request?.ToList() ?? [];
 				var filteredList = FilterPlanificationByType(requests, type);
-                var list = filteredList.Select(SetPlanificationType).ToList();
-                return list;
+                return filteredList.Select(SetPlanificationType).ToList();
             }
             catch (Exception ex) {
                 Debug.WriteLine(ex.Message);
@@ -59,8 +58,7 @@ namespace ZalteDor.Services
 				var response = await networkService.Get<PlanificationResponse, PlanificationRequest>(request, Helpers.Enums.Endpoints.requests);
 				List<Planification>? requests = response?.request?.ToList() ?? [];
 				var filteredList = FilterPlanificationByType(requests, type);
-                var list = filteredList.Select(SetPlanificationType).ToList();
-                return list;
+                return filteredList.Select(SetPlanificationType).ToList();
             }
             catch (Exception ex)
             {

@@ -12,8 +12,7 @@ namespace ZalteDor.Helpers.Extensions
         {
             if (obj is null) return default;
             var objSerialized = JsonConvert.SerializeObject(obj);
-            var objDeSerialized = JsonConvert.DeserializeObject<T>(objSerialized);
-            return objDeSerialized;
+            return JsonConvert.DeserializeObject<T>(objSerialized);
         }
     }
 }

@@ -13,8 +13,6 @@ namespace ZalteDor.Helpers.ShellTabBar
             this.innerRadius = innerRadius;
             this.outerRadius = outerRadius;
             this.color = color;
-
-            this.color = color;
         }
 
         /// <summary>

@@ -36,8 +36,7 @@ namespace ZalteDor.Models.Http.Request
             // running device at construction time, so a request built earlier keeps the values it
             // had then.
             this.platform = DeviceInfo.Platform.ToString();
-            var version = VersionTracking.CurrentVersion;
-            this.app_version = version;
+            this.app_version = VersionTracking.CurrentVersion;
             this.device_version = DeviceInfo.VersionString;
             this.language = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
             this.device_id = GetDeviceInfo.GetDeviceID();
