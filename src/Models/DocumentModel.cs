@@ -5,14 +5,14 @@ namespace ZalteDor.Models;
 public class DocumentModel
 {
     public string Name { get; set; }
-    public byte[] StringData { get; set; }
+    public byte[] Data { get; set; }
 
     public MimeTypes MimeType { get; set; }
 
-    public DocumentModel(string name, byte[] img)
+    public DocumentModel(string name, byte[] data)
     {
         Name = name;
-        StringData = img;
+        Data = data;
 
         // Extension match is case-insensitive; a name without an extension, or any other one,
         // becomes Doc.

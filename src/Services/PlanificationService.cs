@@ -124,7 +124,7 @@ namespace ZalteDor.Services
                     {
                         id = requestId,
                         tipo = request.content.tipo,
-                        adjunto = Convert.ToBase64String(document.StringData),
+                        adjunto = Convert.ToBase64String(document.Data),
                         fichero = document.Name
                     };
                     var postDocumentResponse = await networkService.Get<PostDocumentResponse, PostDocumentRequest>(postDocumentRequest, Endpoints.attach);
