@@ -46,7 +46,7 @@ namespace ZalteDor
             ShellContent settingsPage = new ShellContent() { Route = "SettingsPage", ContentTemplate = new DataTemplate(typeof(SettingsPage)) };
             ShellContent clocksPage = new ShellContent() { Route = "ClocksPage", ContentTemplate = new DataTemplate(typeof(ClocksPage)) };
             ShellContent calendarPage = new ShellContent() { Route = "CalendarPage", ContentTemplate = new DataTemplate(typeof(CalendarPage)) };
-            ShellContent calendarPage2 = new ShellContent() { Route = "CalendarPageYear", ContentTemplate = new DataTemplate(typeof(CalendarPageYear)) };
+            ShellContent calendarYearPage = new ShellContent() { Route = "CalendarPageYear", ContentTemplate = new DataTemplate(typeof(CalendarPageYear)) };
             ShellContent virtualCardPage = new ShellContent() { Route = "VirtualCardPage", ContentTemplate = new DataTemplate(typeof(VirtualCardPage)) };
             ShellContent qrCodeCardPage = new ShellContent() { Route = "QrCodeCardPage", ContentTemplate = new DataTemplate(typeof(QrCodeCardPage)) };
             ShellContent requestsPage = new ShellContent() { Route = "RequestsPage", ContentTemplate = new DataTemplate(typeof(RequestsPage)) };
@@ -74,7 +74,7 @@ namespace ZalteDor
             Items.Add(settingsPage);
             Items.Add(clocksPage);
             Items.Add(calendarPage);
-            Items.Add(calendarPage2);
+            Items.Add(calendarYearPage);
             Items.Add(virtualCardPage);
             Items.Add(qrCodeCardPage);
             Items.Add(requestsPage);

@@ -391,10 +391,10 @@ namespace ZalteDor.Helpers
                     .ToList();
 
                 // Recorremos orden
-                foreach (var integer in intOrder)
+                foreach (var cardId in intOrder)
                 {
                     // Busca el botón con el ID que corresponde
-                    var item = cardList.Find(x => x.Id == integer);
+                    var item = cardList.Find(x => x.Id == cardId);
 
                     // Ids in the saved order with no card left, or repeated, are skipped, because
                     // a found card is removed.

@@ -31,8 +31,8 @@ public class CalendarService : ICalendarService
         {
             request.id_user = id_user;
         }
-        var responce = await networkService.Get<CalendarResponse, CalendarRequest>(request, Endpoints.calendar);
-        var shift = responce?.jornadas?.FirstOrDefault();
+        var response = await networkService.Get<CalendarResponse, CalendarRequest>(request, Endpoints.calendar);
+        var shift = response?.jornadas?.FirstOrDefault();
         if (shift is null) return null;
 
         return new DayModel(shift);
@@ -52,12 +52,12 @@ public class CalendarService : ICalendarService
         {
             request.id_user = userId;
         }
-        var responce = await networkService.Get<ValueResponse, ValueRequest>(request, Endpoints.values);
-        if (responce != null)
+        var response = await networkService.Get<ValueResponse, ValueRequest>(request, Endpoints.values);
+        if (response != null)
         {
             // Values keep their raw ids as keys; SetDayModelValuesWhitCounters replaces ids with
             // counter names instead.
-            var values = responce.valores.Select(value =>
+            var values = response.valores.Select(value =>
             {
                 return new KeyValueModel(value.id, value.valor);
             });
@@ -73,13 +73,13 @@ public class CalendarService : ICalendarService
         {
             request.id_user = userId;
         }
-        var responce = await networkService.Get<ValueResponse, ValueRequest>(request, Endpoints.values);
-        if (responce != null)
+        var response = await networkService.Get<ValueResponse, ValueRequest>(request, Endpoints.values);
+        if (response != null)
         {
             var values = new List<KeyValueModel>();
             // Values whose id matches no configured counter are dropped; the first matching
             // counter supplies the label.
-            foreach (var value in responce.valores)
+            foreach (var value in response.valores)
             {
                 foreach (var counter in Settings.CountersList)
                 {
@@ -101,14 +101,14 @@ public class CalendarService : ICalendarService
         // becomes 2 days back.
         DateTime start = date.AddDays(-(((int)date.DayOfWeek + 6) % 7));
         DateTime end = start.AddDays(6);
-        var walletRequest = new CalendarRequest() { inicio = $"{start:yyyyMMdd}", fin = $"{end:yyyyMMdd}", inputs = true };
+        var calendarRequest = new CalendarRequest() { inicio = $"{start:yyyyMMdd}", fin = $"{end:yyyyMMdd}", inputs = true };
         if (userId > 0)
         {
-            walletRequest.id_user = userId;
+            calendarRequest.id_user = userId;
         }
-        var responce = await networkService.Get<CalendarResponse, CalendarRequest>(walletRequest, Endpoints.calendar);
+        var response = await networkService.Get<CalendarResponse, CalendarRequest>(calendarRequest, Endpoints.calendar);
         // Throws when the response is null; this method does not guard against a failed request.
-        var days = responce.jornadas.Select(x => new DayModel(x)).ToList();
+        var days = response.jornadas.Select(x => new DayModel(x)).ToList();
         if (dayWhitValues)
         {
             // One values request is made per day, one after another, so a month costs up to 31
@@ -136,13 +136,13 @@ public class CalendarService : ICalendarService
         var daysInMonth = DateTime.DaysInMonth(year, month);
         DateTime start = new DateTime(year, month, 1);
         DateTime end = new DateTime(year, month, daysInMonth);
-        var walletRequest = new CalendarRequest() { inicio = $"{start:yyyyMMdd}", fin = $"{end:yyyyMMdd}", inputs = true };
+        var calendarRequest = new CalendarRequest() { inicio = $"{start:yyyyMMdd}", fin = $"{end:yyyyMMdd}", inputs = true };
         if (userId > 0)
         {
-            walletRequest.id_user = userId;
+            calendarRequest.id_user = userId;
         }
-        var walletResponce = await networkService.Get<CalendarResponse, CalendarRequest>(walletRequest, Endpoints.calendar);
-        var days = walletResponce?.jornadas?.Select(x => new DayModel(x)).ToList() ?? [];
+        var calendarResponse = await networkService.Get<CalendarResponse, CalendarRequest>(calendarRequest, Endpoints.calendar);
+        var days = calendarResponse?.jornadas?.Select(x => new DayModel(x)).ToList() ?? [];
         if (dayWhitValues)
         {
             foreach (var day in days)
@@ -200,16 +200,16 @@ public class CalendarService : ICalendarService
         List<MonthModel> months = new List<MonthModel>();
         try
         {
-            var walletRequest = new CalendarRequest() { inicio = $"{year}0101", fin = $"{year}1231", inputs = false };
+            var calendarRequest = new CalendarRequest() { inicio = $"{year}0101", fin = $"{year}1231", inputs = false };
             if (userId > 0)
             {
-                walletRequest.id_user = userId;
+                calendarRequest.id_user = userId;
             }
-            var jornada = await networkService.Get<CalendarResponse, CalendarRequest>(walletRequest, Endpoints.calendar);
+            var calendarResponse = await networkService.Get<CalendarResponse, CalendarRequest>(calendarRequest, Endpoints.calendar);
             // Days are sorted by date so that each month's days appear in one run. A month
             // boundary is detected by the change of month. An empty year throws at First and is
             // caught below, returning an empty list.
-            var days = jornada.jornadas.Select(x => new DayModel(x)).OrderBy(x => x.DateTime.Date).ToList();
+            var days = calendarResponse.jornadas.Select(x => new DayModel(x)).OrderBy(x => x.DateTime.Date).ToList();
             MonthModel monthModel = new MonthModel(days.First().DateTime.Month, year, new List<DayModel>());
             foreach (var day in days)
             {

@@ -95,12 +95,12 @@ namespace ZalteDor.Services
         }
 
         /// <inheritdoc />
-        public async Task<ResultType> Get<ResultType, RequestType>(RequestType requestType, Endpoints endpoint,
+        public async Task<ResultType> Get<ResultType, RequestType>(RequestType request, Endpoints endpoint,
             bool showError = false)
         {
             try
             {
-                HttpResponseMessage response = await Post(requestType, $"{BASE_ENDPOINT}/{endpoint}");
+                HttpResponseMessage response = await Post(request, $"{BASE_ENDPOINT}/{endpoint}");
 
                 if (!response.IsSuccessStatusCode && !IsLogin<RequestType>())
                 {
@@ -108,7 +108,7 @@ namespace ZalteDor.Services
                     
                     await Task.Delay(100);
                     
-                    response = await Post(requestType, $"{BASE_ENDPOINT}/{endpoint}");
+                    response = await Post(request, $"{BASE_ENDPOINT}/{endpoint}");
                 }
                 
                 

@@ -176,16 +176,16 @@ namespace ZalteDor.Services
                         // so a one-day hourly request with an empty dias list never matches here.
                         if (planification.dias.Exists(day => now.Date >= day.ToStartDate().Date && now.Date <= day.ToEndDate().Date))
                         {
-                            foreach (var day in planification.horas)
+                            foreach (var hour in planification.horas)
                             {
-                                var startDate = day.ToStartHour();
-                                var endDate = day.ToEndHour();
+                                var startDate = hour.ToStartHour();
+                                var endDate = hour.ToEndHour();
                                 if (now >= startDate && now <= endDate)
                                 {
                                     planification.IsCurrentPlanification = true;
-                                    planification.IncidenceName = day.ToIncidenceName();
-                                    planification.IncidenceColor = day.ToIncidenceColor();
-                                    planification.IncidenceDescription = day.DisplayHourRange();
+                                    planification.IncidenceName = hour.ToIncidenceName();
+                                    planification.IncidenceColor = hour.ToIncidenceColor();
+                                    planification.IncidenceDescription = hour.DisplayHourRange();
                                     return planification;
                                 }
                             }
@@ -283,10 +283,10 @@ namespace ZalteDor.Services
                 {
                     // A request whose ranges overlap the day more than once adds its text once per
                     // overlapping range.
-                    foreach (var days in planification.dias)
+                    foreach (var dayRange in planification.dias)
                     {
-                        var start = days.ToStartDate();
-                        var end = days.ToEndDate();
+                        var start = dayRange.ToStartDate();
+                        var end = dayRange.ToEndDate();
                         if (day.DateTime.Date >= start.Date && day.DateTime.Date <= end.Date)
                         {
                             if (planification.DayType == PlanDayType.NotAllDay)
