@@ -27,7 +27,7 @@ public class BleService : IBleService
     public BluetoothState State => Bluetooth.State;
     private readonly List<DeviceModel> Devices = new List<DeviceModel>();
     private readonly int rssiFilter;
-    private byte[] incidenceResponce;
+    private byte[] incidenceResponse;
     private bool LockiOS;
     private byte[] KEY_RANDOM_SEED = new byte[1];
     private byte[] DIV_KEY = new byte[1];
@@ -113,28 +113,28 @@ public class BleService : IBleService
         {
             try
             {
-                var responce = args.Characteristic.Value;
+                var response = args.Characteristic.Value;
                 // A reply starting 01 00 carries the terminal's seed. It is answered with the
                 // incidence when one is selected, otherwise with the card id.
-                if (responce[0] == 0x01 && responce[1] == 0x00)
+                if (response[0] == 0x01 && response[1] == 0x00)
                 {
                     if (CurrentInput.id != "0")
                     {
-                        incidenceResponce = responce;
-                        await SendIncidence(responce);
+                        incidenceResponse = response;
+                        await SendIncidence(response);
                     }
                     else
                     {
-                        await SendId(responce);
+                        await SendId(response);
                     }
                 }
-                else if (responce[0] == 0x03 && responce[1] == 0x00 && responce[2] == 0x03)
+                else if (response[0] == 0x03 && response[1] == 0x00 && response[2] == 0x03)
                 {
                     await ShowResult(isSucces: true);
                 }
-                else if (responce[0] == 0x04 && responce[1] == 0x00 && responce[2] == 0x04)
+                else if (response[0] == 0x04 && response[1] == 0x00 && response[2] == 0x04)
                 {
-                    await SendId(incidenceResponce);
+                    await SendId(incidenceResponse);
                 }
                 else
                 {
@@ -288,12 +288,12 @@ public class BleService : IBleService
         });
     }
 
-    public async Task SendId(byte[] responce)
+    public async Task SendId(byte[] response)
     {
         LockiOS = true;
         await MainThread.InvokeOnMainThreadAsync(async () =>
         {
-            KEY_RANDOM_SEED = Get_KeyRandomSeed(responce);
+            KEY_RANDOM_SEED = Get_KeyRandomSeed(response);
 
             // Upper bound is exclusive, so the number is 0 to 14. It selects the key derivation
             // and is sent in clear in byte 1 of the frame.
@@ -302,23 +302,23 @@ public class BleService : IBleService
             var idBytes = Encoding.ASCII.GetBytes(fixedId);
             DIV_KEY = CryptService.CalcMac(KEY_RANDOM_SEED, randomNumber);
             var encryptedId = CryptService.CryptAes(DIV_KEY, idBytes);
-            var flavorData = GetKeyMasterProcess(randomNumber, encryptedId, true);
+            var frame = GetKeyMasterProcess(randomNumber, encryptedId, true);
 
             if (CurrentCharacteristic.CanWrite)
             {
-                await CurrentCharacteristic.WriteAsync(flavorData);
+                await CurrentCharacteristic.WriteAsync(frame);
             }
         });
     }
 
-    public async Task SendIncidence(byte[] responce)
+    public async Task SendIncidence(byte[] response)
     {
         LockiOS = true;
         await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             try
             {
-                KEY_RANDOM_SEED = Get_KeyRandomSeed(responce);
+                KEY_RANDOM_SEED = Get_KeyRandomSeed(response);
 
                 var randomNumber = RandomNumberGenerator.GetInt32(0, 15);
                 // Pads the incidence id to 16 ASCII characters, one AES block, for ids of one or
@@ -327,11 +327,11 @@ public class BleService : IBleService
                 var idBytes = Encoding.ASCII.GetBytes(incidenciaId);
                 DIV_KEY = CryptService.CalcMac(KEY_RANDOM_SEED, randomNumber);
                 var encryptedId = CryptService.CryptAes(DIV_KEY, idBytes);
-                var flavorData = GetKeyMasterProcess(randomNumber, encryptedId, false);
+                var frame = GetKeyMasterProcess(randomNumber, encryptedId, false);
 
                 if (CurrentCharacteristic.CanWrite)
                 {
-                    await CurrentCharacteristic.WriteAsync(flavorData);
+                    await CurrentCharacteristic.WriteAsync(frame);
                 }
             }
             catch (Exception ex)
@@ -370,27 +370,27 @@ public class BleService : IBleService
     {
         // Frame layout: [0] command (03 id, 04 incidence), [1] random number, [2..17] 16 encrypted
         // bytes, [18] checksum over the preceding bytes.
-        var flavorData = new byte[19];
+        var frame = new byte[19];
 
         if (isSendId)
         {
-            flavorData[0] = 0x03;
+            frame[0] = 0x03;
         }
         else //incidence
         {
-            flavorData[0] = 0x04;
+            frame[0] = 0x04;
         }
 
-        flavorData[1] = (byte)randomNumber;
+        frame[1] = (byte)randomNumber;
 
         int j = 2;
         for (int index = 0; index <= encryptedId.Length - 1; index++)
         {
-            flavorData[j++] = encryptedId[index];
+            frame[j++] = encryptedId[index];
         }
 
-        flavorData[18] = CryptService.Checksum(flavorData, flavorData.Length);
-        return flavorData;
+        frame[18] = CryptService.Checksum(frame, frame.Length);
+        return frame;
     }
 
     private async Task ShowResult(bool isSucces)
