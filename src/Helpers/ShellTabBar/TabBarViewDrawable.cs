@@ -45,9 +45,9 @@ namespace ZalteDor.Helpers.ShellTabBar
 
             // Discriminant of the circle/horizontal-line quadratic. If y lies outside the outer
             // circle it is negative and the points become NaN.
-            float sqrt = (float)(Math.Pow(2 * CircleCenter.X, 2) - 4 * (Math.Pow(y, 2) - 2 * CircleCenter.Y * y + x2_x1));
-            float x_1 = CircleCenter.X - (float)(Math.Sqrt(sqrt) / 2.0);
-            float x_2 = CircleCenter.X + (float)(Math.Sqrt(sqrt) / 2.0);
+            float discriminant = (float)(Math.Pow(2 * CircleCenter.X, 2) - 4 * (Math.Pow(y, 2) - 2 * CircleCenter.Y * y + x2_x1));
+            float x_1 = CircleCenter.X - (float)(Math.Sqrt(discriminant) / 2.0);
+            float x_2 = CircleCenter.X + (float)(Math.Sqrt(discriminant) / 2.0);
 
             // D and H are where line y crosses the circle; the example gives D (77.6,40) and H
             // (122.4,40).
@@ -69,19 +69,19 @@ namespace ZalteDor.Helpers.ShellTabBar
 
             // Scales the B→D vector to length outerRadius-innerRadius, so the shoulder curve A-B-C
             // has equal arms.
-            var variable = (float)((outerRadius - innerRadius) / Math.Sqrt(Math.Pow((D.X - B.X), 2) + Math.Pow((D.Y - B.Y), 2)));
-            var variableX = (D.X - B.X) * variable;
-            var variableY = (D.Y - B.Y) * variable;
+            var shoulderScale = (float)((outerRadius - innerRadius) / Math.Sqrt(Math.Pow((D.X - B.X), 2) + Math.Pow((D.Y - B.Y), 2)));
+            var shoulderDx = (D.X - B.X) * shoulderScale;
+            var shoulderDy = (D.Y - B.Y) * shoulderScale;
 
-            C = new PointF(B.X + variableX, B.Y + variableY);
-            I = new PointF(J.X - variableX, J.Y + variableY);
+            C = new PointF(B.X + shoulderDx, B.Y + shoulderDy);
+            I = new PointF(J.X - shoulderDx, J.Y + shoulderDy);
 
             // Extends line C→D down to y = F.Y; E is that crossing, and G mirrors E about F.X.
-            float valueA = (F.Y - C.Y) / (D.Y - C.Y);
-            float valueB = C.X + valueA * (D.X - C.X);
+            float lineFactor = (F.Y - C.Y) / (D.Y - C.Y);
+            float crossingX = C.X + lineFactor * (D.X - C.X);
 
-            E = new PointF(valueB, F.Y);
-            G = new PointF(F.X + (F.X - valueB), F.Y);
+            E = new PointF(crossingX, F.Y);
+            G = new PointF(F.X + (F.X - crossingX), F.Y);
 
             // Only the area from y = innerRadius down is filled, leaving the band above it clear
             // apart from the dip.
