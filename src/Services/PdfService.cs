@@ -352,8 +352,8 @@ public static class PdfService
 
                 if (clock.inputs.incidencia == "0")
                 {
-                    var typeEE = clock.sentido.Equals("e") ? PdfText.Entry : PdfText.Exit;
-                    sb.AppendLine($"  {clockHour}\t{typeEE}");
+                    var direction = clock.sentido.Equals("e") ? PdfText.Entry : PdfText.Exit;
+                    sb.AppendLine($"  {clockHour}\t{direction}");
                 }
                 else
                 {
@@ -409,8 +409,8 @@ public static class PdfService
         totBalanceCell.AddParagraph(dayBalance);
 
         // An empty row without borders leaves spacing after the table.
-        var row2 = table.AddRow();
-        row2.Borders.Visible = false;
+        var spacerRow = table.AddRow();
+        spacerRow.Borders.Visible = false;
     }
 
     /// <summary>
@@ -523,21 +523,21 @@ public static class PdfService
             table.AddColumn(rowWidth / 7.5);
             table.AddColumn(rowWidth / 7.5);
 
-            var rowRow0 = table.AddRow();
+            var monthNameRow = table.AddRow();
             // The month name goes in the middle column of the 7, so it appears centred.
-            rowRow0.Cells[3].AddParagraph(month.Name);
-            rowRow0.Format.Alignment = ParagraphAlignment.Center;
-            rowRow0.Format.Font.Bold = true;
+            monthNameRow.Cells[3].AddParagraph(month.Name);
+            monthNameRow.Format.Alignment = ParagraphAlignment.Center;
+            monthNameRow.Format.Font.Bold = true;
 
-            var rowRow1 = table.AddRow();
-            rowRow1.Cells[0].AddParagraph(CalendarText.Day1);
-            rowRow1.Cells[1].AddParagraph(CalendarText.Day2);
-            rowRow1.Cells[2].AddParagraph(CalendarText.Day3);
-            rowRow1.Cells[3].AddParagraph(CalendarText.Day4);
-            rowRow1.Cells[4].AddParagraph(CalendarText.Day5);
-            rowRow1.Cells[5].AddParagraph(CalendarText.Day6);
+            var dayNamesRow = table.AddRow();
+            dayNamesRow.Cells[0].AddParagraph(CalendarText.Day1);
+            dayNamesRow.Cells[1].AddParagraph(CalendarText.Day2);
+            dayNamesRow.Cells[2].AddParagraph(CalendarText.Day3);
+            dayNamesRow.Cells[3].AddParagraph(CalendarText.Day4);
+            dayNamesRow.Cells[4].AddParagraph(CalendarText.Day5);
+            dayNamesRow.Cells[5].AddParagraph(CalendarText.Day6);
             // The week runs Monday to Sunday, with Day0 placed last.
-            rowRow1.Cells[6].AddParagraph(CalendarText.Day0);
+            dayNamesRow.Cells[6].AddParagraph(CalendarText.Day0);
 
             foreach (var week in month.Weeks)
             {
@@ -592,24 +592,24 @@ public static class PdfService
             {
                 case 0:
                     rowMonths = tableMonths.AddRow();
-                    var cel0cel = rowMonths.Cells[con].AddTextFrame();
-                    cel0cel.Width = docSecWidth / 3;
-                    cel0cel.Height = 140;
+                    var firstFrame = rowMonths.Cells[con].AddTextFrame();
+                    firstFrame.Width = docSecWidth / 3;
+                    firstFrame.Height = 140;
                     // The table is added as a clone, because a table object can belong to only one
                     // parent.
-                    cel0cel.Add(table.Clone());
+                    firstFrame.Add(table.Clone());
                     break;
                 case 1:
-                    var cellr1cel = rowMonths.Cells[con].AddTextFrame();
-                    cellr1cel.Width = docSecWidth / 3;
-                    cellr1cel.Height = 140;
-                    cellr1cel.Add(table.Clone());
+                    var secondFrame = rowMonths.Cells[con].AddTextFrame();
+                    secondFrame.Width = docSecWidth / 3;
+                    secondFrame.Height = 140;
+                    secondFrame.Add(table.Clone());
                     break;
                 case 2:
-                    var cellr2cel = rowMonths.Cells[con].AddTextFrame();
-                    cellr2cel.Width = docSecWidth / 3;
-                    cellr2cel.Height = 140;
-                    cellr2cel.Add(table.Clone());
+                    var thirdFrame = rowMonths.Cells[con].AddTextFrame();
+                    thirdFrame.Width = docSecWidth / 3;
+                    thirdFrame.Height = 140;
+                    thirdFrame.Add(table.Clone());
                     // Set to -1 so that the increment after the switch takes it back to column 0.
                     con = -1;
                     break;
@@ -649,16 +649,16 @@ public static class PdfService
             table.AddColumn(rowWidth);
             table.AddColumn(rowWidth);
 
-            var rowRow = table.AddRow();
-            rowRow.TopPadding = 5;
-            rowRow.BottomPadding = 5;
-            rowRow.Cells[1].AddParagraph("Legenda");
+            var row = table.AddRow();
+            row.TopPadding = 5;
+            row.BottomPadding = 5;
+            row.Cells[1].AddParagraph("Legenda");
             var con = 0;
-            rowRow = table.AddRow();
+            row = table.AddRow();
             foreach (var sel in selectors)
             {
                 var colorHex = sel.Color.ToIntColor().ToHex().Replace("#", "");
-                var cell = rowRow.Cells[con];
+                var cell = row.Cells[con];
                 cell.Shading.Color = Color.Parse("0x50" + colorHex);
                 cell.Format.Font.Color = Colors.DimGray;
                 cell.Format.Font.Bold = true;
@@ -669,7 +669,7 @@ public static class PdfService
                 if (con == 2)
                 {
                     con = 0;
-                    rowRow = table.AddRow();
+                    row = table.AddRow();
                 }
                 else
                 {
