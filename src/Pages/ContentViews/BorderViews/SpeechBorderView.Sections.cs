@@ -205,7 +205,7 @@ public partial class SpeechBorderView : ContentView
 
     private static object LoadClockTemplate() => CreateClockTemplate().CreateContent();
 
-    private object LoadWorkerTemplate() => new tx(this).LoadDataTemplate();
+    private object LoadWorkerTemplate() => new WorkerRowBuilder(this).LoadDataTemplate();
 
     private static object LoadAnomalyTemplate() => new AnomalieRowView();
 
@@ -231,11 +231,11 @@ public partial class SpeechBorderView : ContentView
         await SpeechService.ExecuteAction(new Sentence { SentenceType = SentenceType.Show_Specific_Worker, SubSentence = new SubSentence { WorkerModel = worker } });
     }
 
-    private sealed partial class tx
+    private sealed partial class WorkerRowBuilder
     {
         private readonly SpeechBorderView root;
 
-        internal tx(SpeechBorderView root) => this.root = root;
+        internal WorkerRowBuilder(SpeechBorderView root) => this.root = root;
     }
 }
 

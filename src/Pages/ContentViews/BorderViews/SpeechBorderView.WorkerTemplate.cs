@@ -8,7 +8,7 @@ namespace ZalteDor.Pages.ContentViews.BorderViews;
 [XamlFilePath("Pages\\ContentViews\\BorderViews\\SpeechBorderView.xaml")]
 public partial class SpeechBorderView : ContentView
 {
-    private sealed partial class tx
+    private sealed partial class WorkerRowBuilder
     {
         internal object LoadDataTemplate()
         {
