@@ -7,7 +7,7 @@ namespace ZalteDor.Pages.ContentViews.Expanders;
 
 public partial class WorkerExpander : ContentView
 {
-    private sealed partial class so
+    private sealed partial class AnomalyRowBuilder
     {
         readonly object[] parentValues = [];
 

@@ -424,7 +424,7 @@ public partial class WorkerExpander : ContentView
     }
 
     static object LoadClockingTemplate() => CreateClockTemplate().CreateContent();
-    static object LoadAnomalyTemplate() => new so().LoadDataTemplate();
+    static object LoadAnomalyTemplate() => new AnomalyRowBuilder().LoadDataTemplate();
     static object LoadValueTemplate() => CreateKeyValueTemplate().CreateContent();
 
     static void OnCalendarDaysListChanged(BindableObject bindable, object oldValue, object newValue)
