@@ -16,20 +16,20 @@ public partial class WorkerExpander : ContentView
             var parentView = new HorizontalStackLayout();
             parentView.Spacing = 15D;
 
-            var label = new Label();
-            label.Text = "⚠";
-            label.SetValue(VisualElement.StyleProperty, FindResource("Label_Icon", label, parentView));
-            label.TextColor = Colors.Red;
-            label.FontSize = 14D;
-            parentView.Children.Add(label);
+            var iconLabel = new Label();
+            iconLabel.Text = "⚠";
+            iconLabel.SetValue(VisualElement.StyleProperty, FindResource("Label_Icon", iconLabel, parentView));
+            iconLabel.TextColor = Colors.Red;
+            iconLabel.FontSize = 14D;
+            parentView.Children.Add(iconLabel);
 
-            var label1 = new Label();
-            label1.VerticalOptions = LayoutOptions.Center;
-            label1.SetValue(VisualElement.StyleProperty, FindResource("Label_VerySmall", label1, parentView));
+            var textLabel = new Label();
+            textLabel.VerticalOptions = LayoutOptions.Center;
+            textLabel.SetValue(VisualElement.StyleProperty, FindResource("Label_VerySmall", textLabel, parentView));
             // Path "." binds the whole binding context, so each list entry is shown as its own
             // text.
-            label1.SetBinding(Label.TextProperty, new Binding("."));
-            parentView.Children.Add(label1);
+            textLabel.SetBinding(Label.TextProperty, new Binding("."));
+            parentView.Children.Add(textLabel);
 
             return parentView;
         }
