@@ -766,7 +766,7 @@ public partial class SpeechBorderView : ContentView
             Employee employee = await LocalDB.GetEmployeeAsync();
 
             // Register the dates
-            DateTimeOffset dateTimeToday = (DateTimeOffset)DateTime.Now.ConvertDateTimeNowBrasil();
+            DateTimeOffset dateTimeToday = DateTime.Now.ConvertDateTimeNowBrasil();
 
             // Initial date (two weeks ago)
             DateTime initial = dateTimeToday.AddDays(-14).Date;
@@ -812,7 +812,7 @@ public partial class SpeechBorderView : ContentView
             Employee employee = await LocalDB.GetEmployeeAsync();
 
             // Register the dates
-            DateTimeOffset dateTimeToday = (DateTimeOffset)DateTime.Now.ConvertDateTimeNowBrasil();
+            DateTimeOffset dateTimeToday = DateTime.Now.ConvertDateTimeNowBrasil();
 
             // Initial date (two weeks ago)
             DateTime initial = dateTimeToday.AddDays(-14).Date;
@@ -856,7 +856,7 @@ public partial class SpeechBorderView : ContentView
             Employee employee = await LocalDB.GetEmployeeAsync();
 
             // Register the dates
-            DateTimeOffset dateTimeToday = (DateTimeOffset)DateTime.Now.ConvertDateTimeNowBrasil();
+            DateTimeOffset dateTimeToday = DateTime.Now.ConvertDateTimeNowBrasil();
 
             // Initial date (one month ago)
             DateTime initial = dateTimeToday.AddDays(-30).Date;
@@ -900,7 +900,7 @@ public partial class SpeechBorderView : ContentView
             Employee employee = await LocalDB.GetEmployeeAsync();
 
             // Register the dates
-            DateTimeOffset dateTimeToday = (DateTimeOffset)DateTime.Now.ConvertDateTimeNowBrasil();
+            DateTimeOffset dateTimeToday = DateTime.Now.ConvertDateTimeNowBrasil();
 
             // Initial date (one month ago)
             DateTime initial = dateTimeToday.AddDays(-30).Date;
@@ -960,7 +960,7 @@ public partial class SpeechBorderView : ContentView
             Employee employee = await LocalDB.GetEmployeeAsync();
 
             // Register the dates
-            DateTimeOffset dateTimeToday = (DateTimeOffset)DateTime.Now.ConvertDateTimeNowBrasil();
+            DateTimeOffset dateTimeToday = DateTime.Now.ConvertDateTimeNowBrasil();
 
             // Initial date
             DateTime initial = dateTimeToday.AddDays(initialDaysFromToday).Date;
@@ -970,8 +970,8 @@ public partial class SpeechBorderView : ContentView
 
             // Get the informations about the date
             ExtratoApiResponseModel clocksResponse = await GetClockApi.GetFullInformationsDatedClocks(
-                (DateTimeOffset)final,
-                (DateTimeOffset)initial,
+                final,
+                initial,
                 employee.Code,
                 employee.Cpf
             );
