@@ -19,9 +19,9 @@ public partial class RequestManagerDialog : ContentView
 
     private static void OnTitleChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is RequestManagerDialog button)
+        if (bindable is RequestManagerDialog dialog)
         {
-            button.TitleLabel.Text = (string)newValue;
+            dialog.TitleLabel.Text = (string)newValue;
         }
     }
 
@@ -34,9 +34,9 @@ public partial class RequestManagerDialog : ContentView
 
     private static void OnDescriptionChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is RequestManagerDialog button)
+        if (bindable is RequestManagerDialog dialog)
         {
-            button.DescriptionLabel.Text = (string)newValue;
+            dialog.DescriptionLabel.Text = (string)newValue;
         }
     }
 
@@ -49,9 +49,9 @@ public partial class RequestManagerDialog : ContentView
 
     private static void OnButtonTextChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is RequestManagerDialog button)
+        if (bindable is RequestManagerDialog dialog)
         {
-            button.ButtonView.Text = (string)newValue;
+            dialog.ButtonView.Text = (string)newValue;
         }
     }
 
@@ -72,14 +72,14 @@ public partial class RequestManagerDialog : ContentView
         // not clear the dialog.
         if (newValue is Planification plan)
         {
-            if (bindable is RequestManagerDialog button)
+            if (bindable is RequestManagerDialog dialog)
             {
-                button.DayTitleLabel.Text = string.IsNullOrEmpty(plan.dia) ? RequestsText.Days : RequestsText.Day;
-                button.DaysLabel.Text = SetDayString(plan);
+                dialog.DayTitleLabel.Text = string.IsNullOrEmpty(plan.dia) ? RequestsText.Days : RequestsText.Day;
+                dialog.DaysLabel.Text = SetDayString(plan);
                 // Shows either the day-type block or the hours block, never both: SetDayIncidence
                 // and SetHoursIncidence test opposite conditions on hora and horas.
-                button.SetDayIncidence(plan);
-                button.SetHoursIncidence(plan);
+                dialog.SetDayIncidence(plan);
+                dialog.SetHoursIncidence(plan);
             }
         }
     }
@@ -93,9 +93,9 @@ public partial class RequestManagerDialog : ContentView
 
     private static void OnButtonCommandChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is RequestManagerDialog button)
+        if (bindable is RequestManagerDialog dialog)
         {
-            button.ButtonView.Command = (Command)newValue;
+            dialog.ButtonView.Command = (Command)newValue;
         }
     }
     public RequestManagerDialog()
