@@ -204,7 +204,7 @@ public partial class RequestManagerExpander : ContentView
 	{
 		if(plan.NumberDays == PlanDayDuration.OneDay)
 		{
-			return plan.ToDayDate().ToString("dd/MM/yyyy"); ;
+			return plan.ToDayDate().ToString("dd/MM/yyyy");
 		}
 		else
 		{
@@ -243,14 +243,14 @@ public partial class RequestManagerExpander : ContentView
 	}
 	private void SetHoursIncidence(Planification plan)
 	{
-		// Despite the name, true means the request is NOT all-day; hours show only for partial
-		// days, the opposite of SetDayIncidence.
-		bool isAllDay = plan.DayType != PlanDayType.AllDay;
+		// True when the request is not all-day; hours show only for partial days, the opposite
+		// of SetDayIncidence.
+		bool isPartialDay = plan.DayType != PlanDayType.AllDay;
 
-		HourTitleLabel.IsVisible = isAllDay;
-		HourStackLayout.IsVisible = isAllDay;
+		HourTitleLabel.IsVisible = isPartialDay;
+		HourStackLayout.IsVisible = isPartialDay;
 
-		if (!isAllDay)
+		if (!isPartialDay)
 			return;
 
 		HourTitleLabel.Text = plan.HourType == PlanHourType.OneHour ?
