@@ -40,9 +40,9 @@ public partial class CalendarMonthExpandible : ContentView
 	{
 		if (newValue is MonthModel newMonth)
 		{
-			if (bindable is CalendarMonthExpandible calendarDay)
+			if (bindable is CalendarMonthExpandible monthExpandible)
 			{
-				calendarDay.MonthNameLabel.Text = newMonth.Name;
+				monthExpandible.MonthNameLabel.Text = newMonth.Name;
 
 				List<string> typeStrList = new List<string>();
 				foreach (DayModel day in newMonth.Days)
@@ -67,7 +67,7 @@ public partial class CalendarMonthExpandible : ContentView
 							// RGB hex to fade the dot; e.g. FF0000 becomes #60FF0000.
 							string hex = "#60" + color.ToHex().Replace("#", "");
 							box.Color = Color.FromArgb(hex);
-							calendarDay.TypeDaysStack.Children.Add(box);
+							monthExpandible.TypeDaysStack.Children.Add(box);
 						}
 					}
 				}
