@@ -19,14 +19,14 @@ public partial class DayGraphView : ContentView
     {
         // Only a List<ISeries> is applied; null or any other type leaves the chart, rotation and
         // visibility unchanged. An empty list hides the view and a later non-empty one shows it.
-        if (newValue is List<ISeries> @categories)
+        if (newValue is List<ISeries> series)
         {
             DayGraphView view = bindable as DayGraphView;
             if (view is not null)
             {
-                if (categories.Count > 0)
+                if (series.Count > 0)
                 {
-                    view.DayGraph.Series = @categories;
+                    view.DayGraph.Series = series;
                     view.IsVisible = true;
                     // Rotation is set only once series exist.
                     view.DayGraph.Rotation = 270;
