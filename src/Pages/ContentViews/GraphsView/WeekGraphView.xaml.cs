@@ -258,10 +258,10 @@ public partial class WeekGraphView : ContentView
     /// </summary>
     static string GetDayText(int offset)
     {
-        var weekDays = DateTime.Today.AddDays(-6);
-        var dayText = weekDays.AddDays(offset).DayOfWeek;
+        var firstDay = DateTime.Today.AddDays(-6);
+        var dayOfWeek = firstDay.AddDays(offset).DayOfWeek;
 
-        return dayText switch
+        return dayOfWeek switch
         {
             DayOfWeek.Monday => CalendarText.Day1,
             DayOfWeek.Tuesday => CalendarText.Day2,
