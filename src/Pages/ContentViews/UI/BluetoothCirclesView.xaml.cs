@@ -12,7 +12,7 @@ namespace ZalteDor.Pages.ContentViews.UI;
 public partial class BluetoothCirclesView
 {
     private readonly Stopwatch stopWatch;
-    private float timeSpan;
+    private float phase;
     private readonly SKPaint paint;
 
     public bool IsActive
@@ -67,15 +67,15 @@ public partial class BluetoothCirclesView
         {
             // Once the phase reaches 0.99, that tick skips the redraw and resets it to 0.5; the
             // next tick recomputes it from the stopwatch.
-            if (timeSpan < 0.99)
+            if (phase < 0.99)
             {
                 // Phase in [0,1) over a 2500 ms cycle, e.g. 3750 ms elapsed gives 1250/2500 = 0.5.
-                timeSpan = (float)(stopWatch.Elapsed.TotalMilliseconds % 2500 / 2500);
+                phase = (float)(stopWatch.Elapsed.TotalMilliseconds % 2500 / 2500);
                 CanvasView.InvalidateSurface();
             }
             else
             {
-                timeSpan = 0.5f;
+                phase = 0.5f;
             }
 
             return IsLoaded;
@@ -96,15 +96,15 @@ public partial class BluetoothCirclesView
 
         for (var i = 0; i < numHalos; i++)
         {
-            var lowerRadius = radius * (i + timeSpan);
+            var lowerRadius = radius * (i + phase);
             // Only the outermost ring's stroke grows with the phase; the others stay at a quarter
             // of the base radius.
-            paint.StrokeWidth = radius / 2 * (i > numHalos-2 ? timeSpan : 0.5f);
+            paint.StrokeWidth = radius / 2 * (i > numHalos-2 ? phase : 0.5f);
             var transparency = i switch
             {
                 0 or 1 => (255),
-                2 or 3 => (205 + 50 * (timeSpan)),
-                _ => (205 + 50 * timeSpan)
+                2 or 3 => (205 + 50 * (phase)),
+                _ => (205 + 50 * phase)
             };
             // Alpha is 255 minus transparency: rings 0 and 1 are fully transparent, and the outer
             // rings go from 50 toward 0 as the phase nears 1.
