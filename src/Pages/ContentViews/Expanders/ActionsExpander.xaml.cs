@@ -65,7 +65,7 @@ public partial class ActionsExpander : ContentView
                 {
                     var image = new Image
                     {
-                        Source = (ImageSource)action.ImageSource,
+                        Source = action.ImageSource,
                         Aspect = Aspect.AspectFit,
                         VerticalOptions = LayoutOptions.Center,
                         HorizontalOptions = LayoutOptions.Center
