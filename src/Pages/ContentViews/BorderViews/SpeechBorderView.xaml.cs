@@ -822,7 +822,7 @@ public partial class SpeechBorderView : ContentView
 
             // This uses the same two-week window as the anomalies request, but calls the marks
             // endpoint.
-            TwoWeekMarksResponse twoWeeksAnomalies = await GetClockApi.GetTwoWeekMarks(
+            TwoWeekMarksResponse twoWeeksMarks = await GetClockApi.GetTwoWeekMarks(
                 employee.Cpf,
                 employee.Code,
                 initial,
@@ -831,7 +831,7 @@ public partial class SpeechBorderView : ContentView
 
             // Prepare informations
 
-            _ = ServicesUtils.ShowMarksPage(twoWeeksAnomalies);
+            _ = ServicesUtils.ShowMarksPage(twoWeeksMarks);
         }
         catch (Exception ex)
         {
@@ -909,7 +909,7 @@ public partial class SpeechBorderView : ContentView
             DateTime final = dateTimeToday.Date;
 
             // Same marks endpoint as the two-week view, with a 30-day window.
-            TwoWeekMarksResponse twoWeeksAnomalies = await GetClockApi.GetTwoWeekMarks(
+            TwoWeekMarksResponse lastMonthMarks = await GetClockApi.GetTwoWeekMarks(
                 employee.Cpf,
                 employee.Code,
                 initial,
@@ -917,7 +917,7 @@ public partial class SpeechBorderView : ContentView
             );
 
             // Not awaited, so errors inside ShowMarksPage do not reach the catch below.
-            _ = ServicesUtils.ShowMarksPage(twoWeeksAnomalies);
+            _ = ServicesUtils.ShowMarksPage(lastMonthMarks);
         }
         catch (Exception ex)
         {
