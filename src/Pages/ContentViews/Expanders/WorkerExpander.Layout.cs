@@ -437,16 +437,16 @@ public partial class WorkerExpander : ContentView
             return;
         }
 
-        var job = expander.CalendarDaysList.FirstOrDefault();
+        var firstDay = expander.CalendarDaysList.FirstOrDefault();
 
-        if (job is null)
+        if (firstDay is null)
         {
             return;
         }
 
         // Only the first day is used. Assigning it runs OnCalendarWorkerScheduleDayChanged, which
         // refreshes the job values.
-        expander.CalendarWorkerScheduleDay = job.WorkerScheduleDay;
+        expander.CalendarWorkerScheduleDay = firstDay.WorkerScheduleDay;
     }
 
     static void OnCalendarWorkerScheduleDayChanged(BindableObject bindable, object oldValue, object newValue)
