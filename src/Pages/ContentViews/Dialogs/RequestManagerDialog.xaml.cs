@@ -10,8 +10,8 @@ namespace ZalteDor.Pages.ContentViews.Dialogs;
 
 public partial class RequestManagerDialog : ContentView
 {
-    public new static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(RequestManagerDialog), string.Empty, propertyChanged: OnTitleChanged);
-    public new string Title
+    public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(RequestManagerDialog), string.Empty, propertyChanged: OnTitleChanged);
+    public string Title
     {
         get => (string)GetValue(TitleProperty);
         set => SetValue(TitleProperty, value);
