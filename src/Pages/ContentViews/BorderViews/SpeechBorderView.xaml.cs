@@ -766,7 +766,7 @@ public partial class SpeechBorderView : ContentView
             Employee employee = await LocalDB.GetEmployeeAsync();
 
             // Register the dates
-            DateTimeOffset dateTimeToday = (DateTimeOffset)DateTime.Now.ConvertDateTimeNowBrasil();
+            DateTimeOffset dateTimeToday = DateTime.Now.ConvertDateTimeNowBrasil();
 
             // Initial date (two weeks ago)
             DateTime initial = dateTimeToday.AddDays(-14).Date;
@@ -812,7 +812,7 @@ public partial class SpeechBorderView : ContentView
             Employee employee = await LocalDB.GetEmployeeAsync();
 
             // Register the dates
-            DateTimeOffset dateTimeToday = (DateTimeOffset)DateTime.Now.ConvertDateTimeNowBrasil();
+            DateTimeOffset dateTimeToday = DateTime.Now.ConvertDateTimeNowBrasil();
 
             // Initial date (two weeks ago)
             DateTime initial = dateTimeToday.AddDays(-14).Date;
@@ -822,7 +822,7 @@ public partial class SpeechBorderView : ContentView
 
             // This uses the same two-week window as the anomalies request, but calls the marks
             // endpoint.
-            TwoWeekMarksResponse twoWeeksAnomalies = await GetClockApi.GetTwoWeekMarks(
+            TwoWeekMarksResponse twoWeeksMarks = await GetClockApi.GetTwoWeekMarks(
                 employee.Cpf,
                 employee.Code,
                 initial,
@@ -831,7 +831,7 @@ public partial class SpeechBorderView : ContentView
 
             // Prepare informations
 
-            _ = ServicesUtils.ShowMarksPage(twoWeeksAnomalies);
+            _ = ServicesUtils.ShowMarksPage(twoWeeksMarks);
         }
         catch (Exception ex)
         {
@@ -856,7 +856,7 @@ public partial class SpeechBorderView : ContentView
             Employee employee = await LocalDB.GetEmployeeAsync();
 
             // Register the dates
-            DateTimeOffset dateTimeToday = (DateTimeOffset)DateTime.Now.ConvertDateTimeNowBrasil();
+            DateTimeOffset dateTimeToday = DateTime.Now.ConvertDateTimeNowBrasil();
 
             // Initial date (one month ago)
             DateTime initial = dateTimeToday.AddDays(-30).Date;
@@ -900,7 +900,7 @@ public partial class SpeechBorderView : ContentView
             Employee employee = await LocalDB.GetEmployeeAsync();
 
             // Register the dates
-            DateTimeOffset dateTimeToday = (DateTimeOffset)DateTime.Now.ConvertDateTimeNowBrasil();
+            DateTimeOffset dateTimeToday = DateTime.Now.ConvertDateTimeNowBrasil();
 
             // Initial date (one month ago)
             DateTime initial = dateTimeToday.AddDays(-30).Date;
@@ -909,7 +909,7 @@ public partial class SpeechBorderView : ContentView
             DateTime final = dateTimeToday.Date;
 
             // Same marks endpoint as the two-week view, with a 30-day window.
-            TwoWeekMarksResponse twoWeeksAnomalies = await GetClockApi.GetTwoWeekMarks(
+            TwoWeekMarksResponse lastMonthMarks = await GetClockApi.GetTwoWeekMarks(
                 employee.Cpf,
                 employee.Code,
                 initial,
@@ -917,7 +917,7 @@ public partial class SpeechBorderView : ContentView
             );
 
             // Not awaited, so errors inside ShowMarksPage do not reach the catch below.
-            _ = ServicesUtils.ShowMarksPage(twoWeeksAnomalies);
+            _ = ServicesUtils.ShowMarksPage(lastMonthMarks);
         }
         catch (Exception ex)
         {
@@ -960,7 +960,7 @@ public partial class SpeechBorderView : ContentView
             Employee employee = await LocalDB.GetEmployeeAsync();
 
             // Register the dates
-            DateTimeOffset dateTimeToday = (DateTimeOffset)DateTime.Now.ConvertDateTimeNowBrasil();
+            DateTimeOffset dateTimeToday = DateTime.Now.ConvertDateTimeNowBrasil();
 
             // Initial date
             DateTime initial = dateTimeToday.AddDays(initialDaysFromToday).Date;
@@ -970,8 +970,8 @@ public partial class SpeechBorderView : ContentView
 
             // Get the informations about the date
             ExtratoApiResponseModel clocksResponse = await GetClockApi.GetFullInformationsDatedClocks(
-                (DateTimeOffset)final,
-                (DateTimeOffset)initial,
+                final,
+                initial,
                 employee.Code,
                 employee.Cpf
             );
