@@ -131,8 +131,8 @@ namespace ZalteDor.Services.Speech
                     myTeamHome.SetTextMethod(resultText);
                 }
 
-                var shorts = TextAnalyzer.TokenizeString(resultText);
-                var _sentence = TextAnalyzer.CreateSentence(shorts);
+                var words = TextAnalyzer.TokenizeString(resultText);
+                var _sentence = TextAnalyzer.CreateSentence(words);
 
                 StopLoadingMic();
 
@@ -157,8 +157,8 @@ namespace ZalteDor.Services.Speech
                     {
                         myTeamHome.SetTextMethod(resultText);
                     }
-                    var shorts = TextAnalyzer.TokenizeString(resultText);
-                    var _sentence = TextAnalyzer.CreateSentence(shorts);
+                    var words = TextAnalyzer.TokenizeString(resultText);
+                    var _sentence = TextAnalyzer.CreateSentence(words);
 
                     StopLoadingMic();
 
@@ -267,8 +267,8 @@ namespace ZalteDor.Services.Speech
                 myTeamHome.SetTextMethod(resultText);
             }
 
-            var shorts = TextAnalyzer.TokenizeString(resultText);
-            var _sentence = TextAnalyzer.CreateSentence(shorts);
+            var words = TextAnalyzer.TokenizeString(resultText);
+            var _sentence = TextAnalyzer.CreateSentence(words);
 
             BasePage.StopLoadingMic();
 
@@ -956,10 +956,7 @@ namespace ZalteDor.Services.Speech
             // first month member has value 40, a subject with value 44 gives 44 - 40 + 1 = 5.
             // Inserting a non-month member between them, or renaming one so it no longer starts
             // with "Month", shifts every result.
-            var cast = Enum.GetValues(typeof(Subject)).Cast<Subject>();
-            var where = cast.Where(s => s.ToString().StartsWith("Month"));
-            var orderBy = where.OrderBy(s => (int)s);
-            var list = orderBy.ToList();
+            var list = Enum.GetValues(typeof(Subject)).Cast<Subject>().Where(s => s.ToString().StartsWith("Month")).OrderBy(s => (int)s).ToList();
 
             // With no month members, or a subject that is not one of them, the current month is
             // returned, so the caller shows the present month rather than failing.
