@@ -48,8 +48,7 @@ namespace ZalteDor.Services.Speech
             words = RemainingWords;
             result.SetType();
 
-            Sentence sentencefinal = EditSpecificSentencesRequest(result, words);
-            return AddSubsentence(sentencefinal, words);
+            return AddSubsentence(EditSpecificSentencesRequest(result, words), words);
         }
 
 
@@ -211,8 +210,7 @@ namespace ZalteDor.Services.Speech
                         // Subject member has the built name, Enum.Parse throws and the catch
                         // returns Undefinied.
                         int index = Dictionary_ES.Months.IndexOf(Dictionary_ES.Months.First(subject => ComparatorUtility.CompareStrings(word, subject)));
-                        int indexFinal = index + 1;
-                        return System.Enum.Parse<Subject>("Month" + indexFinal);
+                        return System.Enum.Parse<Subject>("Month" + (index + 1));
                     }
                     catch
                     {
@@ -273,47 +271,47 @@ namespace ZalteDor.Services.Speech
         {
             if (sentence.SentenceType == SentenceType.Active_ClockIn)
             {
-                bool speed = false;
+                bool fast = false;
                 foreach (string word in words)
                 {
                     if (Dictionary_ES.Fast.Any(subject => ComparatorUtility.CompareStrings(word, subject)))
                     {
-                        speed = true;
+                        fast = true;
                         break;
                     }
                 }
 
-                sentence.SentenceType = speed ? SentenceType.Active_QuickClockIn : SentenceType.Undefinied;
+                sentence.SentenceType = fast ? SentenceType.Active_QuickClockIn : SentenceType.Undefinied;
                 return sentence;
             }
             else if (sentence.SentenceType == SentenceType.Deactive_ClockIn)
             {
-                bool speed = false;
+                bool fast = false;
                 foreach (string word in words)
                 {
                     if (Dictionary_ES.Fast.Any(subject => ComparatorUtility.CompareStrings(word, subject)))
                     {
-                        speed = true;
+                        fast = true;
                         break;
                     }
                 }
 
-                sentence.SentenceType = speed ? SentenceType.Deactive_QuickClockIn : SentenceType.Undefinied;
+                sentence.SentenceType = fast ? SentenceType.Deactive_QuickClockIn : SentenceType.Undefinied;
                 return sentence;
             }
             else if (sentence.SentenceType == SentenceType.Create_ClockIn)
             {
-                bool speed = false;
+                bool fast = false;
                 foreach (string word in words)
                 {
                     if (Dictionary_ES.Fast.Any(subject => ComparatorUtility.CompareStrings(word, subject)))
                     {
-                        speed = true;
+                        fast = true;
                         break;
                     }
                 }
 
-                sentence.SentenceType = speed ? SentenceType.Create_FastClockIn : SentenceType.Create_NormalClockIn;
+                sentence.SentenceType = fast ? SentenceType.Create_FastClockIn : SentenceType.Create_NormalClockIn;
                 return sentence;
             }
             else if (sentence.SentenceType == SentenceType.Show_Week)
@@ -366,11 +364,11 @@ namespace ZalteDor.Services.Speech
         {
             var result = new SubSentence();
 
-            foreach (string t in words)
+            foreach (string token in words)
             {
                 foreach (string tomorrow in Dictionary_ES.Tomorrow)
                 {
-                    if (ComparatorUtility.CompareStrings(tomorrow, t))
+                    if (ComparatorUtility.CompareStrings(tomorrow, token))
                     {
                         result.SimpleWord = tomorrow;
                         result.IsValid = true;
@@ -380,7 +378,7 @@ namespace ZalteDor.Services.Speech
                 }
                 foreach (string yesterday in Dictionary_ES.Yesterday)
                 {
-                    if (ComparatorUtility.CompareStrings(yesterday, t))
+                    if (ComparatorUtility.CompareStrings(yesterday, token))
                     {
                         result.SimpleWord = yesterday;
                         result.IsValid = true;
@@ -390,7 +388,7 @@ namespace ZalteDor.Services.Speech
                 }
                 foreach (string first in Dictionary_ES.First)
                 {
-                    if (ComparatorUtility.CompareStrings(first, t))
+                    if (ComparatorUtility.CompareStrings(first, token))
                     {
                         result.SimpleWord = first;
                         result.IsValid = true;
@@ -400,7 +398,7 @@ namespace ZalteDor.Services.Speech
                 }
                 foreach (string last in Dictionary_ES.Last)
                 {
-                    if (ComparatorUtility.CompareStrings(last, t))
+                    if (ComparatorUtility.CompareStrings(last, token))
                     {
                         result.SimpleWord = last;
                         result.IsValid = true;
@@ -410,16 +408,16 @@ namespace ZalteDor.Services.Speech
                 }
                 foreach (string month in Dictionary_ES.Months)
                 {
-                    if (ComparatorUtility.CompareStrings(t, month))
+                    if (ComparatorUtility.CompareStrings(token, month))
                     {
                         // Stores the converted token itself rather than the dictionary entry, so
                         // the conversion relies on the spoken form.
-                        result.MonthResult = t.ToSpanishMonthNumber();
+                        result.MonthResult = token.ToSpanishMonthNumber();
                     }
                 }
                 foreach (string number in Dictionary_ES.Numbers)
                 {
-                    if (ComparatorUtility.CompareStrings(t, number))
+                    if (ComparatorUtility.CompareStrings(token, number))
                     {
                         result.DayResult = number.ToSpanishNumber();
                     }
