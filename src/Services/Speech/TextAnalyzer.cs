@@ -466,7 +466,7 @@ namespace ZalteDor.Services.Speech
                 return result;
             }
 
-            var workerModels = Helpers.FuzzyMatcher.IsSimilar(words, SettingsManager.Workers);
+            var workerModels = Helpers.FuzzyMatcher.FindSimilarWorkers(words, SettingsManager.Workers);
 
             if (workerModels.Count == 0)
             {

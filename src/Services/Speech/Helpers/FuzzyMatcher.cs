@@ -63,7 +63,7 @@ namespace ZalteDor.Services.Speech.Helpers
         /// Returns the workers for which any spoken word scores above 80 against any
         /// comma-separated part of the name; the result is empty, never null, when none match.
         /// </summary>
-        public static List<WorkerModel>? IsSimilar(string[] words, List<WorkerModel> workers)
+        public static List<WorkerModel>? FindSimilarWorkers(string[] words, List<WorkerModel> workers)
         {
             List<WorkerModel> workersSimilar = new List<WorkerModel>();
             bool inside = false;
