@@ -34,6 +34,9 @@ public sealed class Screen : IDisposable
     readonly HashSet<Element> named = [];
     List<Target> targets = [];
     List<string> lines;
+    // Set after a command: the next one draws the screen anew first. Kept apart from lines, which a draw on the UI thread
+    // may be filling while a quick second tap (TapAtOnce) ends.
+    volatile bool stale = true;
 
     /// <summary>The screen's height in device-independent units.</summary>
     static double ScreenHeight => DeviceDisplay.Current.MainDisplayInfo.Height / DeviceDisplay.Current.MainDisplayInfo.Density;
@@ -114,7 +117,7 @@ public sealed class Screen : IDisposable
         lock (news) news.Clear();
         lock (Phone.Opened) openedSeen = Phone.Opened.Count;
         lock (Phone.Errors) errorsSeen = Phone.Errors.Count;
-        if (lines == null) Render();
+        if (stale) Render();
         Action act = words[0] switch
         {
             "tap" => Get(rest, out _).Tap ?? throw new ArgumentException("That cannot be tapped (pick or type it)."),
@@ -141,7 +144,7 @@ public sealed class Screen : IDisposable
         {
             lock (Phone.Errors) Phone.Errors.Add(e);
         }
-        lines = null;
+        stale = true;
         Settle();
     }
 
@@ -177,6 +180,7 @@ public sealed class Screen : IDisposable
 
     string Draw()
     {
+        stale = false;
         lines = [];
         targets = [];
         named.Clear();
