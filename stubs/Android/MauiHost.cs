@@ -28,6 +28,7 @@ namespace Microsoft.Maui
             Services = AppScope.Services;
             Application = Services.GetRequiredService<IApplication>();
             this.SetApplicationHandler(Application, AppScope);
+            PhoneServices.UseTicker(AppScope.Services.GetRequiredService<Animations.IAnimationManager>().Ticker, Phone.Ui);
             base.OnCreate();
         }
 

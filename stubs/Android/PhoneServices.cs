@@ -17,9 +17,8 @@ namespace AndroidHost
         IBrowser, ILauncher, IShare, IFilePicker
     {
         static PhoneServices current;
-        static int tickPending;
         readonly Assembly app;
-        Microsoft.Maui.Animations.ITicker ticker;
+        readonly List<Microsoft.Maui.Animations.ITicker> tickers = [];
 
         PhoneServices(Assembly app) => this.app = app;
 
@@ -42,17 +41,19 @@ namespace AndroidHost
             Patches.Apply();
         }
 
-        /// <summary>Runs the window's animation ticks on the UI thread (MAUI's net10.0 ticker fires on a timer thread).</summary>
+        /// <summary>Runs an animation manager's ticks on the UI thread (MAUI's net10.0 ticker fires on a timer thread): the
+        /// window's, and the application's, which animates views that are on no window yet. MAUI keeps its running animations
+        /// in static dictionaries, so a tick on another thread could corrupt them for every later app.</summary>
         public static void UseTicker(Microsoft.Maui.Animations.ITicker ticker, UiThread ui)
         {
             var fire = ticker.Fire;
-            // A tick still pending when the last app closed never ran: this app's ticks start afresh.
-            tickPending = 0;
-            ticker.Fire = () => { if (Interlocked.Exchange(ref tickPending, 1) == 0 && !ui.Dispatch(() => { tickPending = 0; fire(); })) tickPending = 0; };
-            current.ticker = ticker;
+            // One tick of this ticker waits on the UI thread at a time; a closed app's ticker dispatches nothing.
+            int pending = 0;
+            ticker.Fire = () => { if (Interlocked.Exchange(ref pending, 1) == 0 && !ui.Dispatch(() => { pending = 0; fire(); })) pending = 0; };
+            current.tickers.Add(ticker);
         }
 
-        public static bool Animating => current?.ticker?.IsRunning == true;
+        public static bool Animating => current?.tickers.Exists(t => t.IsRunning) == true;
         public static void RaiseConnectivityChanged(ConnectivityChangedEventArgs e) => current?.ConnectivityChanged?.Invoke(current, e);
         static string Folder(string name) => Directory.CreateDirectory(Path.Combine(Phone.DataFolder, name)).FullName;
         static Task<bool> Open(string what) { Phone.Note(Phone.Opened, what); return Task.FromResult(true); }
